@@ -1,0 +1,10 @@
+using System;
+
+namespace Api.Types
+{
+    [Serializable]
+    class Status
+    {
+        public bool status;
+    }
+}

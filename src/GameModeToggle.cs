@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[System.Serializable]
+public class GameModeToggle {
+    public GameType gameType;
+    public Toggle toggle;
+}

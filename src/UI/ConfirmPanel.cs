@@ -1,0 +1,81 @@
+using System;
+using Saves;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI
+{
+    internal class ConfirmPanel : UIPanel
+    {
+        public Text messageText;
+        public Text titleText;
+        public GameObject noButtonGameObject;
+        private Action _callback;
+        private UIPanel _callbackPanel;
+
+        private bool _noButton;
+
+        public void Init(string text, Action callback, UIPanel callbackPanel, bool noButton = true)
+        {
+            // The title falls back to the localized "confirm" string.
+            Init(AppManager.GetLangString("confirm"), text, callback, callbackPanel, noButton);
+        }
+        public void Init(string title, string text, Action callback, UIPanel callbackPanel, bool noButton = true)
+        {
+            _noButton = noButton;
+
+
+            noButtonGameObject.SetActive(noButton);
+            _callback = callback;
+            _callbackPanel = callbackPanel;
+            titleText.text = title;
+            messageText.text = text;
+        }
+
+        /// <summary>
+        /// The panel hides first, then the callback panel is shown, then the callback runs. That
+        /// way anything the callback opens ends up above the callback panel.
+        /// </summary>
+        public void Yes()
+        {
+            Hide();
+
+            ShowCallbackPanel();
+            CallbackInvoke();
+        }
+
+        /// <summary>
+        /// No never invokes the callback while the no button is present. Hide only invokes it when
+        /// the panel was built without a no button.
+        /// </summary>
+        public void No()
+        {
+            ShowCallbackPanel();
+
+            Hide();
+        }
+
+        private void CallbackInvoke()
+        {
+            _callback?.Invoke();
+            // Cleared after use so that Yes followed by Hide cannot run the callback twice.
+            _callback = null;
+        }
+
+        private void ShowCallbackPanel()
+        {
+            if (_callbackPanel != null)
+                _callbackPanel.Show();
+        }
+
+        public override void Hide()
+        {
+            base.Hide();
+            // With no "no" button, any way of closing counts as confirmation.
+            if (!_noButton)
+            {
+                CallbackInvoke();
+            }
+        }
+    }
+}
