@@ -1,0 +1,81 @@
+// Stand-in for UnityEngine's camera and rendering types: Camera, Ray, Renderer, MeshRenderer, SpriteRenderer,
+// Material, Shader, RenderTexture, TextureFormat, TextMesh and ParticleSystem. Plain data holders: nothing is drawn.
+// Part of the engine stand-in (see README); not Unity's code.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
+    }
+
+    public class Camera : Behaviour
+    {
+        public float orthographicSize { get; set; } = 5f;
+        public RenderTexture targetTexture { get; set; }
+
+        /// <summary>No geometry here: the ray leaves the camera along its forward axis (Physics answers from the host).</summary>
+        public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position, transform.forward);
+
+        public void Render() { }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        public Material(Shader shader) { name = shader?.name; }
+        public Material(Material source) { name = source?.name; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material material { get; set; }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>The texture ReadPixels reads from.</summary>
+        public static RenderTexture active { get; set; }
+
+        public void Release() { }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play() => isPlaying = true;
+    }
+}
