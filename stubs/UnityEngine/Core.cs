@@ -43,6 +43,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Engine.Log(LogType.Warning, message?.ToString());
         public static void LogError(object message) => Engine.Log(LogType.Error, message?.ToString());
         public static void LogException(Exception exception) => Engine.Log(LogType.Exception, exception?.ToString());
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 

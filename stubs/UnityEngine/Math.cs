@@ -120,6 +120,7 @@ namespace UnityEngine
                 float ez = (float)(Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z)) * Mathf.Rad2Deg);
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
+            set { this = Euler(value); }
         }
 
         static float Wrap(float a) => (a % 360f + 360f) % 360f;
@@ -135,6 +136,9 @@ namespace UnityEngine
             float pitch = (float)(-Math.Asin(Mathf.Clamp(f.y, -1, 1)) * Mathf.Rad2Deg);
             return Euler(pitch, yaw, 0);
         }
+
+        /// <summary>The upwards vector is not used (no roll): right for the world's up, which the callers pass.</summary>
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) => LookRotation(forward);
 
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
@@ -176,6 +180,11 @@ namespace UnityEngine
             a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
             a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
             a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+        public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
+        public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2 ^ w.GetHashCode() >> 1;
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {

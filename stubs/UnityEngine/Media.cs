@@ -59,6 +59,8 @@ namespace UnityEngine
             Reinitialize(width, height);
         }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+
         public void Reinitialize(int width, int height)
         {
             this.width = width;
@@ -70,6 +72,9 @@ namespace UnityEngine
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
         public void Apply() { }
+
+        /// <summary>Nothing is drawn here, so the pixels stay as they are.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         /// <summary>A texture of the PNG's size; its pixels stay blank.</summary>
         internal static Texture2D FromPng(string name, byte[] png)
