@@ -111,6 +111,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Reload();
             SceneManager.ResetScenes();
+            EventSystems.EventSystem.PointerHits.Clear();
         }
 
         /// <summary>Sends OnApplicationQuit and saves the prefs, as the player does when it closes.</summary>
