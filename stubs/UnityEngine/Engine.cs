@@ -111,6 +111,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Reload();
             SceneManager.ResetScenes();
+            DG.Tweening.DOTween.Clear();
             EventSystems.EventSystem.PointerHits.Clear();
         }
 
