@@ -131,7 +131,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static bool mouseHeld;
+        static bool mouseHeld, mouseDown;
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
@@ -139,7 +139,8 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+        public static bool GetMouseButton(int button) => button == 0 && (mouseHeld || mouseDown);
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 
         /// <summary>Host: the key goes down in the next frame and up in the one after.</summary>
         public static void PressKey(KeyCode key) => down.Add(key);
@@ -147,8 +148,12 @@ namespace UnityEngine
         /// <summary>Host: holds or releases the left mouse button.</summary>
         public static void SetMouseButton(bool held) => mouseHeld = held;
 
+        /// <summary>Host: the left button goes down in the next frame (a tap).</summary>
+        public static void PressMouseButton() => mouseDown = true;
+
         internal static void EndFrame()
         {
+            mouseDown = false;
             up.Clear();
             up.UnionWith(down);
             down.Clear();
