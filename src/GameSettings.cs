@@ -666,7 +666,7 @@ public class GameSettings : MonoBehaviour
 
     private void UpdateMultiplyNumbers()
     {
-        if (Singleton<Session>.I.HomeworkType != GameType.PlusMinus) return;
+        if (Singleton<Session>.I.HomeworkType != HomeworkType.None) return;
         // Multipliers unlock as topics past 53 are reached; guests or earlier topics leave only
         // the first button active.
         var maxTopic = Singleton<Session>.I.MaxTopicId - 53;

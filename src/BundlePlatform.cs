@@ -1,0 +1,7 @@
+/// <summary>
+/// Build target whose asset bundles are fetched.
+/// </summary>
+public enum BundlePlatform
+{
+    StandaloneWindows64
+}

@@ -1,0 +1,5 @@
+public enum GameAction
+{
+    Plus,
+    Minus
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Shape of a puzzle piece's side.
+/// </summary>
+public enum SideType
+{
+}
