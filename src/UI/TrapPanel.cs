@@ -12,7 +12,7 @@ namespace UI
     /// </summary>
     public class TrapPanel : UIPanel, ISubmitAcceptor
     {
-        public InputField inputField;
+        public TMP_InputField inputField;
         public UINumpadInput numpadInput;
         public Text seqText;
         public Image imageBg;

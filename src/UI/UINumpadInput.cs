@@ -11,7 +11,7 @@ namespace UI
     {
         public Text seqText;
 
-        private InputField inputObj;
+        private TMP_InputField inputObj;
         private Platformer.ISubmitAcceptor submitTo;
         private Button[] buttons;
         private string seqString;
@@ -29,7 +29,7 @@ namespace UI
         /// <summary>
         /// Must run after Awake, because SetInteractable uses the buttons collected there.
         /// </summary>
-        public void Init(InputField inputObj, Platformer.ISubmitAcceptor submitObj)
+        public void Init(TMP_InputField inputObj, ISubmitAcceptor submitObj)
         {
             this.inputObj = inputObj;
             submitTo = submitObj;
