@@ -13,6 +13,7 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Utils;
 using Object = System.Object;
+using AutoHWMapAltResponse = Prilenex.AutoHWMapAltResponse;
 
 // это основной класс, который управляет всем остальным
 

@@ -96,7 +96,7 @@ public class Timer : Singleton<Timer>
                                 Singleton<FirebaseHelper>.I.mode == AuthMode.Guest 
                                     ? "block_game" : "block_game_guest"
                     ), Saves.SaveManager.currentSave.targetTime),
-                    onOk: () =>
+                    callback: () =>
                     {
                         Singleton<GameManager>.I.SetPause(false);
                         SetPause(false);
@@ -118,7 +118,7 @@ public class Timer : Singleton<Timer>
                                 Singleton<GameManager>.I.Exit(true, true);
                             }
                         }
-                    }, onCancel: null);
+                    }, callbackPanel: null);
         }
     }
 

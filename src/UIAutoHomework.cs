@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Prilenex;
 
 /// <summary>
 /// Shows the automatic homework: the cycle counter, the next set and the finished message. It
@@ -53,7 +54,7 @@ public class UIAutoHomework : MonoBehaviour
 	/// </summary>
 	public void Init(bool isAutoHomeworkMap)
 	{
-		Singleton<UIPrimeController>.I.GoTimerPanel(isVisible: false);
+		Singleton<UIPrimeController>.I.GoTimerPanel(isActive: false);
 
 		setPanel.SetEmpty();
 
@@ -68,7 +69,7 @@ public class UIAutoHomework : MonoBehaviour
 
 	public void ContinueHomework()
 	{
-		Singleton<UIPrimeController>.I.GoTimerPanel(isVisible: false);
+		Singleton<UIPrimeController>.I.GoTimerPanel(isActive: false);
 		setPanel.SetEmpty();
 		finishedMessage.gameObject.SetActive(false);
 	}
@@ -98,7 +99,7 @@ public class UIAutoHomework : MonoBehaviour
 		// message is showing.
 		if (finishedMessage.gameObject.activeSelf && Session.IsOldApi)
 		{
-			Singleton<UIPrimeController>.I.GoSorobanNewStatPanel(isQuit: true, School.Mode.Homework);
+			Singleton<UIPrimeController>.I.GoSorobanNewStatPanel(isActive: true, School.Mode.Homework);
 		}
 		finishedMessage.gameObject.SetActive(false);
 	}

@@ -64,7 +64,7 @@ public class UIFeedbackPanel : MonoBehaviour
         if (!canSend)
             return;
 
-        UIPrimeController.GoLoadingPanel(isVisible: true);
+        UIPrimeController.GoLoadingPanel(isLoading: true);
         Session.I.SendFeedback(email.text, message.text, FeedbackResponse);
     }
 
@@ -73,7 +73,7 @@ public class UIFeedbackPanel : MonoBehaviour
     /// </summary>
     private void FeedbackResponse(string callbackMessage)
     {
-        UIPrimeController.GoLoadingPanel(isVisible: false);
+        UIPrimeController.GoLoadingPanel(isLoading: false);
 
         if (callbackMessage == null)
         {

@@ -97,7 +97,7 @@ public class UIGuessNumberPanel : MonoBehaviour, ISubmitAcceptor
             StopCoroutine(returnCrt);
         }
         
-        Singleton<UIPrimeController>.I.GoTimerPanel(isVisible: false);
+        Singleton<UIPrimeController>.I.GoTimerPanel(isActive: false);
         timerBGImage.gameObject.SetActive(false);
 
         Singleton<GuessNumber>.I.OnGameQuit();

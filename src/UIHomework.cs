@@ -64,15 +64,15 @@ public class UIHomework : MonoBehaviour
         string miniGameNameText = AppManager.GetLangString($"MiniGameName{(int)homework.gameType}");
 
         gamePanel.SetNextHomework(miniGameNameText,
-                                   digits: homework.digits,
+                                   capacity: homework.digits,
                                    speed: homework.speed,
-                                   show_time: homework.show_time,
-                                   game_time: homework.game_time,
+                                   showTime: homework.show_time,
+                                   gameTime: homework.game_time,
                                    actions: homework.actions,
-                                   count: homework.game_count,
+                                   tasks: homework.game_count,
                                    optype: homework.optype,
                                    opnum: homework.opnum,
-                                   level: 0,
+                                   gameLevel: 0,
                                    Singleton<HomeworkController>.I.CalculateTypesSprites[(int)homework.calculate],
                                    printType);
 

@@ -442,11 +442,11 @@ public class UISorobanMultiplyPanel : Replay, IGameStarter, IReusable, ICallback
 
         Singleton<HomeworkController>.I.RegisterResult(
             GameType.Multiply,
-            listener: this,
-            correctValue: solution,
-            userValue: userAnswer,
+            callbackObj: this,
+            correctAnswer: solution,
+            inputAnswer: userAnswer,
             time: (int)(answerTimerTotal - answerTimer),
-            multiplicationFactor: currentResponse.factor);
+            factor: currentResponse.factor);
     }
 
     public void HideAllSubPanels()

@@ -144,8 +144,8 @@ namespace UI
             {
                 // After leaving AR, the panel calls Show again, which reloads the card data.
                 puzzleManager.exitARCallback = Show;
-                puzzleManager.ToggleVuforia();
-            }, buttonsActive: false);
+                puzzleManager.ToggleVuforia(true);
+            }, null, false);
         }
 
         private void OnEnable()

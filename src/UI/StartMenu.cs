@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Api;
+using Types = Api.Types;
 using Saves;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Api;
+using Types = Api.Types;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace UI
 {
-    sealed class UIOfflinePanel : UIPanel
+    public sealed class UIOfflinePanel : UIPanel
     {
         public Button exitBtn;
         public Image progressBar;
