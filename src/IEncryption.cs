@@ -1,3 +1,6 @@
+/// <summary>
+/// A symmetric cipher keyed by a password, as SecurePlayerPrefs uses it for stored values.
+/// </summary>
 public interface IEncryption
 {
     string Encrypt(string plainText, string password);
