@@ -3,9 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using School;
 using System.Linq;
-using Core.Events;
-using Core.Events.EventData;
-using ELTEFEN.Data.Model;
 
 /// <summary>
 /// Drives all columns. abacusColumns[0] holds the most significant digit, matching the left-padded

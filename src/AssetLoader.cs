@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UI;
-using UI.Games;
-using UI.Panels;
-using UI.Popups;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using Examples.PrefabScripts;
 using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

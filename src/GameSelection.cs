@@ -1,4 +1,3 @@
-using My.Scripts.Controllers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

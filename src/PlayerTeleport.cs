@@ -1,7 +1,6 @@
 using System.Collections;
 using UI;
 using UnityEngine;
-using UnityStandardAssets.Characters.ThirdPerson;
 
 public class PlayerTeleport : MonoBehaviour
 {

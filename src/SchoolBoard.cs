@@ -5,7 +5,6 @@ using TMPro;
 using System.Collections.Generic;
 using System.Linq;
 using Levels;
-using OldApi;
 
 [RequireComponent(typeof(Collider))]
 public class SchoolBoard : Clickable

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Norsano;
 using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Game;
-using Quavivex;
 using DG.Tweening;
 using System.Linq;
 using TMPro;

@@ -1,6 +1,5 @@
 using Game;
 using Saves;
-using Quavivex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Game;
 using Saves;
-using Quavivex;
 using DG.Tweening;
 using System;
 using UnityEngine;
