@@ -1,5 +1,4 @@
 using Game;
-using Quavivex;
 using DG.Tweening;
 using System.Linq;
 using TMPro;
@@ -144,8 +143,8 @@ namespace UI
             {
                 // After leaving AR, the panel calls Show again, which reloads the card data.
                 puzzleManager.exitARCallback = Show;
-                puzzleManager.ToggleVuforia();
-            }, buttonsActive: false);
+                puzzleManager.ToggleVuforia(true);
+            }, null, false);
         }
 
         private void OnEnable()

@@ -43,6 +43,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Engine.Log(LogType.Warning, message?.ToString());
         public static void LogError(object message) => Engine.Log(LogType.Error, message?.ToString());
         public static void LogException(Exception exception) => Engine.Log(LogType.Exception, exception?.ToString());
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
@@ -130,7 +131,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static bool mouseHeld;
+        static bool mouseHeld, mouseDown;
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
@@ -138,7 +139,8 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+        public static bool GetMouseButton(int button) => button == 0 && (mouseHeld || mouseDown);
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 
         /// <summary>Host: the key goes down in the next frame and up in the one after.</summary>
         public static void PressKey(KeyCode key) => down.Add(key);
@@ -146,8 +148,12 @@ namespace UnityEngine
         /// <summary>Host: holds or releases the left mouse button.</summary>
         public static void SetMouseButton(bool held) => mouseHeld = held;
 
+        /// <summary>Host: the left button goes down in the next frame (a tap).</summary>
+        public static void PressMouseButton() => mouseDown = true;
+
         internal static void EndFrame()
         {
+            mouseDown = false;
             up.Clear();
             up.UnionWith(down);
             down.Clear();

@@ -111,6 +111,9 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Reload();
             SceneManager.ResetScenes();
+            AssetBundle.UnloadAllAssetBundles(false);
+            DG.Tweening.DOTween.Clear();
+            EventSystems.EventSystem.PointerHits.Clear();
         }
 
         /// <summary>Sends OnApplicationQuit and saves the prefs, as the player does when it closes.</summary>
