@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Events: UnityAction and UnityEvent/UnityEvent<T> with listeners added from code.
-// Listeners are runtime state: Instantiate does not copy them. Part of the UI stand-in (see README); not Unity's code.
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent/UnityEvent<T>. Listeners added from code are runtime
+// state that Instantiate does not copy; persistent calls (what the inspector wires: a target object and a method
+// name) are serialized, so a clone calls its own copy of the target. Part of the UI stand-in (see README).
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,31 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
-    public class UnityEvent
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// <summary>Host: wires the event to a method of a scene object, as the inspector does.</summary>
+        public void AddPersistentListener(Object target, string method) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, method = method });
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+                if (call.target != null)
+                    Engine.Send(call.target, call.method, Engine.FindMethod(call.target.GetType(), call.method, args.Length) == null ? new object[0] : args);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -19,13 +44,14 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (UnityAction call in listeners.ToArray())
                 call();
         }
     }
 
     [Serializable]
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
@@ -35,6 +61,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (UnityAction<T0> call in listeners.ToArray())
                 call(arg0);
         }
