@@ -2,7 +2,6 @@ using AR;
 using AR.Utils;
 using DG.Tweening;
 using TMPro;
-using Unity.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
