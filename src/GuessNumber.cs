@@ -189,7 +189,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 			AudioController.I.PlayWrongAnswer();
 			SorobanAnimator.I.Angry();
 		} else if (correctAnswers >= incorrectAnswers * 2 && correctAnswers + incorrectAnswers >= gameTime / (int)gameSettings.Capacity / 2f) {
-			var time = AudioController.I.PlayDance();
+			var time = AudioController.I.PlayDance(0);
 			SorobanAnimator.I.Dance(time);
 		} else {
 			AudioController.I.PlayCorrectAnswer();
