@@ -24,6 +24,8 @@ public class MultiplyStandardGame : MultiplyGame
     /// </summary>
     public override void ConfirmAnswer(params object[] args)
     {
+        // The task the host started ends with its answer; the host goes on once nothing is pending.
+        activeCallbacks.Finish(CallbackAction.Start);
         secondsUsed = (int)args[0];
         nextCorrectAnswer = currentResponse.abacus * currentResponse.factor;
         // An answer that does not parse stays -1, which no product equals.
