@@ -1,5 +1,5 @@
-// Stand-in for the Cinemachine package: the free-look camera's lens settings and the brain, kept as data (no camera
-// moves here).
+// Stand-in for the Cinemachine package: the free-look camera's lens settings and axis inversion, and the brain, kept
+// as data (no camera moves here).
 using UnityEngine;
 
 namespace Cinemachine
@@ -9,9 +9,15 @@ namespace Cinemachine
         public float FarClipPlane;
     }
 
+    public struct AxisState
+    {
+        public bool m_InvertInput;
+    }
+
     public class CinemachineFreeLook : MonoBehaviour
     {
         public LensSettings m_Lens = new LensSettings { FarClipPlane = 5000f };
+        public AxisState m_XAxis, m_YAxis;
     }
 
     public class CinemachineBrain : MonoBehaviour { }
