@@ -178,7 +178,7 @@ public class Session : Singleton<Session>
 
     #endregion
     #region Bundles
-    Lang langObj;
+    Lang langObj => AppManager.langObj;
 
     [SerializeField] private int winStreakNumber;
     [SerializeField] private int homeworkTotalParts;
