@@ -39,7 +39,7 @@ namespace UI
             {
                 // Tools are locked for a missing card, for a world beyond lastWorldIndex, and for
                 // any card from Quavivex.
-                if (card == null || card.index > AppManager.lastWorldIndex || card.fromQuavivex)
+                if (card == null || card.index > SaveManager.currentSave.lastWorldIndex || card.fromQuavivex)
                 {
                     toolsLock.SetActive(true);
                 }
