@@ -66,7 +66,7 @@ public class NewDataStat : MonoBehaviour
     }
 
     private bool _firstHW = true;
-    public void SetSaveKey(bool checkKey, bool checkSaves)
+    public void SetSaveKey(bool checkKey = false, bool checkSaves = false)
     {
         // Example: user "Ann", calculate 2, gameType 1, digits 3, speed 1.5 gives
         // "<date>_Ann_2_1_3_1.5". Any change in these settings produces a new key, which CheckKey
