@@ -1,11 +1,32 @@
 using System;
+using UnityEngine;
+using UnityEngine.Networking;
 
-// The start: grows into the engine's part (scenes, frame loop, typed commands).
+/// <summary>
+/// The start: does the engine's part for the game's scripts. It starts the web server stand-in on this machine
+/// (unless GAME_SERVER names one), registers the scene builders, loads "start", then reads typed commands.
+/// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
-        Console.WriteLine("Host: nothing to start yet.");
+        Microsoft.AspNetCore.Builder.WebApplication server = null;
+        if (Environment.GetEnvironmentVariable("GAME_SERVER") == null)
+        {
+            server = ServerApp.Build("http://127.0.0.1:5080", null, 2525);
+            server.StartAsync().GetAwaiter().GetResult();
+            UnityWebRequest.ServerOverride = "http://127.0.0.1:5080/";
+        }
+        var shell = new Shell(Console.Out);
+        Console.WriteLine("Type 'help' for the commands.");
+        Scenes.Start();
+        Console.Write(Shell.Screen());
+        string line;
+        while ((line = Console.ReadLine()) != null && shell.Run(line))
+        {
+        }
+        Engine.Quit();
+        server?.StopAsync().GetAwaiter().GetResult();
         return 0;
     }
 }

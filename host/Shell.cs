@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The typed commands that stand in for touch, mouse and keyboard, and the printout of what the screen shows. After
+/// each command the frame loop runs a little, so that what it started shows.
+/// </summary>
+public class Shell : IDisposable
+{
+    readonly TextWriter output;
+    readonly Action<LogType, string> print;
+
+    public Shell(TextWriter output)
+    {
+        this.output = output;
+        print = (type, message) => output.WriteLine((type == LogType.Log ? "log: " : type.ToString().ToLowerInvariant() + ": ") + message);
+        Engine.Logged += print;
+    }
+
+    public void Dispose() => Engine.Logged -= print;
+
+    public const string Help = @"commands:
+  press [Object:]Type.Method [args]   invoke the handler a button would call, on an active component
+  set Object text...                   type into the input field on Object
+  toggle Object [on|off]               switch the toggle on Object
+  slide Object value                   move the slider on Object
+  key KeyCode                          press a key (Return, KeypadEnter, E)
+  click Object                         tap a 3-D object (or a UI element) under the pointer
+  mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
+  trigger Object Other                 Other enters the trigger on Object
+  button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
+  wait seconds                         let time pass
+  screen                               print what the screen shows
+  quit";
+
+    /// <summary>Runs one command line; false when it asks to quit.</summary>
+    public bool Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return true;
+        string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : string.Empty;
+        try
+        {
+            switch (words[0])
+            {
+                case "press": Press(words.Skip(1).ToArray()); break;
+                case "set": SetText(Find(words[1]), rest.Substring(words[1].Length).Trim()); break;
+                case "toggle": Get<Toggle>(words[1]).isOn = words.Length < 3 || words[2] == "on"; break;
+                case "slide": Get<Slider>(words[1]).value = float.Parse(words[2], CultureInfo.InvariantCulture); break;
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
+                case "click": Click(Find(words[1])); break;
+                case "mouse": Send(Find(words[1]), words[2]); break;
+                case "trigger": Send(Find(words[1]), "OnTriggerEnter", Find(words[2]).GetComponent<Collider>()); break;
+                case "button": SimpleInput.PressButton(words[1]); break;
+                case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
+                case "screen": output.Write(Screen()); return true;
+                case "help": output.WriteLine(Help); return true;
+                case "quit": return false;
+                default: output.WriteLine("unknown command: " + words[0]); return true;
+            }
+        }
+        catch (Exception e) when (!(e is TargetInvocationException))
+        {
+            output.WriteLine("cannot: " + e.Message);
+            return true;
+        }
+        Engine.Run(0.2f);
+        return true;
+    }
+
+    void Press(string[] args)
+    {
+        string target = args[0];
+        string objectName = null;
+        if (target.Contains(':'))
+        {
+            objectName = target.Substring(0, target.IndexOf(':'));
+            target = target.Substring(objectName.Length + 1);
+        }
+        string typeName = target.Substring(0, target.LastIndexOf('.'));
+        string methodName = target.Substring(typeName.Length + 1);
+        Component component = Active().SelectMany(go => go.GetComponents<Component>())
+            .FirstOrDefault(c => (objectName == null || c.gameObject.name == objectName) && TypeNames(c.GetType()).Contains(typeName))
+            ?? throw new InvalidOperationException("no active " + typeName + (objectName == null ? "" : " on " + objectName));
+        string[] values = args.Skip(1).ToArray();
+        MethodInfo method = Methods(component.GetType()).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= values.Length && m.GetParameters().Length >= values.Length)
+            ?? throw new InvalidOperationException(typeName + " has no " + methodName + " taking " + values.Length + " values");
+        ParameterInfo[] ps = method.GetParameters();
+        object[] call = ps.Select((p, i) => i < values.Length ? Convert(values[i], p.ParameterType) : p.DefaultValue).ToArray();
+        object result = method.Invoke(component, call);
+        if (result is System.Collections.IEnumerator routine && component is MonoBehaviour mb)
+            mb.StartCoroutine(routine);
+    }
+
+    static IEnumerable<string> TypeNames(Type t)
+    {
+        for (; t != null; t = t.BaseType)
+            yield return t.Name;
+    }
+
+    static IEnumerable<MethodInfo> Methods(Type type)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                yield return m;
+    }
+
+    static object Convert(string value, Type type)
+    {
+        if (type.IsEnum)
+            return Enum.Parse(type, value);
+        if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+            return Find(value).GetComponent(type) ?? (object)Find(value);
+        return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+    }
+
+    static IEnumerable<GameObject> Active() =>
+        UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.activeInHierarchy);
+
+    static GameObject Find(string name) =>
+        Active().FirstOrDefault(go => go.name == name) ?? throw new InvalidOperationException("no active object " + name);
+
+    static T Get<T>(string name) where T : Component =>
+        Find(name).GetComponent<T>() ?? throw new InvalidOperationException(name + " has no " + typeof(T).Name);
+
+    /// <summary>Types into either input field kind on an object.</summary>
+    static void SetText(GameObject go, string text)
+    {
+        if (go.GetComponent<TMP_InputField>() is TMP_InputField tmp)
+            tmp.text = text;
+        else
+            (go.GetComponent<InputField>() ?? throw new InvalidOperationException(go.name + " has no input field")).text = text;
+    }
+
+    /// <summary>A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up.</summary>
+    static void Click(GameObject go)
+    {
+        EventSystem.PointerHits.Clear();
+        EventSystem.PointerHits.Add(go);
+        Physics.PointerHits.Clear();
+        if (go.GetComponent<Collider>() is Collider c)
+            Physics.PointerHits.Add(c);
+        Input.PressMouseButton();
+        Engine.Step();
+        Engine.Step();
+        EventSystem.PointerHits.Clear();
+        Physics.PointerHits.Clear();
+    }
+
+    static void Send(GameObject go, string message, params object[] args)
+    {
+        foreach (Component c in go.GetComponents<Component>())
+            Engine.Send(c, message, args);
+    }
+
+    /// <summary>The active UI: each visible panel (a direct child of a canvas) with its texts, fields and toggles.</summary>
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>())
+            foreach (Transform panel in canvas.transform)
+                if (panel.gameObject.activeInHierarchy)
+                {
+                    var lines = new List<string>();
+                    Describe(panel, lines);
+                    if (lines.Count > 0)
+                        sb.AppendLine("[" + panel.name + "]").Append(string.Concat(lines.Select(l => "  " + l + "\n")));
+                }
+        return sb.ToString();
+    }
+
+    static void Describe(Transform t, List<string> lines)
+    {
+        if (!t.gameObject.activeInHierarchy)
+            return;
+        GameObject go = t.gameObject;
+        if (go.GetComponent<TMP_InputField>() is TMP_InputField tmpField)
+            lines.Add(go.name + ": [" + tmpField.text + "]");
+        else if (go.GetComponent<InputField>() is InputField field)
+            lines.Add(go.name + ": [" + field.text + "]");
+        else if (go.GetComponent<Toggle>() is Toggle toggle)
+            lines.Add(go.name + ": (" + (toggle.isOn ? "x" : " ") + ")" + Label(t));
+        else if (go.GetComponent<Button>() != null)
+            lines.Add(go.name + ": <" + Label(t).Trim() + ">");
+        else if (go.GetComponent<Slider>() is Slider slider)
+            lines.Add(go.name + ": <" + slider.value.ToString(CultureInfo.InvariantCulture) + ">");
+        else
+        {
+            string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
+            if (!string.IsNullOrWhiteSpace(text) && (go.GetComponent<Graphic>()?.enabled ?? true))
+                lines.Add(go.name + ": " + text.Replace("\n", " / "));
+            foreach (Transform child in t)
+                Describe(child, lines);
+        }
+    }
+
+    static string Label(Transform t)
+    {
+        string text = t.GetComponentsInChildren<TMP_Text>().Select(x => x.text).Concat(t.GetComponentsInChildren<Text>().Select(x => x.text))
+            .FirstOrDefault(x => !string.IsNullOrWhiteSpace(x));
+        return text == null ? string.Empty : " " + text;
+    }
+}
