@@ -24,6 +24,9 @@ public static partial class Scenes
         Engine.Run(0.5f);
     }
 
+    // Each part of the host fills in its own area of the scenes, in a file of its own (Scenes.<Area>.cs).
+
+    /// <summary>"Soroban" (build index 1): the school app's 3-D game selection; calls the Soroban* hooks below.</summary>
     static partial void BuildSoroban();
     static partial void BuildSorobanSchool();
     static partial void BuildMap();
@@ -31,6 +34,25 @@ public static partial class Scenes
 
     /// <summary>The world's level scenes, named by the levels data.</summary>
     static partial void RegisterLevels();
+
+    // The school app's panels (persistent canvas of UIPrimeController, built once in "start"), by area.
+    static partial void DressSelectionPanels(UIPrimeController prime);
+    static partial void DressGamePanels(UIPrimeController prime);
+    static partial void DressGuessOlympicPanels(UIPrimeController prime);
+    static partial void DressHomeworkPanels(UIPrimeController prime);
+    static partial void DressStatsSettingsPanels(UIPrimeController prime);
+    static partial void DressSchoolMapArPanels(UIPrimeController prime);
+
+    // The start scene's UIPanelManager canvas, rebuilt on every load of "start", by area.
+    static partial void DressWorldPanels(Transform canvas);
+    static partial void DressGalleryPanels(Transform canvas);
+
+    // The Soroban scene's objects, by area (root: the scene's root object, holding the selection's core).
+    static partial void SorobanGames(Transform root);
+    static partial void SorobanGuessOlympic(Transform root);
+    static partial void SorobanHomework(Transform root);
+    static partial void SorobanStatsSettings(Transform root);
+    static partial void SorobanSchoolMapAr(Transform root);
 
     /// <summary>An object under a parent (UI objects get a RectTransform).</summary>
     public static GameObject Node(string name, Transform parent = null, bool ui = true)

@@ -265,6 +265,7 @@ public class Session : Singleton<Session>
         Language = (SystemLanguage)SecurePlayerPrefs.GetInt("language", (int)defLang);
 
         Singleton<UI.UIPanelManager>.I.ResetLanguage();
+        eventManager.Init(UnityEngine.EventSystems.EventSystem.current);
         Init();
     }
 
@@ -275,6 +276,10 @@ public class Session : Singleton<Session>
         {
             AutoHWCountDown();
         }
+
+        // A tap reaches the 3-D objects (Clickable) through the event manager.
+        if (Input.GetMouseButtonDown(0))
+            eventManager.OnClick(Input.mousePosition);
     }
 
     public string GetUrlByLanguage(SystemLanguage sl)
