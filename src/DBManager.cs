@@ -272,7 +272,7 @@ public class DBManager : Singleton<DBManager>
 
     /// <summary>
     /// Keeps at most one best row per user key and level. A new result replaces the stored one only
-    /// when it has at least as many correct answers and a strictly shorter time.
+    /// when it has more correct answers, or as many in a strictly shorter time.
     /// </summary>
     public void InsertOlympicScore(int levelId, int correctAnswers, float time)
     {
@@ -298,10 +298,10 @@ public class DBManager : Singleton<DBManager>
                     currentId = int.Parse(values[0].ToString());
                     int currentCorrectAnswers = int.Parse(values[1].ToString());
                     float currentPlayTime = float.Parse(values[2].ToString());
-                    // A row is kept when the new result has fewer correct answers or is not
-                    // faster. Example: a stored 10 in 30.0 s is replaced by 10 in 29.5 s, but not
+                    // A row is kept when the new result has fewer correct answers, or as many and
+                    // is not faster. Example: a stored 10 in 30.0 s is replaced by 10 in 29.5 s and
                     // by 11 in 30.0 s.
-                    if (correctAnswers < currentCorrectAnswers || time >= currentPlayTime)
+                    if (correctAnswers < currentCorrectAnswers || correctAnswers == currentCorrectAnswers && time >= currentPlayTime)
                     {
                         insertRecord = false;
                         break;

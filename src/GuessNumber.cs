@@ -222,8 +222,8 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 
 		int newNumber = abacus;
 		// Draws again until the number differs from the previous one, so the same value never
-		// appears twice in a row. With a single theme id and a single digit this loop never ends.
-		while (newNumber == abacus) {
+		// appears twice in a row; a single theme id can only give one number, which is kept.
+		do {
 			string numberStr = string.Empty;
 			for (int i = 0; i < (int)gameSettings.Capacity; i++) {
 				numberStr += gameSettings.ThemeIds[UnityEngine. Random.Range (0, gameSettings.ThemeIds.Count)];
@@ -233,7 +233,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 			if (!int.TryParse(numberStr, out newNumber)) {
 				newNumber = abacus;
 			}
-		}
+		} while (newNumber == abacus && gameSettings.ThemeIds.Count > 1);
 		abacus = newNumber;
 
 		abacusCtrl.ClearFactor();
