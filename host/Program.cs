@@ -22,10 +22,13 @@ public static class Program
         Scenes.Start();
         Console.Write(Shell.Screen());
         string line;
-        while ((line = Console.ReadLine()) != null && shell.Run(line))
+        while (!Application.QuitRequested && (line = Console.ReadLine()) != null && shell.Run(line))
         {
         }
-        Engine.Quit();
+        if (Application.QuitRequested)
+            Console.WriteLine("The app has quit.");
+        else
+            Engine.Quit();
         server?.StopAsync().GetAwaiter().GetResult();
         return 0;
     }

@@ -40,7 +40,8 @@ public class Shell : IDisposable
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
   wait seconds                         let time pass
   screen                               print what the screen shows
-  quit";
+  quit
+Object#2 is the second active object of that name (clones share one).";
 
     /// <summary>Runs one command line; false when it asks to quit.</summary>
     public bool Run(string line)
@@ -127,8 +128,13 @@ public class Shell : IDisposable
     static IEnumerable<GameObject> Active() =>
         UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.activeInHierarchy);
 
-    static GameObject Find(string name) =>
-        Active().FirstOrDefault(go => go.name == name) ?? throw new InvalidOperationException("no active object " + name);
+    /// <summary>The active object of that name; "Name#2" is the second one (in order of making), as clones share a name.</summary>
+    static GameObject Find(string name)
+    {
+        string[] parts = name.Split('#');
+        return Active().Where(go => go.name == parts[0]).Skip(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0).FirstOrDefault()
+            ?? throw new InvalidOperationException("no active object " + name);
+    }
 
     static T Get<T>(string name) where T : Component =>
         Find(name).GetComponent<T>() ?? throw new InvalidOperationException(name + " has no " + typeof(T).Name);
@@ -185,9 +191,9 @@ public class Shell : IDisposable
             return;
         GameObject go = t.gameObject;
         if (go.GetComponent<TMP_InputField>() is TMP_InputField tmpField)
-            lines.Add(go.name + ": [" + tmpField.text + "]");
+            lines.Add(go.name + ": [" + tmpField.text + "]" + Placeholder(tmpField.text, tmpField.placeholder));
         else if (go.GetComponent<InputField>() is InputField field)
-            lines.Add(go.name + ": [" + field.text + "]");
+            lines.Add(go.name + ": [" + field.text + "]" + Placeholder(field.text, field.placeholder));
         else if (go.GetComponent<Toggle>() is Toggle toggle)
             lines.Add(go.name + ": (" + (toggle.isOn ? "x" : " ") + ")" + Label(t));
         else if (go.GetComponent<Button>() != null)
@@ -202,6 +208,13 @@ public class Shell : IDisposable
             foreach (Transform child in t)
                 Describe(child, lines);
         }
+    }
+
+    /// <summary>An empty field shows its placeholder text.</summary>
+    static string Placeholder(string text, Graphic placeholder)
+    {
+        string hint = (placeholder as Text)?.text ?? (placeholder as TMP_Text)?.text;
+        return string.IsNullOrEmpty(text) && !string.IsNullOrWhiteSpace(hint) ? " " + hint : string.Empty;
     }
 
     static string Label(Transform t)

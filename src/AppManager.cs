@@ -226,6 +226,6 @@ public class AppManager : Singleton<AppManager>
     public void ConfirmAndExit()
     {
         Singleton<UIPanelManager>.I.Show<ConfirmPanel>()
-            .Init(GetLangString("ConfirmationQuestionText"), Application.Quit, FindObjectOfType<UIGreetings>());
+            .Init(GetLangString("ConfirmationQuestionText"), Application.Quit, Singleton<UIPanelManager>.I.GetPanel<UIGreetings>());
     }
 }

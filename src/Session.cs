@@ -718,6 +718,10 @@ public class Session : Singleton<Session>
         {
             GameHelper.SceneLoad("start", callback);
         }
+        else
+        {
+            callback(null);
+        }
 
         LoadGamingScene = false;
         Api.HomeworkApi.currentHomework = null;
@@ -1133,6 +1137,9 @@ public class Session : Singleton<Session>
                 role_id = profile.role_id,
                 id = profile.id,                
                 token = profile.token,
+                status = profile.status,
+                hw_type = profile.hw_type,
+                franch_email = profile.franch_email ?? string.Empty,
                 
             };
         }
@@ -1236,6 +1243,8 @@ public class Session : Singleton<Session>
             }
             
             OnPermissionsChange?.Invoke(!IsGuest);
+            if (reset)
+                return;
             UIPanelManager.I.Show<StartMenu>();
             StartMenu.isCheck = false;
         }
@@ -1260,8 +1269,8 @@ public class Session : Singleton<Session>
         MaxHomeworkId = 2;
         maxCapacity = 1;
 
-        // The null cast selects the AuthUser overload.
-        SetUserCredentials((AuthUser)null, true);
+        // Guest credentials, applied without showing the start menu.
+        SetUserCredentials(new AuthUser { token = DEFAULT_TOKEN }, true);
     }
 
     /// <summary>

@@ -15,6 +15,7 @@ namespace Api.Types
         AuthUser oldUser;
         public int status;
         public string hw_type;
+        public string franch_email;
 
         public Profile()
         {
@@ -32,6 +33,7 @@ namespace Api.Types
             role = user.role;
             status = user.status;
             hw_type = user.hw_type;
+            franch_email = user.franch_email;
         }
 
         /// <summary>
