@@ -17,6 +17,9 @@ public abstract class GameTest : IDisposable
     {
         Engine.DataPath = DataDir;
         Engine.Reset();
+        // The game's static sign-in state starts as in a new run: the old API, no new-API token.
+        Session.IsNewApi = false;
+        Api.ApiHelper.token = string.Empty;
     }
 
     public virtual void Dispose()

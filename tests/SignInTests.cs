@@ -43,6 +43,7 @@ public class SignInTests : HostTest
             "press UIAuthorizationPanel.OnStartButton");
         Assert.Contains("Password: [] Wrong login or password", screen);
         Assert.DoesNotContain("[StartMenu]", screen);
+        Assert.True(Session.IsNewApi);
     }
 
     [Fact]
@@ -130,17 +131,9 @@ public class SignInTests : HostTest
     {
         Session.IsNewApi = newApi;
         ApiHelper.token = newApi ? "token" : string.Empty;
-        try
-        {
-            Session.I.HomeworkType = HomeworkType.Manual;
-            Session.I.SetUserCredentials(new AuthUser { token = "t", name = "Kim", role = role, role_id = 2, hw_type = hwType });
-            Assert.Equal(roleId, Session.I.RoleId);
-            Assert.Equal(homework, Session.I.HomeworkType);
-        }
-        finally
-        {
-            Session.IsNewApi = false;
-            ApiHelper.token = string.Empty;
-        }
+        Session.I.HomeworkType = HomeworkType.Manual;
+        Session.I.SetUserCredentials(new AuthUser { token = "t", name = "Kim", role = role, role_id = 2, hw_type = hwType });
+        Assert.Equal(roleId, Session.I.RoleId);
+        Assert.Equal(homework, Session.I.HomeworkType);
     }
 }
