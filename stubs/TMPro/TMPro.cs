@@ -139,15 +139,11 @@ namespace TMPro
             get { return m_Text; }
             set
             {
-                string v = value ?? string.Empty;
-                if (characterLimit > 0 && v.Length > characterLimit)
-                    v = v.Substring(0, characterLimit);
-                if (v == m_Text)
+                if (!Clip(ref m_Text, value, characterLimit))
                     return;
-                m_Text = v;
                 if (textComponent != null)
-                    textComponent.text = v;
-                onValueChanged.Invoke(v);
+                    textComponent.text = m_Text;
+                onValueChanged.Invoke(m_Text);
             }
         }
 

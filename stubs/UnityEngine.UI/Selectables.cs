@@ -26,6 +26,18 @@ namespace UnityEngine.UI
             return interactable;
         }
 
+        /// <summary>An input field's new text, cut to limit (0 = none); false when it is the current one.</summary>
+        protected static bool Clip(ref string current, string value, int limit)
+        {
+            string v = value ?? string.Empty;
+            if (limit > 0 && v.Length > limit)
+                v = v.Substring(0, limit);
+            if (v == current)
+                return false;
+            current = v;
+            return true;
+        }
+
         /// <summary>Makes this the EventSystem's selected object.</summary>
         public void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
@@ -145,15 +157,11 @@ namespace UnityEngine.UI
             get { return m_Text; }
             set
             {
-                string v = value ?? string.Empty;
-                if (characterLimit > 0 && v.Length > characterLimit)
-                    v = v.Substring(0, characterLimit);
-                if (v == m_Text)
+                if (!Clip(ref m_Text, value, characterLimit))
                     return;
-                m_Text = v;
                 if (textComponent != null)
-                    textComponent.text = v;
-                onValueChanged.Invoke(v);
+                    textComponent.text = m_Text;
+                onValueChanged.Invoke(m_Text);
             }
         }
     }
