@@ -26,13 +26,16 @@ public static partial class Scenes
         Set(guess, "answerInput", answer);
         var timerBG = Add<Image>("TimerBG", guess.transform);
         Set(guess, "timerBGImage", timerBG);
-        Set(guess, "timerImage", Add<Image>("Timer", timerBG.transform));
+        var timer = Add<Image>("Timer", timerBG.transform);
+        timer.type = Image.Type.Filled;
+        Set(guess, "timerImage", timer);
 
         // The answer pad's six choices carry their labels, which it fills; a tap hands the label to OnEnterNumber.
+        // Saved active: it finds itself and its buttons as the scene loads, and the app's reset hides it.
         UIOlympicInput pad = prime.olympicInputPanel;
         for (int i = 1; i <= 6; i++)
             Add<Button>("Choice" + i, pad.transform).gameObject.AddComponent<TextMeshProUGUI>();
-        HiddenAfterStart(pad);
+        pad.gameObject.SetActive(true);
 
         UIOlympicPanel olympic = prime.olympicGenericPanel;
         Set(olympic, "numpadInput", pad);
@@ -57,22 +60,6 @@ public static partial class Scenes
             Set(item, "currentUserBackground", Mark("You", item.transform, "you"));
             return item;
         }).gameObject);
-    }
-
-    /// <summary>
-    /// A panel saved active, so that its Start (which finds its buttons and itself) runs on the first frame before
-    /// the game opens it, and hidden right after, as nothing shows it until then.
-    /// </summary>
-    public static void HiddenAfterStart(Component panel)
-    {
-        panel.gameObject.SetActive(true);
-        panel.gameObject.AddComponent<HideOnStart>();
-    }
-
-    /// <summary>Hides its object once the components before it have started.</summary>
-    public class HideOnStart : MonoBehaviour
-    {
-        void Start() => gameObject.SetActive(false);
     }
 
     /// <summary>A placeholder background picture, named in a label so that the printout shows it.</summary>

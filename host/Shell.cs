@@ -202,6 +202,9 @@ Object#2 is the second active object of that name (clones share one).";
             lines.Add(go.name + ": <" + slider.value.ToString(CultureInfo.InvariantCulture) + ">");
         else
         {
+            // The abacus shows its rods' digits while their beads are shown.
+            if (go.GetComponent<AbacusController>() is AbacusController abacus && abacus.abacusColumns.Any(c => c.gameObject.activeSelf))
+                lines.Add("Rods: " + string.Concat(abacus.abacusColumns.Select(c => c.currentDigit)));
             string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
             if (!string.IsNullOrWhiteSpace(text) && (go.GetComponent<Graphic>()?.enabled ?? true))
                 lines.Add(go.name + ": " + text.Replace("\n", " / "));

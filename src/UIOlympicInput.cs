@@ -143,7 +143,7 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 		}
 	}
 
-	void Start()
+	void Awake()
 	{
 		MyObject = this.gameObject;
 		buttons = gameObject.GetComponentsInChildren<Button>();
