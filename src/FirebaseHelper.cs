@@ -47,12 +47,13 @@ public class FirebaseHelper : Singleton<FirebaseHelper>
     }
 
     /// <summary>
-    /// Starts the chosen level through the session's game loading.
+    /// Starts the chosen level through the session's game loading; with none chosen, the school app.
     /// </summary>
     public void OnLogin()
     {
         var app = Singleton<AppManager>.I;
-        app.currentLevelData = app.LevelsData.levels[currentLevelConfig.index];
+        if (currentLevelConfig != null)
+            app.currentLevelData = app.LevelsData.levels[currentLevelConfig.index];
         Singleton<Session>.I.InitLoadingGamingScene(sorobanUser);
     }
 

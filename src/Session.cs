@@ -510,13 +510,14 @@ public class Session : Singleton<Session>
     /// <param name="loadGameScene">Does the game scene need to be loaded</param>
     public void InitLoadingGamingScene(Api.Types.Profile profile, bool loadGameScene = true)
     {
+        LoadGamingScene = loadGameScene;
         UIPrimeController.GoLoadingPanel(true);
         LoadGame();
     }
 
     private void LoadGame()
     {
-        LoadGameScene();
+        if (bundlesLoaded) LoadGameScene(); else LoadBundles();
     }
 
     void LoadGameScene()
@@ -1287,6 +1288,13 @@ public class Session : Singleton<Session>
     void FinishedLoadingBundles()
     {
         bundlesLoaded = true;
+        // No world level chosen: the school app's main scene (GameSelection), with the teacher's clips.
+        if (FirebaseHelper.I.currentLevelConfig == null)
+        {
+            GameHelper.SceneLoad("Soroban", OnGameSceneLoaded);
+            LoadSorobanAnimationLengths();
+            return;
+        }
 
         Levels.LevelConfig levelConf = FirebaseHelper.I.currentLevelConfig;
         Game.GameLevel generalLevelConf = Singleton<AppManager>.I.LevelsData.levels[levelConf.index];

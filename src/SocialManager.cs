@@ -16,6 +16,7 @@ public class SocialManager : Singleton<SocialManager> {
     private void Start () { }
 
     public void UpdateAvatar () {
+        Singleton<UIPrimeController>.I.profilePanel.SetUserName (Singleton<Session>.I.UserName);
     }
     /// <summary>
     /// The avatar goes to the profile panel, while every registered profile icon gets the smaller
