@@ -6,9 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// "Soroban" (build index 1): the school app's 3-D game selection — the camera and its places, the mode items and
-/// their markers, the display (board, abacus, settings with the themes, starter), the teacher, the day's statistics
-/// keeper and the scene's own panel canvas — then each area's objects (the Soroban* hooks). Also the selection's
-/// side of the school app's panels: the game-type and profile panels, the addition panel's settings controls.
+/// their markers, the display (board, abacus, settings with the themes, starter), the teacher and the scene's own
+/// panel canvas — then each area's objects (the Soroban* hooks). Also the selection's side of the school app's
+/// panels: the game-type and profile panels, the addition panel's settings controls.
 /// </summary>
 public static partial class Scenes
 {
@@ -29,7 +29,6 @@ public static partial class Scenes
 
         Transform root = Node("Soroban", null, false).transform;
         SceneCamera(root);
-        StatKeeper(root);
         Teacher(root);
         // The settings start before the display controller hides their panels, as their buttons are read then.
         Transform screens = Canvas("Display", root).transform;
@@ -83,21 +82,6 @@ public static partial class Scenes
             Set(places[i] = new CameraPlaces(), "ratio2places", new List<RatioPlacePair> { pair });
         }
         Set(camera, "cameraPlaces", places);
-    }
-
-    /// <summary>The day's answer counts of the chosen game (found by its tag "NewStat").</summary>
-    static void StatKeeper(Transform root)
-    {
-        var stat = Add<NewDataStat>("NewStat", root, false);
-        stat.gameObject.tag = "NewStat";
-        stat._listKeys = new List<string>();
-        stat._session = Session.I;
-        stat._loadData = stat.gameObject.AddComponent<LoadData>();
-        stat._loadData._newStat = stat;
-        stat._saveData = stat.gameObject.AddComponent<SaveData>();
-        stat._saveData._newStat = stat;
-        stat._saveData._listInGameFloat = new List<float>(new float[4]);
-        stat._saveData._listDayFloat = new List<float>(new float[2]);
     }
 
     /// <summary>The teacher: animator, staff with its grips, sticks and sushi roll.</summary>
@@ -200,7 +184,7 @@ public static partial class Scenes
         abacus.abacusColumns = new AbacusColumn[7];
         for (int c = 0; c < abacus.abacusColumns.Length; c++)
         {
-            var column = Add<AbacusColumn>("Column" + c, abacus.transform, false);
+            var column = abacus.abacusColumns[c] = Add<AbacusColumn>("Column" + c, abacus.transform, false);
             column.transform.localPosition = new Vector3(0.1f * c, 0, 0);
             column.animSpeed = 10f;
             column.top2bottomItems = new AbacusKnuckle[7];

@@ -471,7 +471,7 @@ public class GameSettings : MonoBehaviour
         {
             multiplierIds.Remove(multiplierId);
         }
-        else
+        else if (!multiplierIds.Contains(multiplierId))
         {
             multiplierIds.Add(multiplierId);
         }
