@@ -199,6 +199,8 @@ public class Shell : IDisposable
             string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
             if (!string.IsNullOrWhiteSpace(text) && (go.GetComponent<Graphic>()?.enabled ?? true))
                 lines.Add(go.name + ": " + text.Replace("\n", " / "));
+            else if (go.GetComponent<Image>() is Image image && image.type == Image.Type.Filled)
+                lines.Add(go.name + ": filled " + Math.Round(image.fillAmount * 100) + "%");
             foreach (Transform child in t)
                 Describe(child, lines);
         }

@@ -913,6 +913,7 @@ public class Session : Singleton<Session>
     public void RequestWriteAutoHWResult(GameType gameType, ICallback callback, int correctAnswer,  int inputAnswer,
         int time = 0, int factor = 0)
     {
+        _newStat.IncrementResult(correctAnswer == inputAnswer);
         _newStat._saveData.SaveInfo();
         _newStat.SaveKeys();
         Debug.Log("Решил дз");
@@ -957,6 +958,10 @@ public class Session : Singleton<Session>
         if (IsOldApi)
         {
             StartCoroutine(GetStatCrt(gameType, callback));
+        }
+        else
+        {
+            callback(null);
         }
     }
 
@@ -2066,9 +2071,10 @@ IEnumerator WriteAutoHWStatCrt(GameType gameType, ICallback callback, int correc
         string responseStr = "";
         yield return StartCoroutine(ApiHelper.SendRequest(url, form, s => responseStr = s, service: true));
 
-        // Empty or empty-quoted bodies end the coroutine without calling the callback.
+        // Empty or empty-quoted bodies end the coroutine with no statistics.
         if (responseStr.Equals(string.Empty) || responseStr.Equals("\"\""))
         {
+            callback(null);
             yield break;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
@@ -91,8 +92,17 @@ public class UIStatPanel : MonoBehaviour
     public void OnDateClick(DateTime dt)
     {
         headerText.text = "< " + dt.ToString("yyyy-MM-dd");
-        // Passes the all-time totals, not figures for the clicked day.
-        _newStat.GetData(_correctAnswers, _incorrectAnswers);
+        SetDayData(dt);
+    }
+
+    /// <summary>
+    /// Hands one day's right and wrong answers to the day counters the day view shows (none for a
+    /// day without results).
+    /// </summary>
+    private void SetDayData(DateTime day)
+    {
+        byDates.TryGetValue(day, out List<StatItem> items);
+        _newStat.GetData(items?.Sum(i => i.correctAnswers) ?? 0, items?.Sum(i => i.incorrectAnswers) ?? 0);
     }
 
     public void OnPieChart()
@@ -371,7 +381,7 @@ public class UIStatPanel : MonoBehaviour
             }
         }
         Debug.Log("За всё время: " + _correctAnswers);
-        _newStat.GetData(_correctAnswers, _incorrectAnswers);
+        SetDayData(DateTime.Today);
         // Each day's items are put in StatItem's own sort order.
         foreach (DateTime dateTime in byDates.Keys)
         {
