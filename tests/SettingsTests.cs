@@ -1,0 +1,79 @@
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A18 the settings panel, A19 the push message, A21 feedback: what each changes or shows, what is kept over a restart,
+/// and what is refused.
+/// </summary>
+public class SettingsTests : HostTest
+{
+    void SignIn(string email, string password) =>
+        Do("key Return", "press UIUserTypePanel.OnSignIn", "set Login " + email, "set Password " + password,
+            "press UIAuthorizationPanel.OnStartButton", "wait 1");
+
+    [Fact]
+    public void SettingsChangeAndSurviveARestartAndCloseOnAClickOutside()
+    {
+        string screen = Do("press UIPublicPanel.ToggleSettings true");
+        Assert.Contains("Hints: (x) Hints", screen);
+        Assert.Contains("text: (x) Spoken numbers", screen);
+        Assert.Contains("FrameRate: Frame rate: 30", screen);
+
+        screen = Do("toggle Hints off", "slide Volume 0.25", "toggle tone", "press UIPublicPanel.OnFPS 1", "toggle VSync off",
+            "press UIPublicPanel.OnLanguageChange Russian");
+        Assert.Contains("Hints: ( ) Подсказки", screen);
+        Assert.Contains("tone: (x) Тоны", screen);
+        Assert.Contains("FrameRate: Частота кадров: 60", screen);
+        Assert.Contains("ResetCache: <Сбросить загруженные данные>", screen);
+        Assert.Contains("[Settings]", Do("click Volume"));
+        Assert.DoesNotContain("[Settings]", Do("click Version"));
+
+        Engine.Quit();
+        Engine.Reset();
+        Scenes.Start();
+        screen = Do("press UIPublicPanel.ToggleSettings true");
+        Assert.Contains("Hints: ( ) Подсказки", screen);
+        Assert.Contains("Volume: <0.25>", screen);
+        Assert.Contains("tone: (x) Тоны", screen);
+        Assert.Contains("VSync: ( ) Авто (VSync)", screen);
+        Assert.Contains("FrameRate: Частота кадров: 60", screen);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+    }
+
+    [Fact]
+    public void FrameRateStepsStopAtBothEndsAndTheLastIsUnlimited()
+    {
+        Do("press UIPublicPanel.ToggleSettings true");
+        Assert.Contains("FrameRate: Frame rate: 30", Do("press UIPublicPanel.OnFPS -1"));
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Contains("FrameRate: Frame rate: no limit", Do("press UIPublicPanel.OnFPS 1", "press UIPublicPanel.OnFPS 1"));
+        Assert.Contains("FrameRate: Frame rate: no limit", Do("press UIPublicPanel.OnFPS 1"));
+        Assert.Equal(-1, Application.targetFrameRate);
+    }
+
+    [Theory]
+    [InlineData("anna@school.test", "anna123", "Olympiad on Friday at 5 pm!")]
+    [InlineData("boris@school.test", "boris123", "No new messages")]
+    public void MessageButtonShowsThePushMessageOrNone(string email, string password, string text)
+    {
+        SignIn(email, password);
+        Assert.Contains("MessagePanel]\n  Text: " + text, Do("press UIPublicPanel.ToggleMessage true"));
+    }
+
+    [Fact]
+    public void FeedbackIsMailedAfterTheMessageAndEmailAreChecked()
+    {
+        SignIn("boris@school.test", "boris123");
+        Do("press UIPrimeController.FeedbackToggle true", "set Email boris@school.test");
+        Assert.DoesNotContain("[Popup]", Do("press UIFeedbackPanel.Send"));
+        Assert.Contains("Message: Please enter a valid e-mail address", Do("set Message Thanks!", "set Email boris@", "press UIFeedbackPanel.Send"));
+        Assert.Equal("[]", Mails());
+
+        Assert.Contains("Message: Your message has been sent", Do("wait 2", "set Email boris@school.test", "press UIFeedbackPanel.Send"));
+        Assert.Equal("[{\"from\":\"boris@school.test\",\"to\":\"feedback@abacus-school.example\",\"subject\":\"Soroban: Boris Vent\",\"body\":\"Thanks!\"}]", Mails());
+    }
+
+    string Mails() => new HttpClient().GetStringAsync(Server.Urls.First() + "/mail").Result;
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using Mono.Data.Sqlite;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A17: the week's results (server rows per game type and the local guess-number rows) make a row per day with counts
+/// per type, the totals make the pie chart, a day opens the day view; the local rows are purged after 14 days.
+/// </summary>
+public class StatsTests : HostTest
+{
+    static string Day(int daysAgo) => DateTime.Today.AddDays(-daysAgo).ToString("yyyy-MM-dd");
+
+    void SignIn(string email, string password) =>
+        Do("key Return", "press UIUserTypePanel.OnSignIn", "set Login " + email, "set Password " + password,
+            "press UIAuthorizationPanel.OnStartButton", "wait 1");
+
+    [Fact]
+    public void WeekShowsARowPerDayTotalsInTheChartAndTheDayView()
+    {
+        SignIn("anna@school.test", "anna123");
+        Singleton<DBManager>.I.InsertGuessNumberScore("1,2", 2, 4, 1, 60f, 1f);
+
+        string screen = Do("press UIPrimeController.GoSorobanStatPanel true", "wait 1");
+        string[] rows = screen.Split("Date: ").Skip(1).ToArray();
+        Assert.Equal(new[] { Day(0), Day(1), Day(2) }, rows.Select(r => r.Substring(0, 10)));
+        Assert.Contains("GuessNumber.2: 5", rows[0]);
+        Assert.Contains("PlusMinus.1: 10", rows[1]);
+        Assert.Contains("Multiply.0: 1", rows[2]);
+
+        // right: 5 + 1 + 4 of 16 answers
+        screen = Do("press UIStatPanel.OnPieChart");
+        Assert.Contains("RGBA(0.000, 1.000, 0.000, 1.000): filled 62%", screen);
+        Assert.Contains("RGBA(1.000, 0.000, 0.000, 1.000): filled 38%", screen);
+
+        screen = Do("press UIStatPanel.OnStatForDay");
+        Assert.Contains("DayHeader: 4 of 5", screen);
+        Do("press UIStatPanel.OnClose", "press UIPrimeController.GoSorobanStatPanel true", "wait 1");
+        screen = Do("press UIStatDateItem.OnClick", "press UIStatPanel.OnStatForDay");
+        Assert.Contains("StatHeaderText: < " + Day(2), screen);
+        Assert.Contains("DayHeader: 1 of 1", screen);
+    }
+
+    [Fact]
+    public void NewApiUserWithoutResultsGetsAnEmptyListAndNoChart()
+    {
+        SignIn("nora@school.test", "nora123");
+        string screen = Do("press UIPrimeController.GoSorobanStatPanel true", "wait 1", "press UIStatPanel.OnPieChart");
+        Assert.Contains("За всё время: 0", Output.ToString());
+        Assert.DoesNotContain("Date: ", screen);
+        Assert.DoesNotContain("filled", screen);
+    }
+
+    [Fact]
+    public void GuessNumberRowsAreReadForTheWeekAndPurgedAfterFourteenDays()
+    {
+        SignIn("anna@school.test", "anna123");
+        var db = Singleton<DBManager>.I;
+        db.InsertGuessNumberScore("3", 1, 2, 0, 20f, 1f);
+        foreach (int days in new[] { 8, 13, 15 })
+            Exec("INSERT INTO GuessNumber (Token, PlayTimestamp, Digits, Capacity, CorrectAnswers, IncorrectAnswers, GameTime, ShowTime) " +
+                 "VALUES (@t, @p, '1', 1, @d, 0, 20, 1)", days);
+
+        Assert.Equal(new[] { "2" }, db.GetGuessNumberScores(7).data.Select(d => d.fields[3]));
+        Assert.Equal(new[] { "2", "8", "13", "15" }, db.GetGuessNumberScores(30).data.Select(d => d.fields[3]));
+        db.TruncateStatistics();
+        Assert.Equal(new[] { "2", "8", "13" }, db.GetGuessNumberScores(30).data.Select(d => d.fields[3]));
+    }
+
+    void Exec(string sql, int daysAgo)
+    {
+        using var conn = new SqliteConnection("URI=file:" + System.IO.Path.Combine(DataDir, "SoroboomDB.db"));
+        conn.Open();
+        using var cmd = conn.CreateCommand();
+        cmd.CommandText = sql;
+        cmd.Parameters.Add(new SqliteParameter { ParameterName = "t", Value = Session.I.UserKey });
+        cmd.Parameters.Add(new SqliteParameter { ParameterName = "p", Value = DateTimeOffset.UtcNow.AddDays(-daysAgo).ToUnixTimeMilliseconds() });
+        cmd.Parameters.Add(new SqliteParameter { ParameterName = "d", Value = daysAgo });
+        cmd.ExecuteNonQuery();
+    }
+}
