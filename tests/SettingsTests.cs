@@ -62,17 +62,31 @@ public class SettingsTests : HostTest
         Assert.Contains("MessagePanel]\n  Text: " + text, Do("press UIPublicPanel.ToggleMessage true"));
     }
 
-    [Fact]
-    public void FeedbackIsMailedAfterTheMessageAndEmailAreChecked()
+    [Theory]
+    [InlineData("anna@school.test", "anna123", "north@franchise.test", "Anna Berg")]
+    [InlineData("boris@school.test", "boris123", "feedback@abacus-school.example", "Boris Vent")]
+    public void FeedbackIsCheckedThenMailedToTheFranchiseOrTheDefaultAddress(string email, string password, string to, string name)
     {
-        SignIn("boris@school.test", "boris123");
-        Do("press UIPrimeController.FeedbackToggle true", "set Email boris@school.test");
+        SignIn(email, password);
+        Do("press UIPrimeController.FeedbackToggle true");
         Assert.DoesNotContain("[Popup]", Do("press UIFeedbackPanel.Send"));
-        Assert.Contains("Message: Please enter a valid e-mail address", Do("set Message Thanks!", "set Email boris@", "press UIFeedbackPanel.Send"));
+        Assert.Contains("Message: Please enter a valid e-mail address", Do("set Message Thanks!", "set Email me@", "press UIFeedbackPanel.Send"));
         Assert.Equal("[]", Mails());
 
-        Assert.Contains("Message: Your message has been sent", Do("wait 2", "set Email boris@school.test", "press UIFeedbackPanel.Send"));
-        Assert.Equal("[{\"from\":\"boris@school.test\",\"to\":\"feedback@abacus-school.example\",\"subject\":\"Soroban: Boris Vent\",\"body\":\"Thanks!\"}]", Mails());
+        Assert.Contains("Message: Your message has been sent", Do("wait 2", "set Email " + email, "press UIFeedbackPanel.Send"));
+        Assert.Equal($"[{{\"from\":\"{email}\",\"to\":\"{to}\",\"subject\":\"Soroban: {name}\",\"body\":\"Thanks!\"}}]", Mails());
+    }
+
+    [Fact]
+    public void ResettingTheAssetCacheAfterConfirmingLogsOutAndClearsTheBundles()
+    {
+        SignIn("anna@school.test", "anna123");
+        Assert.Contains("[Confirm]", Do("press UIPublicPanel.ToggleSettings true", "press UIPublicPanel.OnResetAssetCache"));
+        string screen = Do("press ConfirmPanel.Yes");
+        Assert.Contains("[UserType]", screen);
+        Assert.DoesNotContain("[Settings]", screen);
+        Assert.True(Session.I.IsGuest);
+        Assert.True(Session.I.AssetLoader.isForceClearCache);
     }
 
     string Mails() => new HttpClient().GetStringAsync(Server.Urls.First() + "/mail").Result;

@@ -12,6 +12,13 @@ public class StatsTests : HostTest
 {
     static string Day(int daysAgo) => DateTime.Today.AddDays(-daysAgo).ToString("yyyy-MM-dd");
 
+    /// <summary>Closing the panel takes it off the language-change event, which outlives the test's world.</summary>
+    public override void Dispose()
+    {
+        Do("press UIStatPanel.OnClose");
+        base.Dispose();
+    }
+
     void SignIn(string email, string password) =>
         Do("key Return", "press UIUserTypePanel.OnSignIn", "set Login " + email, "set Password " + password,
             "press UIAuthorizationPanel.OnStartButton", "wait 1");
