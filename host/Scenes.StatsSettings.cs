@@ -123,7 +123,7 @@ public static partial class Scenes
         Set(panel, "facebookProfileIcons", new RawImage[0]);
         Set(panel, "ignoreObjects", new[] { settingsButton.transform });
 
-        Transform settings = Node("Settings", school).transform;
+        Transform settings = Node("SettingsPanel", school).transform;
         Set(panel, "settingsPanel", settings);
         Set(panel, "hintToggle", Wired(Toggle("Hints", settings), panel, "OnHintToggle", "settings_hints"));
         var volume = Add<Slider>("Volume", settings);

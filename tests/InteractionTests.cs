@@ -18,4 +18,54 @@ public class InteractionTests : HostTest
         Assert.Contains("Message: Your message has been sent", Do("wait 0.5"));
         Assert.DoesNotContain("[Popup]", Do("wait 2"));
     }
+
+    string EnterSchool() => Do("key Return", "press FirebaseHelper.OnLogin", "wait 1");
+
+    [Fact]
+    public void HintShowsForItsTimeWhileHintsAreOn()
+    {
+        Assert.Contains("HintText: Tap a game to choose it", EnterSchool());
+        Assert.DoesNotContain("HintText", Do("wait 2"));
+
+        Do("press UIPublicPanel.ToggleSettings true", "toggle Hints off", "click PlusMinus", "wait 1");
+        string screen = Do("click PlusMinusMarker");
+        Assert.Contains("[gameTypePanel]", screen);
+        Assert.DoesNotContain("HintText", screen);
+        Assert.Contains("HintText: Tap a game to choose it", Do("press UIPublicPanel.ToggleSettings true", "toggle Hints on"));
+        Assert.DoesNotContain("HintText", Do("wait 3"));
+    }
+
+    [Fact]
+    public void TeacherWavesOnClickOnceAtATimeAndTheWaveCanBeSkipped()
+    {
+        EnterSchool();
+        var teacher = Object.FindObjectOfType<SorobanAnimator>();
+        Assert.Contains("[Skip]", Do("mouse Teacher OnMouseDown", "mouse Teacher OnMouseDown"));
+        Assert.Equal("TriggerWave", teacher.GetComponent<Animator>().lastTrigger);
+        Assert.True(teacher.PlayingQueue);
+        Assert.False(Do("wait 2.5").Contains("[Skip]") || teacher.PlayingQueue);
+
+        Do("mouse Teacher OnMouseDown");
+        Assert.DoesNotContain("[Skip]", Do("press UISkipAnimation.OnClick"));
+        Assert.False(teacher.PlayingQueue);
+    }
+
+    [Fact]
+    public void TreeShakesAndTheGearDropsItsHighlightOnClick()
+    {
+        EnterSchool();
+        Transform tree = GameObject.Find("Tree").transform;
+        Vector3 rest = tree.localPosition;
+        Shell.Run("click Tree");
+        Assert.True(tree.GetComponent<ParticleSystem>().isPlaying);
+        Do("wait 0.3");
+        Assert.Equal(rest, tree.localPosition);
+
+        var gear = Object.FindObjectOfType<ThemesGear>();
+        var highlight = gear.GetComponent<Renderer>();
+        Do("mouse ThemesGear OnMouseOver");
+        Assert.True(highlight.enabled);
+        Do("click ThemesGear", "mouse ThemesGear OnMouseOver");
+        Assert.False(highlight.enabled || gear.enabled);
+    }
 }

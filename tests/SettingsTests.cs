@@ -27,8 +27,8 @@ public class SettingsTests : HostTest
         Assert.Contains("tone: (x) Тоны", screen);
         Assert.Contains("FrameRate: Частота кадров: 60", screen);
         Assert.Contains("ResetCache: <Сбросить загруженные данные>", screen);
-        Assert.Contains("[Settings]", Do("click Volume"));
-        Assert.DoesNotContain("[Settings]", Do("click Version"));
+        Assert.Contains("[SettingsPanel]", Do("click Volume"));
+        Assert.DoesNotContain("[SettingsPanel]", Do("click Version"));
 
         Engine.Quit();
         Engine.Reset();
@@ -78,15 +78,17 @@ public class SettingsTests : HostTest
     }
 
     [Fact]
-    public void ResettingTheAssetCacheAfterConfirmingLogsOutAndClearsTheBundles()
+    public void ResettingTheAssetCacheAfterConfirmingLogsOutAndLoadsTheBundlesAgain()
     {
-        SignIn("anna@school.test", "anna123");
+        Do("key Return", "press FirebaseHelper.OnLogin", "wait 1");
+        Assert.Contains("SettingsButton: <Settings>", Do());
         Assert.Contains("[Confirm]", Do("press UIPublicPanel.ToggleSettings true", "press UIPublicPanel.OnResetAssetCache"));
-        string screen = Do("press ConfirmPanel.Yes");
-        Assert.Contains("[UserType]", screen);
-        Assert.DoesNotContain("[Settings]", screen);
-        Assert.True(Session.I.IsGuest);
-        Assert.True(Session.I.AssetLoader.isForceClearCache);
+        Assert.Contains("[UserType]", Do("press ConfirmPanel.Yes", "wait 1"));
+        Assert.Equal("start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(Session.I.bundlesLoaded);
+
+        Do("press FirebaseHelper.OnLogin", "wait 1");
+        Assert.Equal(2, Output.ToString().Split("unity/getDedAsset").Length - 1);
     }
 
     string Mails() => new HttpClient().GetStringAsync(Server.Urls.First() + "/mail").Result;
