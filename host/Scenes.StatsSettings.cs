@@ -96,7 +96,7 @@ public static partial class Scenes
         var display = Add<UIDisplayData>("StatForDay", t);
         Set(panel, "StatForDay", display.gameObject);
         panel._uIDisplayData = display;
-        display._newStat = stat;
+        display._newStat = display.gameObject.AddComponent<UIChooseButton>()._newStat = stat;
         display.headerText = Tmp("DayHeader", display.transform);
         Set(display, "_unionText", Hidden(Label("Union", display.transform, "of")));
         Localized("AbacusTitle", display.transform, "Eabacus");

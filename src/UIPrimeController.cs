@@ -196,6 +196,7 @@ public class UIPrimeController : Singleton<UIPrimeController>
 
     public void GoSorobanNewStatPanel(bool isActive,School.Mode mode=School.Mode.Default,System.Collections.Generic.List<StatItem> byDates = null)
     {
+        GoSorobanStatPanel(isActive);
     }
 
     public void GoTimerPanel(bool isActive)

@@ -60,6 +60,22 @@ public class StatsTests : HostTest
     }
 
     [Fact]
+    public void AutoHomeworkAnswersAreCountedByDayAndSpeedForTheDayView()
+    {
+        SignIn("anna@school.test", "anna123");
+        var stat = UnityEngine.Object.FindObjectOfType<NewDataStat>();
+        stat.GetData("Anna", 1, 0, 2, 1.4f);
+        stat.SetSaveKey(true, true);
+        foreach (bool right in new[] { true, false, true })
+            Session.I.RequestWriteAutoHWResult(GameType.PlusMinus, null, 5, right ? 5 : 4);
+
+        string screen = Do("press UIPrimeController.GoSorobanStatPanel true", "wait 1", "press UIStatPanel.OnStatForDay",
+            "press UIChooseButton.PressedDigitToggle 2", "press UIDisplayData.UpdateView");
+        Assert.Contains("Speed: 1.4 / Right: 2 / All: 3", screen.Replace("\n  ", " / "));
+        Assert.Equal(new[] { 2f, 3f }, PlayerPrefsX.GetFloatArray(stat._keyForDay));
+    }
+
+    [Fact]
     public void GuessNumberRowsAreReadForTheWeekAndPurgedAfterFourteenDays()
     {
         SignIn("anna@school.test", "anna123");
