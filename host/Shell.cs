@@ -90,8 +90,8 @@ Object#2 is the second active object of that name (clones share one).";
         }
         string typeName = target.Substring(0, target.LastIndexOf('.'));
         string methodName = target.Substring(typeName.Length + 1);
-        Component component = Active().SelectMany(go => go.GetComponents<Component>())
-            .FirstOrDefault(c => (objectName == null || c.gameObject.name == objectName) && TypeNames(c.GetType()).Contains(typeName))
+        Component component = (objectName == null ? Active() : new[] { Find(objectName) }).SelectMany(go => go.GetComponents<Component>())
+            .FirstOrDefault(c => TypeNames(c.GetType()).Contains(typeName))
             ?? throw new InvalidOperationException("no active " + typeName + (objectName == null ? "" : " on " + objectName));
         string[] values = args.Skip(1).ToArray();
         MethodInfo method = Methods(component.GetType()).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= values.Length && m.GetParameters().Length >= values.Length)

@@ -44,9 +44,9 @@ public class StatsTests : HostTest
         screen = Do("press UIStatPanel.OnStatForDay");
         Assert.Contains("DayHeader: 4 of 5", screen);
         Do("press UIStatPanel.OnClose", "press UIPrimeController.GoSorobanStatPanel true", "wait 1");
-        screen = Do("press UIStatDateItem.OnClick", "press UIStatPanel.OnStatForDay");
-        Assert.Contains("StatHeaderText: < " + Day(2), screen);
-        Assert.Contains("DayHeader: 1 of 1", screen);
+        screen = Do("press Day(Clone)#2:UIStatDateItem.OnClick", "press UIStatPanel.OnStatForDay");
+        Assert.Contains("StatHeaderText: < " + Day(1), screen);
+        Assert.Contains("DayHeader: 5 of 10", screen);
     }
 
     [Fact]
