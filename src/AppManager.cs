@@ -183,11 +183,11 @@ public class AppManager : Singleton<AppManager>
 
     /// <summary>
     /// Hands a new config of the levels after the first (the first one is added by the caller)
-    /// to callback.
+    /// to callback, a frame later, as an answer from the cloud would come (AllLevelsPanel's autoRun is set meanwhile).
     /// </summary>
     public void UpdateGameGonfig(Action<GameLevelConfig> callback)
     {
-        callback(new GameLevelConfig
+        AR.Utils.MonoBehaviorEx.Invoke(this, () => callback(new GameLevelConfig
         {
             levelConfigs = LevelsData.levels.Skip(1).Select(level =>
             {
@@ -195,7 +195,7 @@ public class AppManager : Singleton<AppManager>
                 config.index = level.index;
                 return config;
             }).ToList()
-        });
+        }), 0f);
     }
 
     /// <summary>

@@ -49,6 +49,7 @@ public class ScaleGrandPa : MonoBehaviour
         if (reduce && havePotion == true)
         {
             GameManager.I.soundController.UsePotion(true);
+            sequence = DOTween.Sequence();
             sequence.Append(transform.DOScale(scaleVec, timeIn));
             OnButton(true);
         }

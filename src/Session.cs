@@ -1289,8 +1289,8 @@ public class Session : Singleton<Session>
         bundlesLoaded = true;
 
         Levels.LevelConfig levelConf = FirebaseHelper.I.currentLevelConfig;
-        Game.GameLevel generalLevelConf = Singleton<AppManager>.I.LevelsData.levels[levelConf.index];
-        bool skipHistory = Saves.SaveManager.currentSave.GetLevel(levelConf.index).skipHistory;
+        Game.GameLevel generalLevelConf = Singleton<AppManager>.I.currentLevelData;
+        bool skipHistory = Saves.SaveManager.currentSave.GetLevel(generalLevelConf.index).skipHistory;
         
         string scene = skipHistory? generalLevelConf.scene : generalLevelConf.historyScene;
         

@@ -62,7 +62,7 @@ public class Timer : Singleton<Timer>
         var secondsLeft = (int)(_targetSec - timer);
         if (secondsLeft < 0) secondsLeft = 0;
 
-        if (Singleton<FirebaseHelper>.I.mode == AuthMode.Firebase)
+        if (Singleton<FirebaseHelper>.I.mode == FirebaseHelper.UserMode.Exist)
         {
             // Each warning is shown once: the first at minLeft minutes left, the second within the
             // final minute.
@@ -83,7 +83,7 @@ public class Timer : Singleton<Timer>
 
         // On reaching the limit the clock is pinned at the target and both timer and game are
         // paused until the dialog is confirmed.
-        if (secondsLeft == 0 && Singleton<FirebaseHelper>.I.mode == AuthMode.Firebase)
+        if (secondsLeft == 0 && Singleton<FirebaseHelper>.I.mode == FirebaseHelper.UserMode.Exist)
         {
             timer = _targetSec;
             UpdateTimerText();
@@ -94,7 +94,7 @@ public class Timer : Singleton<Timer>
                 .Init(string.Format(
                             AppManager.GetLangString(
                                 Singleton<FirebaseHelper>.I.mode == AuthMode.Guest 
-                                    ? "block_game" : "block_game_guest"
+                                    ? "block_game_guest" : "block_game"
                     ), Saves.SaveManager.currentSave.targetTime),
                     callback: () =>
                     {
@@ -118,7 +118,7 @@ public class Timer : Singleton<Timer>
                                 Singleton<GameManager>.I.Exit(true, true);
                             }
                         }
-                    }, callbackPanel: null);
+                    }, callbackPanel: UI.UIPanelManager.I.GetPanel<UI.GamePanel>(), noButton: false);
         }
     }
 

@@ -21,7 +21,7 @@ namespace Game
         {
             // Stays blocked until the player moves more than 0.8 units away, so standing still
             // does not reopen it.
-            if (_block && Vector2.Distance(transform.position, Singleton<GameManager>.I.player.transform.position) > 0.8f)
+            if (_block && Vector3.Distance(transform.position, Singleton<GameManager>.I.player.transform.position) > 0.8f)
                 _block = false;
         }
         

@@ -43,6 +43,7 @@ namespace UI
             if (isCorrect && Singleton<PlatformerSettings>.I.AllBeads >= Singleton<PlatformerSettings>.I.needBeads)
             {
                 Singleton<CardsManager>.I.OpenRandomTool();
+                Singleton<PlatformerSettings>.I.RemoveForChest();
                 // Unhooks the callback before Hide so that a later check on the same lock cannot
                 // grant a second tool.
                 LockController.Current.onCheckAnswer = null;

@@ -70,6 +70,13 @@ namespace UI
             {
                 Singleton<Session>.I.UpdateMaxTopicIds();
             }
+            if (Singleton<FirebaseHelper>.I.mode == FirebaseHelper.UserMode.Exist)
+            {
+                if (Session.IsOldApi)
+                    Singleton<Session>.I.RequestAccessCYNOTIA(AccessCYNOTIACallback);
+                else
+                    HomeworkApi.GetCynotiaAccess(AccessCYNOTIACallback);
+            }
         }
 
         public void OnPlay()

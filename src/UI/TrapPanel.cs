@@ -47,7 +47,7 @@ namespace UI
             else
             {
                 Singleton<UIPanelManager>.I.Hide<UILoadingPanel>();
-                StartCoroutine(ShowSequence(_currentSeq));
+                _currentGame = StartCoroutine(ShowSequence(_currentSeq));
             }
             
         }
@@ -94,7 +94,7 @@ namespace UI
         private void OnGameSequenceLoad(SequenceResponse sequence)
         {
             Singleton<UIPanelManager>.I.Hide<UILoadingPanel>();
-            StartCoroutine(ShowSequence(sequence.GetStringSeq()));
+            _currentGame = StartCoroutine(ShowSequence(sequence.GetStringSeq()));
             // The answer is the sum of the sequence. It is only checked after showTime has passed
             // and the player has submitted.
             _correctAnswer = sequence.GetSum();
@@ -132,7 +132,7 @@ namespace UI
                         Hide();
                         yield break;
                     }
-                    Singleton<PlatformerSettings>.I.RemoveBead(1);
+                    Singleton<PlatformerSettings>.I.AddBeadPart(-1);
                     Hide();
                     yield break;
                 }
@@ -169,6 +169,7 @@ namespace UI
             AppManager.SetCursorBlockHide(false);
             base.Hide();
             Singleton<GameManager>.I.SetInputActive(true, true);
+            Singleton<GameManager>.I.player.inTrap = false;
             _currentTrap.Disable();
         }
 

@@ -6,8 +6,9 @@ namespace Utils
     public static class Mode
     {
         /// <summary>
-        /// A Firebase account; testers among them count as super users.
+        /// A signed-in account (testers sign in as everyone does: nothing signs in with Firebase here); testers among
+        /// them count as super users.
         /// </summary>
-        public const AuthMode FirebaseDev = AuthMode.Firebase;
+        public const AuthMode FirebaseDev = AuthMode.Soroban;
     }
 }
