@@ -33,12 +33,14 @@ public class Shell : IDisposable
   set Object text...                   type into the input field on Object
   toggle Object [on|off]               switch the toggle on Object
   slide Object value                   move the slider on Object
+  pick Object index                    choose an option of the dropdown on Object
   key KeyCode                          press a key (Return, KeypadEnter, E)
   click Object                         tap a 3-D object (or a UI element) under the pointer
   mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
   trigger Object Other                 Other enters the trigger on Object
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
   wait seconds                         let time pass
+  show Object Type.member[.member]     print a field or property of a component on Object (3-D state, sounds)
   screen                               print what the screen shows
   quit";
 
@@ -57,6 +59,7 @@ public class Shell : IDisposable
                 case "set": SetText(Find(words[1]), rest.Substring(words[1].Length).Trim()); break;
                 case "toggle": Get<Toggle>(words[1]).isOn = words.Length < 3 || words[2] == "on"; break;
                 case "slide": Get<Slider>(words[1]).value = float.Parse(words[2], CultureInfo.InvariantCulture); break;
+                case "pick": Get<Dropdown>(words[1]).value = int.Parse(words[2]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
                 case "click": Click(Find(words[1])); break;
                 case "mouse": Send(Find(words[1]), words[2]); break;
@@ -64,6 +67,7 @@ public class Shell : IDisposable
                 case "button": SimpleInput.PressButton(words[1]); break;
                 case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
                 case "screen": output.Write(Screen()); return true;
+                case "show": output.WriteLine(words[1] + " " + words[2] + " = " + Show(FindAny(words[1]), words[2])); return true;
                 case "help": output.WriteLine(Help); return true;
                 case "quit": return false;
                 default: output.WriteLine("unknown command: " + words[0]); return true;
@@ -89,8 +93,9 @@ public class Shell : IDisposable
         }
         string typeName = target.Substring(0, target.LastIndexOf('.'));
         string methodName = target.Substring(typeName.Length + 1);
+        GameObject named = objectName == null ? null : Named(Active(), objectName);
         Component component = Active().SelectMany(go => go.GetComponents<Component>())
-            .FirstOrDefault(c => (objectName == null || c.gameObject.name == objectName) && TypeNames(c.GetType()).Contains(typeName))
+            .FirstOrDefault(c => (named == null || c.gameObject == named) && TypeNames(c.GetType()).Contains(typeName))
             ?? throw new InvalidOperationException("no active " + typeName + (objectName == null ? "" : " on " + objectName));
         string[] values = args.Skip(1).ToArray();
         MethodInfo method = Methods(component.GetType()).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= values.Length && m.GetParameters().Length >= values.Length)
@@ -120,15 +125,58 @@ public class Shell : IDisposable
         if (type.IsEnum)
             return Enum.Parse(type, value);
         if (typeof(UnityEngine.Object).IsAssignableFrom(type))
-            return Find(value).GetComponent(type) ?? (object)Find(value);
+        {
+            GameObject go = FindAny(value);
+            return go.GetComponent(type) ?? (object)go;
+        }
+        if (typeof(BaseEventData).IsAssignableFrom(type))
+        {
+            float[] v = value.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return new PointerEventData(EventSystem.current) { delta = new Vector2(v[0], v[1]), scrollDelta = new Vector2(v[0], v[1]) };
+        }
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
 
     static IEnumerable<GameObject> Active() =>
         UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.activeInHierarchy);
 
-    static GameObject Find(string name) =>
-        Active().FirstOrDefault(go => go.name == name) ?? throw new InvalidOperationException("no active object " + name);
+    static GameObject Find(string name) => Named(Active(), name);
+
+    /// <summary>An object of that name, active or under an active object (an inactive panel).</summary>
+    static GameObject FindAny(string name) =>
+        Named(Active().SelectMany(a => a.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Distinct(), name);
+
+    /// <summary>The object of that name, or with "Name#n" the n-th of that name (clones share their name).</summary>
+    static GameObject Named(IEnumerable<GameObject> objects, string name)
+    {
+        string[] parts = name.Split('#');
+        return objects.Where(go => go.name == parts[0]).Skip(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0).FirstOrDefault()
+            ?? throw new InvalidOperationException("no active object " + name);
+    }
+
+    /// <summary>A member (or a member's member: Type.a.b) of the object or of a component on it, by the type's name.</summary>
+    static object Show(GameObject go, string path)
+    {
+        string[] names = path.Split('.');
+        object value = go.GetComponents<Component>().Cast<object>().Prepend(go).FirstOrDefault(x => TypeNames(x.GetType()).Contains(names[0]))
+            ?? throw new InvalidOperationException(go.name + " has no " + names[0]);
+        foreach (string name in names.Skip(1))
+            value = Member(value, name);
+        return value;
+    }
+
+    static object Member(object target, string name)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            if (t.GetField(name, all) is FieldInfo f)
+                return f.GetValue(target);
+            if (t.GetProperty(name, all) is PropertyInfo p)
+                return p.GetValue(target);
+        }
+        throw new InvalidOperationException(target.GetType().Name + " has no " + name);
+    }
 
     static T Get<T>(string name) where T : Component =>
         Find(name).GetComponent<T>() ?? throw new InvalidOperationException(name + " has no " + typeof(T).Name);
@@ -190,8 +238,10 @@ public class Shell : IDisposable
             lines.Add(go.name + ": [" + field.text + "]");
         else if (go.GetComponent<Toggle>() is Toggle toggle)
             lines.Add(go.name + ": (" + (toggle.isOn ? "x" : " ") + ")" + Label(t));
-        else if (go.GetComponent<Button>() != null)
-            lines.Add(go.name + ": <" + Label(t).Trim() + ">");
+        else if (go.GetComponent<Button>() is Button button)
+            lines.Add(go.name + ": <" + Label(t).Trim() + ">" + (button.interactable ? "" : " (off)"));
+        else if (go.GetComponent<Dropdown>() is Dropdown list)
+            lines.Add(go.name + ": {" + (list.value < list.options.Count ? list.options[list.value].text : "") + "}");
         else if (go.GetComponent<Slider>() is Slider slider)
             lines.Add(go.name + ": <" + slider.value.ToString(CultureInfo.InvariantCulture) + ">");
         else
