@@ -36,11 +36,16 @@ public class WorldTests : GameTest
         return panel;
     }
 
+    /// <summary>The bead settings with the HUD they show on (parts indicator, bead counter).</summary>
     static PlatformerSettings Settings(int needParts, int needBeads)
     {
         var settings = new GameObject("Settings").AddComponent<PlatformerSettings>();
         settings.needParts = needParts;
         settings.needBeads = needBeads;
+        settings.gamePanel = new GameObject("Game").AddComponent<GamePanel>();
+        settings.gamePanel.partsIndicator = new GameObject("Parts").AddComponent<Image>();
+        var progress = new GameObject("Beads", typeof(Animator)).AddComponent<BeadProgress>();
+        progress.progressText = new GameObject("Count").AddComponent<Text>();
         return settings;
     }
 
@@ -50,10 +55,6 @@ public class WorldTests : GameTest
         var settings = Engine.Build(() =>
         {
             var s = Settings(4, 30);
-            s.gamePanel = new GameObject("Game").AddComponent<GamePanel>();
-            s.gamePanel.partsIndicator = new GameObject("Parts").AddComponent<Image>();
-            var progress = new GameObject("Beads", typeof(Animator)).AddComponent<BeadProgress>();
-            progress.progressText = new GameObject("Count").AddComponent<Text>();
             var audio = new GameObject("Audio").AddComponent<AudioManager>();
             foreach (var channel in new[] { "Music", "BeadCollect" })
                 new GameObject(channel, typeof(AudioSource)).transform.SetParent(audio.transform);
@@ -76,7 +77,7 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void ChestOpensOnTheRightAnswerOnlyWithEnoughBeads()
+    public void ChestOpensOnTheRightAnswerOnlyWithEnoughBeadsAndCostsThem()
     {
         World(tools: 2);
         var chests = new List<Chest>();
@@ -102,6 +103,7 @@ public class WorldTests : GameTest
             level.chests = chests;
             return (Settings(4, 2), level);
         });
+        Engine.Step();
         var lk = new GameObject("Lock").AddComponent<LockController>();
         lk.abacusColumns = new AbacusColumn[0];
         chests[0].currentLock = lk;
@@ -123,6 +125,7 @@ public class WorldTests : GameTest
         Assert.False(panel.gameObject.activeSelf);
         Assert.Equal(1, CardsManager.I.playerCards[0].Count(open => open));
         Assert.Equal(1, levels.numChest);
+        Assert.Equal(0, settings.AllBeads);
         Assert.False(chests[0].gameObject.activeSelf);
         Assert.True(chests[1].gameObject.activeSelf);
         Assert.True(UIPanelManager.I.CheckPanel<TreasuresPanel>());
