@@ -274,7 +274,7 @@ public static partial class Scenes
         beads.gameObject.AddComponent<Animator>();
         beads.progressText = Label("Count", beads.transform);
         hud.hpUpdate = Add<HPUpdate>("Health", hud.transform);
-        hud.hpUpdate.hpText = Label("Text", hud.hpUpdate.transform, "x3");
+        hud.hpUpdate.hpText = Label("Lives", hud.hpUpdate.transform, "x3");
         game.mobileInput = Node("Stick", hud.transform);
         game.mobileInput.AddComponent<AxisInputUI>();
         Button("Menu", hud.transform, "Menu");

@@ -42,7 +42,8 @@ public class Shell : IDisposable
   wait seconds                         let time pass
   show Object Type.member[.member]     print a field or property of a component on Object (3-D state, sounds)
   screen                               print what the screen shows
-  quit";
+  quit
+Object#2 is the second active object of that name (clones share one).";
 
     /// <summary>Runs one command line; false when it asks to quit.</summary>
     public bool Run(string line)
@@ -140,13 +141,14 @@ public class Shell : IDisposable
     static IEnumerable<GameObject> Active() =>
         UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.activeInHierarchy);
 
+    /// <summary>The active object of that name; "Name#2" is the second one (in order of making), as clones share a name.</summary>
     static GameObject Find(string name) => Named(Active(), name);
 
     /// <summary>An object of that name, active or under an active object (an inactive panel).</summary>
     static GameObject FindAny(string name) =>
         Named(Active().SelectMany(a => a.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Distinct(), name);
 
-    /// <summary>The object of that name, or with "Name#n" the n-th of that name (clones share their name).</summary>
+    /// <summary>The object of that name among these, or with "Name#n" the n-th.</summary>
     static GameObject Named(IEnumerable<GameObject> objects, string name)
     {
         string[] parts = name.Split('#');
@@ -233,9 +235,9 @@ public class Shell : IDisposable
             return;
         GameObject go = t.gameObject;
         if (go.GetComponent<TMP_InputField>() is TMP_InputField tmpField)
-            lines.Add(go.name + ": [" + tmpField.text + "]");
+            lines.Add(go.name + ": [" + tmpField.text + "]" + Placeholder(tmpField.text, tmpField.placeholder));
         else if (go.GetComponent<InputField>() is InputField field)
-            lines.Add(go.name + ": [" + field.text + "]");
+            lines.Add(go.name + ": [" + field.text + "]" + Placeholder(field.text, field.placeholder));
         else if (go.GetComponent<Toggle>() is Toggle toggle)
             lines.Add(go.name + ": (" + (toggle.isOn ? "x" : " ") + ")" + Label(t));
         else if (go.GetComponent<Button>() is Button button)
@@ -252,6 +254,13 @@ public class Shell : IDisposable
             foreach (Transform child in t)
                 Describe(child, lines);
         }
+    }
+
+    /// <summary>An empty field shows its placeholder text.</summary>
+    static string Placeholder(string text, Graphic placeholder)
+    {
+        string hint = (placeholder as Text)?.text ?? (placeholder as TMP_Text)?.text;
+        return string.IsNullOrEmpty(text) && !string.IsNullOrWhiteSpace(hint) ? " " + hint : string.Empty;
     }
 
     static string Label(Transform t)
