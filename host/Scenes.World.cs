@@ -75,19 +75,19 @@ public static partial class Scenes
             Button(section, panel.settingButtons.transform, section);
         panel.settingsTabs = new[] { "SoundTab", "ControlsTab", "ScreenTab" }.Select(tab => Hidden(Node(tab, panel.transform).transform).gameObject).ToArray();
         Transform sound = panel.settingsTabs[0].transform, controls = panel.settingsTabs[1].transform, screen = panel.settingsTabs[2].transform;
-        Toggle WiredToggle(string name, Transform parent, string handler)
+        Toggle WiredToggle(string name, Transform parent, string handler, string label)
         {
             var toggle = Toggle(name, parent);
-            Label("Text", toggle.transform, name);
+            Label("Text", toggle.transform, label);
             toggle.onValueChanged.AddPersistentListener(panel, handler);
             return toggle;
         }
-        panel.musicToggle = WiredToggle("MusicOn", sound, nameof(SettingsPanel.MusicOnChanged));
+        panel.musicToggle = WiredToggle("MusicOn", sound, nameof(SettingsPanel.MusicOnChanged), "Music");
         panel.volumeImage = Add<Image>("MusicVolume", sound);
-        panel.soundToggle = WiredToggle("SoundsOn", sound, nameof(SettingsPanel.SoundOnChanged));
+        panel.soundToggle = WiredToggle("SoundsOn", sound, nameof(SettingsPanel.SoundOnChanged), "Sounds");
         panel.soundsImage = Add<Image>("SoundVolume", sound);
-        panel.invereseX = WiredToggle("InvertX", controls, nameof(SettingsPanel.InverseXOnChanged));
-        panel.invereseY = WiredToggle("InvertY", controls, nameof(SettingsPanel.InverseYOnChanged));
+        panel.invereseX = WiredToggle("InvertX", controls, nameof(SettingsPanel.InverseXOnChanged), "Invert X");
+        panel.invereseY = WiredToggle("InvertY", controls, nameof(SettingsPanel.InverseYOnChanged), "Invert Y");
         panel.languageText = Label("Language", screen);
         panel.vSyncText = Label("FrameRate", screen);
         panel.qualityDropdown = Add<Dropdown>("Quality", screen);
