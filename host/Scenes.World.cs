@@ -34,6 +34,9 @@ public static partial class Scenes
         }
     }
 
+    /// <summary>The quality levels, as the settings' and the debug panel's lists name them.</summary>
+    static readonly string[] Qualities = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+
     static partial void DressWorldPanels(Transform canvas)
     {
         // The world shows the loading panel over the level list and the trap (Show<UILoadingPanel>), not instead.
@@ -91,7 +94,7 @@ public static partial class Scenes
         panel.languageText = Label("Language", screen);
         panel.vSyncText = Label("FrameRate", screen);
         panel.qualityDropdown = Add<Dropdown>("Quality", screen);
-        panel.qualityDropdown.AddOptions(new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }.ToList());
+        panel.qualityDropdown.AddOptions(Qualities.ToList());
         panel.qualityDropdown.onValueChanged.AddPersistentListener(panel, nameof(SettingsPanel.ChangeQualityLevel));
         Button("Apply", panel.transform, "Apply");
         Button("Home", panel.transform, "Home");
@@ -101,8 +104,8 @@ public static partial class Scenes
     {
         foreach (JToken level in JObject.Parse(Resources.Load<TextAsset>("Levels/_Levels").text)["levels"])
         {
-            string name = (string)level["name"], history = (string)level["historyScene"];
-            UnityEngine.SceneManagement.SceneManager.Register((string)level["scene"], () => BuildLevel(name));
+            string history = (string)level["historyScene"];
+            UnityEngine.SceneManagement.SceneManager.Register((string)level["scene"], BuildLevel);
             if (!string.IsNullOrEmpty(history))
                 UnityEngine.SceneManagement.SceneManager.Register(history, () => BuildHistory((string)level["worldNameKey"]));
         }
@@ -121,7 +124,7 @@ public static partial class Scenes
     /// A level: the managers, the camera, the player, twelve bead parts, three chests opened in turn, two traps, lava,
     /// a teleport and a checkpoint, the sounds, and the level's canvas.
     /// </summary>
-    static void BuildLevel(string levelName)
+    static void BuildLevel()
     {
         var game = Add<GameManager>("Game", null, false);
         game.gameObject.AddComponent<InputHelper>();
@@ -133,8 +136,9 @@ public static partial class Scenes
 
         var camera = Add<Camera>("MainCamera", null, false);
         game.cinemachineBrain = camera.gameObject.AddComponent<CinemachineBrain>();
-        camera.gameObject.AddComponent<CameraManager>().lockLight = Node("LockLight", camera.transform, false);
-        camera.GetComponent<CameraManager>().lockLight.SetActive(false);
+        var lockLight = Node("LockLight", camera.transform, false);
+        lockLight.SetActive(false);
+        camera.gameObject.AddComponent<CameraManager>().lockLight = lockLight;
         game.CinemachineFreeLook = Add<CinemachineFreeLook>("FreeLook", null, false);
         map.mainCamera = camera;
         map.mapCamera = Add<Camera>("MapCamera", null, false);
@@ -157,8 +161,11 @@ public static partial class Scenes
         player.bulletPref = bullets[0];
         game.soundController = player.gameObject.AddComponent<SoundController>();
         Set(game.soundController, "clips", Enumerable.Range(0, 8).Select(i => AudioClip.Create("Effect" + i, 2400, 1, 8000, false)).ToArray());
-        game.soundController.minVolume = game.soundController.minJumpVolume = game.soundController.minTossVolume = game.soundController.minHitVolume = 0.5f;
-        game.soundController.maxVolume = game.soundController.maxJumpVolume = game.soundController.maxTossVolume = game.soundController.maxHitVolume = 1f;
+        foreach (string volume in new[] { "Volume", "JumpVolume", "TossVolume", "HitVolume" })
+        {
+            Set(game.soundController, "min" + volume, 0.5f);
+            Set(game.soundController, "max" + volume, 1f);
+        }
         game.scaleGrandPa = player.gameObject.AddComponent<ScaleGrandPa>();
         var changeBullets = player.gameObject.AddComponent<ChangeBullets>();
 
@@ -390,7 +397,7 @@ public static partial class Scenes
         debug.hideOthers = false;
         debug.content = debug.transform;
         debug.qualityDropdown = Add<Dropdown>("Quality", debug.transform);
-        debug.qualityDropdown.AddOptions(new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }.ToList());
+        debug.qualityDropdown.AddOptions(Qualities.ToList());
         debug.qualityDropdown.onValueChanged.AddPersistentListener(debug, nameof(UI.DebugPanel.ChangeQualityLevel));
         debug.viewDistanceSlider = Add<Slider>("ViewDistance", debug.transform);
         debug.viewDistanceSlider.minValue = 50;
