@@ -35,7 +35,7 @@ public class Shell : IDisposable
   slide Object value                   move the slider on Object
   pick Object index                    choose an option of the dropdown on Object
   key KeyCode                          press a key (Return, KeypadEnter, E)
-  click Object                         tap a 3-D object (or a UI element) under the pointer
+  click Object                         tap a 3-D object or a UI element (a button fires its click listeners)
   mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
   trigger Object Other                 Other enters the trigger on Object
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
@@ -192,7 +192,8 @@ Object#2 is the second active object of that name (clones share one).";
             (go.GetComponent<InputField>() ?? throw new InvalidOperationException(go.name + " has no input field")).text = text;
     }
 
-    /// <summary>A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up.</summary>
+    /// <summary>A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up; a
+    /// UI button fires its click.</summary>
     static void Click(GameObject go)
     {
         EventSystem.PointerHits.Clear();
@@ -202,6 +203,8 @@ Object#2 is the second active object of that name (clones share one).";
             Physics.PointerHits.Add(c);
         Input.PressMouseButton();
         Engine.Step();
+        if (go.GetComponent<Button>() is Button button && button.IsInteractable())
+            button.onClick.Invoke();
         Engine.Step();
         EventSystem.PointerHits.Clear();
         Physics.PointerHits.Clear();
