@@ -1568,7 +1568,7 @@ public class Session : Singleton<Session>
         yield return StartCoroutine(ApiHelper.SendRequest(url, form, s => responseText = s, service: true));
 
         currentSequenceResponse = null;
-        if (!responseText.Equals(string.Empty) || responseText.Equals("{}"))
+        if (!responseText.Equals(string.Empty) && !responseText.Equals("{}"))
         {
             currentSequenceResponse = JsonUtility.FromJson<SequenceResponse>(responseText);
         }
@@ -1902,7 +1902,7 @@ public class Session : Singleton<Session>
 
         // Two decimals are used. For example, 1.5 is sent as "1.50".
         form.AddField("speed", statReq.speed.ToString("0.00"));
-        form.AddField("actions", currentSequenceResponse.sequence.Length);
+        form.AddField("actions", currentSequenceResponse?.sequence.Length ?? statReq.actions);
         form.AddField("calculate", statReq.calculate);
         form.AddField("digits", statReq.digits);
         form.AddField("result", statReq.result);
@@ -1913,7 +1913,8 @@ public class Session : Singleton<Session>
         form.AddField("opnum", statReq.opnum);
 
         // передача данных об игре на сервер
-        bool valid = long.TryParse(currentSequenceResponse.start_time, out long res);
+        long res = 0;
+        bool valid = currentSequenceResponse != null && long.TryParse(currentSequenceResponse.start_time, out res);
         // The replay fields (sequence, start time, answers) are attached only when the last
         // sequence response carried a positive numeric start_time. Otherwise just the summary
         // statistics are sent.

@@ -31,8 +31,9 @@ public class SorobanAutoHomeworkGame : PlusMinusGame {
         base.ConfirmAnswer(args);
 
         // Keeps -1 when the input does not parse, since TryParse writes 0 on failure.
-        inputAnswerInt = -1;
-        bool isCorrect = int.TryParse (boardCtrl.inputField.text, out inputAnswerInt) && localNextCorrectAnswer == inputAnswerInt;
+        bool parsed = int.TryParse (boardCtrl.inputField.text, out inputAnswerInt);
+        if (!parsed) inputAnswerInt = -1;
+        bool isCorrect = parsed && localNextCorrectAnswer == inputAnswerInt;
         boardCtrl.SetNumberString (inputAnswerInt.ToString ());
 
         bool isReplay = ((Replay)host).IsReplay;

@@ -26,8 +26,9 @@ public class SorobanManualHomeworkGame : PlusMinusGame {
     {
         base.ConfirmAnswer(args);
 
-        inputAnswerInt = -1;
-        bool isCorrect = int.TryParse (boardCtrl.inputField.text, out inputAnswerInt) && localNextCorrectAnswer == inputAnswerInt;
+        bool parsed = int.TryParse (boardCtrl.inputField.text, out inputAnswerInt);
+        if (!parsed) inputAnswerInt = -1;
+        bool isCorrect = parsed && localNextCorrectAnswer == inputAnswerInt;
         boardCtrl.SetNumberString (inputAnswerInt.ToString ());
 
         if (isCorrect)

@@ -45,8 +45,8 @@ public class SorobanOlympicGame : IGame {
     public void ConfirmAnswer (params object[] args) {
         SceneCamera.Instance.SetCameraPlace (SceneCameraPlace.PreGame);
 
-        inputAnswerInt = -1;
         bool isSuccessfullyParsed = int.TryParse (boardCtrl.inputField.text, out inputAnswerInt);
+        if (!isSuccessfullyParsed) inputAnswerInt = -1;
         int correctAnwser = (int)args [0];
         bool isCorrect = isSuccessfullyParsed && correctAnwser == inputAnswerInt;
         gameStat.x += isCorrect ? 1 : 0;

@@ -96,6 +96,8 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
         // Blocks OnClose once an answer is in, so the game is not interrupted while it is being
         // confirmed.
         blockExit = true;
+        // The answer ends the task's Start step; the answer's own steps follow.
+        activeCallbacks.Finish(CallbackAction.Start);
         if (readySteadyGoCrt != null)
         {
             StopCoroutine(readySteadyGoCrt);
@@ -135,7 +137,6 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
     public override void OnDenyReplay()
     {
         base.OnDenyReplay();
-        boardCtrl.SetNumberString(nextCorrectAnswer.ToString());
         activeCallbacks.Add(CallbackAction.DataSave);
         int userAnswerInt;
         // An answer that does not parse is recorded as -1.
@@ -143,6 +144,7 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
         {
             userAnswerInt = -1;
         }
+        boardCtrl.SetNumberString(nextCorrectAnswer.ToString());
         HomeworkController.I.RegisterResult(game.GameType, this, nextCorrectAnswer, userAnswerInt, 0, 0);
     }
 

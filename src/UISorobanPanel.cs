@@ -250,7 +250,7 @@ public class UISorobanPanel : MonoBehaviour, IGameStarter
         UIPrimeController.GoLoadingPanel(false);
 
         // A null sequence leaves the loading panel hidden and starts no game.
-        if (response.sequence == null)
+        if (response?.sequence == null)
         {
             return;
         }
