@@ -510,13 +510,14 @@ public class Session : Singleton<Session>
     /// <param name="loadGameScene">Does the game scene need to be loaded</param>
     public void InitLoadingGamingScene(Api.Types.Profile profile, bool loadGameScene = true)
     {
+        LoadGamingScene = loadGameScene;
         UIPrimeController.GoLoadingPanel(true);
         LoadGame();
     }
 
     private void LoadGame()
     {
-        LoadGameScene();
+        if (bundlesLoaded) LoadGameScene(); else LoadBundles();
     }
 
     void LoadGameScene()
@@ -717,6 +718,10 @@ public class Session : Singleton<Session>
         if (SceneManager.GetActiveScene().name != "start")
         {
             GameHelper.SceneLoad("start", callback);
+        }
+        else
+        {
+            callback(null);
         }
 
         LoadGamingScene = false;
@@ -1133,6 +1138,9 @@ public class Session : Singleton<Session>
                 role_id = profile.role_id,
                 id = profile.id,                
                 token = profile.token,
+                status = profile.status,
+                hw_type = profile.hw_type,
+                franch_email = profile.franch_email ?? string.Empty,
                 
             };
         }
@@ -1236,6 +1244,8 @@ public class Session : Singleton<Session>
             }
             
             OnPermissionsChange?.Invoke(!IsGuest);
+            if (reset)
+                return;
             UIPanelManager.I.Show<StartMenu>();
             StartMenu.isCheck = false;
         }
@@ -1260,8 +1270,8 @@ public class Session : Singleton<Session>
         MaxHomeworkId = 2;
         maxCapacity = 1;
 
-        // The null cast selects the AuthUser overload.
-        SetUserCredentials((AuthUser)null, true);
+        // Guest credentials, applied without showing the start menu.
+        SetUserCredentials(new AuthUser { token = DEFAULT_TOKEN }, true);
     }
 
     /// <summary>
@@ -1287,6 +1297,13 @@ public class Session : Singleton<Session>
     void FinishedLoadingBundles()
     {
         bundlesLoaded = true;
+        // No world level chosen: the school app's main scene (GameSelection), with the teacher's clips.
+        if (FirebaseHelper.I.currentLevelConfig == null)
+        {
+            GameHelper.SceneLoad("Soroban", OnGameSceneLoaded);
+            LoadSorobanAnimationLengths();
+            return;
+        }
 
         Levels.LevelConfig levelConf = FirebaseHelper.I.currentLevelConfig;
         Game.GameLevel generalLevelConf = Singleton<AppManager>.I.LevelsData.levels[levelConf.index];
