@@ -94,11 +94,12 @@ public class UISorobanMultiplyPanel : Replay, IGameStarter, IReusable, ICallback
 
         Singleton<SorobanAnimator>.I.Hello(null);
 
+        // The settings are shown first: their reset reads the multiplier buttons, found only while active.
+        Singleton<DisplayController>.I.GoSettings();
         gameSettings.ResetMultiplication();
         HideAllSubPanels();
 
         abacusCtrl.ToggleKnuckles(true);
-        Singleton<DisplayController>.I.GoSettings();
 
 
         answerInput.text = string.Empty;
