@@ -50,15 +50,6 @@ public class GamesTests : HostTest
         throw new Xunit.Sdk.XunitException("no '=' on the board");
     }
 
-    /// <summary>Starts a game, reads the numbers flashed and types their sum (or the given answer).</summary>
-    int Play(string answer = null)
-    {
-        Do("press ManualStarter.OnStartButton");
-        int sum = Flash().Sum(x => x.number);
-        Do("set Answer " + (answer ?? sum.ToString()), "key Return");
-        return sum;
-    }
-
     [Fact]
     public void AdditionFlashesTheSequenceWithSpokenNumbersAndJudgesTheTypedSum()
     {
@@ -105,14 +96,19 @@ public class GamesTests : HostTest
     }
 
     [Fact]
-    public void WithoutRepeatABadAnswerCountsAsMinusOneAndTheBoardShowsTheSum()
+    public void WithoutRepeatTheBoardShowsTheSumABadAnswerCountsAsMinusOneAndAnEmptyOneAsZero()
     {
-        Choose("PlusMinus", "press GameSettings.OnSpeedChange 11", "press UISorobanPanel.OnRepeat");
-        int sum = Play("x");
+        Choose("PlusMinus", "press GameSettings.OnSpeedChange 11", "press UISorobanPanel.OnRepeat",
+            "press GameSettings.UpdateMultGameCount 1", "press ManualStarter.OnStartButton");
+        int sum = Flash().Sum(x => x.number);
+        Do("set Answer x", "key Return");
 
         Assert.Contains("Number: " + sum, Do());
         Assert.Equal(Color.red, BoardCtrl.numberText.color);
         Assert.Contains("input_answer=-1", Output.ToString());
+        Flash();
+        Do("key Return");
+        Assert.Contains("input_answer=0", Output.ToString());
         Assert.Contains("[sorobanPanel]", Do("wait 3"));
     }
 
