@@ -918,6 +918,7 @@ public class Session : Singleton<Session>
     public void RequestWriteAutoHWResult(GameType gameType, ICallback callback, int correctAnswer,  int inputAnswer,
         int time = 0, int factor = 0)
     {
+        _newStat.IncrementResult(correctAnswer == inputAnswer);
         _newStat._saveData.SaveInfo();
         _newStat.SaveKeys();
         Debug.Log("Решил дз");
@@ -962,6 +963,10 @@ public class Session : Singleton<Session>
         if (IsOldApi)
         {
             StartCoroutine(GetStatCrt(gameType, callback));
+        }
+        else
+        {
+            callback(null);
         }
     }
 
@@ -2084,9 +2089,10 @@ IEnumerator WriteAutoHWStatCrt(GameType gameType, ICallback callback, int correc
         string responseStr = "";
         yield return StartCoroutine(ApiHelper.SendRequest(url, form, s => responseStr = s, service: true));
 
-        // Empty or empty-quoted bodies end the coroutine without calling the callback.
+        // Empty or empty-quoted bodies end the coroutine with no statistics.
         if (responseStr.Equals(string.Empty) || responseStr.Equals("\"\""))
         {
+            callback(null);
             yield break;
         }
 
