@@ -183,7 +183,7 @@ public class AppManager : Singleton<AppManager>
 
     /// <summary>
     /// Hands a new config of the levels after the first (the first one is added by the caller)
-    /// to callback.
+    /// and of the worlds' AR cards, indexed as the player's cards, to callback.
     /// </summary>
     public void UpdateGameGonfig(Action<GameLevelConfig> callback)
     {
@@ -194,7 +194,9 @@ public class AppManager : Singleton<AppManager>
                 var config = level.GetConfig();
                 config.index = level.index;
                 return config;
-            }).ToList()
+            }).ToList(),
+            arCards = Enumerable.Range(0, Singleton<CardsManager>.I.maxCardsCount).Select(Singleton<CardsManager>.I.GetCard)
+                .Select(card => new Levels.ArCard { ar_code = card.ar_code, index = card.index, name = card.name }).ToList()
         });
     }
 

@@ -143,6 +143,7 @@ public class SchoolBoard : Clickable
                 input.interactable = false;
                 input.readOnly = true;
                 submitCallback?.Invoke(true);
+                FinishedAnimating();
 
             }
             else
@@ -213,6 +214,7 @@ public class SchoolBoard : Clickable
         exampleField.caretColor = typingColor;
         resultField.caretColor = typingColor;
 
+        SetAllowedNumbers(availableNumbers, Session.I.digits);
         Init();
     }
 
@@ -312,7 +314,7 @@ public class SchoolBoard : Clickable
             {
                 if (Session.I.MaxTopicId >= 53)
                 {
-                    allowedMultiplicators.AddRange(availableMultiplicators.GetRange(0, Session.I.MaxTopicId - 52));
+                    allowedMultiplicators.AddRange(availableMultiplicators.GetRange(0, Mathf.Min(Session.I.MaxTopicId - 52, availableMultiplicators.Count)));
                 }
             }
         }

@@ -510,13 +510,14 @@ public class Session : Singleton<Session>
     /// <param name="loadGameScene">Does the game scene need to be loaded</param>
     public void InitLoadingGamingScene(Api.Types.Profile profile, bool loadGameScene = true)
     {
+        LoadGamingScene = loadGameScene;
         UIPrimeController.GoLoadingPanel(true);
         LoadGame();
     }
 
     private void LoadGame()
     {
-        LoadGameScene();
+        if (bundlesLoaded) LoadGameScene(); else LoadBundles();
     }
 
     void LoadGameScene()

@@ -55,7 +55,7 @@ public class UISchoolPanel : Singleton<UISchoolPanel>, ISubmitAcceptor
 
     public void OnSubmit()
     {
-
+        FindObjectOfType<SchoolBoard>().Submit(typeInField, SubmitCallback);
     }
 
     public void FeedbackPanelActive (bool isActive)

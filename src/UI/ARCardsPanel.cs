@@ -152,6 +152,7 @@ namespace UI
             ShowCursor(true);
             Singleton<AppManager>.I.UpdateGameGonfig(config =>
             {
+                Utils.AssetsHelper.config = config;
             });
         }
 
