@@ -4,9 +4,83 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>A25: the hands demo in the AR scene; A24's card fields and the code-to-bundle lookup.</summary>
+/// <summary>A24: the card gallery, the earned-cards list and a card's animation; A25: the hands demo in the AR scene.</summary>
 public class SchoolArTests : HostTest
 {
+    string SignIn(string login, string password) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn",
+        "set Login " + login, "set Password " + password, "press UIAuthorizationPanel.OnStartButton");
+
+    [Fact]
+    public void GalleryPagesTheIssuedCardsThenTheWorldsAndLoadsACardsAnimation()
+    {
+        SignIn("anna@school.test", "anna123");
+        string screen = Do("press StartMenu.Gallery", "wait 1");
+        Assert.Contains("Name: Owl", screen);
+        Assert.Contains("Progress: 4/4", screen);
+        Assert.Contains("ar-card/owl/Android/icon.png", Output.ToString());
+
+        var gallery = Object.FindObjectOfType<UI.ARCardsPanel>();
+        var fade = gallery.cardsPanel.GetComponent<CanvasGroup>();
+        Do("press ARCardsPanel.ChangeCard 1");
+        Assert.True(fade.alpha < 1);
+        screen = Do("wait 1");
+        Assert.Equal(1, fade.alpha);
+        Assert.Contains("Name: Fox", screen);
+        Assert.Contains("Progress: 2/4", screen);
+        // Owl, Fox, the current card (Fox again), then the worlds' cards; paging wraps round.
+        screen = Do("press ARCardsPanel.ChangeCard 2", "wait 1");
+        Assert.Contains("Beads: 0", screen);
+        Assert.DoesNotContain("Name:", screen);
+        Assert.Contains("Name: Owl", Do("press ARCardsPanel.ChangeCard 3", "wait 1"));
+
+        Do("press PuzzleManager.LoadAnimation 1", "wait 1");
+        ARManager ar = gallery.puzzleManager.arManager;
+        Assert.Equal("OwlAnimation(Clone)", Assert.Single(ar.animations.Cast<Transform>()).name);
+        Assert.Equal(Vector3.one * 10, ar.animations.GetChild(0).localScale);
+        Do("press PuzzleManager.LoadAnimation 2");
+        Assert.True(ar.lockGameObject.activeSelf);
+        // Without AR support the AR switch stays hidden and the camera off.
+        Assert.False(gallery.puzzleManager.enableButton.activeSelf);
+        Assert.False(ar.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void EarnedCardsListEachCardOnceIssuedFirstWithItsProgress()
+    {
+        SignIn("anna@school.test", "anna123");
+        string screen = Do("press Session.LoadAR", "wait 1");
+        Assert.Contains("Title: Owl\n  Done: done\n  Title: Fox\n  Locked: locked\n  Progress: 2/4\n", screen.Replace("\r", ""));
+        Assert.Equal(2, Object.FindObjectsOfType<UICardItem>().Length);
+    }
+
+    [Fact]
+    public void NewApiCardsAreTheIssuedAndProcessingOnesWithTheTeachersMark()
+    {
+        SignIn("nora@school.test", "nora123");
+        string screen = Do("press StartMenu.Gallery", "wait 1");
+        Assert.Contains("Name: Owl", screen);
+        Assert.Contains("Name: Bear", Do("press ARCardsPanel.ChangeCard 1", "wait 1"));
+
+        screen = Do("press Session.LoadAR", "wait 1");
+        Assert.Contains("Title: Owl\n  Done: done\n  Title: Bear\n  Locked: locked\n  Progress: 1/4\n", screen.Replace("\r", ""));
+    }
+
+    [Fact]
+    public void WorldCardCodesFindTheirBundleOnceTheCardIsEarned()
+    {
+        SignIn("anna@school.test", "anna123");
+        Do("press StartMenu.Gallery", "wait 1");
+        var puzzles = Singleton<PuzzleManager>.I;
+        Assert.Null(puzzles.GetCard(65));
+
+        CardsManager.I.playerCards[0] = new[] { true, true, true };
+        CardResponse card = puzzles.GetCard(65);
+        Assert.True(card.fromFirebase);
+        Assert.Equal("Sphinx", card.title);
+        puzzles.LoadAnimation(65);
+        Engine.Run(1);
+        Assert.Equal("SphinxAnimation(Clone)", Assert.Single(puzzles.arManager.animations.Cast<Transform>()).name);
+    }
     [Fact]
     public void HandsPlayTheStepsOfTheSumThenReset()
     {
@@ -39,21 +113,15 @@ public class SchoolArTests : HostTest
         Assert.Equal("fox.png", card.Icons);
         Assert.Equal("ar-card/fox/Android/fox", card.Bundle);
         Assert.Equal(2, card.NonZeroCount);
-        try
-        {
-            Session.IsNewApi = true;
-            card.url = "fox";
-            Assert.Equal(2, card.ARCode);
-            Assert.Equal("Fox card", card.Title);
-            Assert.False(card.Issued);
-            Assert.Equal("ar-card/fox/Android/icon.png", card.Icons);
-            Assert.Equal("ar-card/fox/Android/fox", card.Bundle);
-            Assert.Equal(3, card.NonZeroCount);
-        }
-        finally
-        {
-            Session.IsNewApi = false;
-        }
+
+        Session.IsNewApi = true;
+        card.url = "fox";
+        Assert.Equal(2, card.ARCode);
+        Assert.Equal("Fox card", card.Title);
+        Assert.False(card.Issued);
+        Assert.Equal("ar-card/fox/Android/icon.png", card.Icons);
+        Assert.Equal("ar-card/fox/Android/fox", card.Bundle);
+        Assert.Equal(3, card.NonZeroCount);
     }
 
     [Fact]
