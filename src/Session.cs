@@ -1297,6 +1297,13 @@ public class Session : Singleton<Session>
     void FinishedLoadingBundles()
     {
         bundlesLoaded = true;
+        // No world level chosen: the school app's main scene (GameSelection), with the teacher's clips.
+        if (FirebaseHelper.I.currentLevelConfig == null)
+        {
+            GameHelper.SceneLoad("Soroban", OnGameSceneLoaded);
+            LoadSorobanAnimationLengths();
+            return;
+        }
 
         Levels.LevelConfig levelConf = FirebaseHelper.I.currentLevelConfig;
         Game.GameLevel generalLevelConf = Singleton<AppManager>.I.LevelsData.levels[levelConf.index];
