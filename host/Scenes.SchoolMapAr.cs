@@ -108,7 +108,7 @@ public static partial class Scenes
     static partial void BuildSorobanSchool()
     {
         GameObject root = Node("SorobanSchool", null, false);
-        CameraRig(root.transform);
+        SceneCamera(root.transform);
         Teacher(root.transform);
 
         var board = Add<Collider>("Board", root.transform, false).gameObject.AddComponent<SchoolBoard>();
@@ -137,7 +137,7 @@ public static partial class Scenes
     static partial void BuildAR()
     {
         GameObject root = Node("AR", null, false);
-        CameraRig(root.transform);
+        SceneCamera(root.transform);
         Transform canvas = BuildPanelCanvas("UI");
         canvas.GetComponent<UIPanelManager>().defaultPanels = new UIPanel[0];
 
@@ -175,7 +175,7 @@ public static partial class Scenes
     {
         var animator = Add<AbacusAnimator>("HandsAbacus", root, false);
         animator.timeShowAbacusResult = 1f;
-        animator.lockController = Abacus<Platformer.LockController>("Lock", animator.transform, 5);
+        animator.lockController = HandsLock(animator.transform);
         animator.hands = Add<Hands>("Hands", animator.transform, false);
         animator.hands.abacusAnimator = animator;
         animator.hands.leftHand = Hand(animator.hands, HandType.Left);
@@ -206,14 +206,14 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// An abacus of columns, the first the highest: each column has the top bead, two hidden slot markers and four
-    /// earth beads, placed as the column reads them.
+    /// The lock abacus the hands play on: five rods, the first the highest, each with the top bead, two hidden slot
+    /// markers and four earth beads, placed as the rod reads them.
     /// </summary>
-    static T Abacus<T>(string name, Transform parent, int columns) where T : AbacusController
+    static Platformer.LockController HandsLock(Transform parent)
     {
-        var abacus = Add<T>(name, parent, false);
+        var abacus = Add<Platformer.LockController>("Lock", parent, false);
         abacus.displayText = Label("Display", abacus.transform);
-        abacus.abacusColumns = Enumerable.Range(0, columns).Select(c =>
+        abacus.abacusColumns = Enumerable.Range(0, 5).Select(c =>
         {
             var column = Add<AbacusColumn>("Column" + c, abacus.transform, false);
             column.transform.localPosition = new Vector3(c * 0.5f, 0, 0);
@@ -229,38 +229,5 @@ public static partial class Scenes
             return column;
         }).ToArray();
         return abacus;
-    }
-
-    /// <summary>The scene camera with a place for each camera view.</summary>
-    static SceneCamera CameraRig(Transform root)
-    {
-        var camera = Add<Camera>("MainCamera", root, false).gameObject.AddComponent<SceneCamera>();
-        Set(camera, "cameraPlaces", Enum.GetNames(typeof(SceneCameraPlace)).Select((place, i) =>
-        {
-            var pair = new RatioPlacePair();
-            var spot = Node(place + "Place", root, false).transform;
-            spot.position = new Vector3(0, 1, -5 + i);
-            Set(pair, "place", spot);
-            var places = new CameraPlaces();
-            Set(places, "ratio2places", new List<RatioPlacePair> { pair });
-            return places;
-        }).ToArray());
-        return camera;
-    }
-
-    /// <summary>The teacher: reactions with the staff he grips, the sushi sticks and roll.</summary>
-    static SorobanAnimator Teacher(Transform root)
-    {
-        var teacher = Add<Animator>("Teacher", root, false).gameObject.AddComponent<SorobanAnimator>();
-        var staff = Add<StaffController>("Staff", teacher.transform, false);
-        staff.topGrip = Node("TopGrip", teacher.transform, false).transform;
-        staff.middleGrip = Node("MiddleGrip", teacher.transform, false).transform;
-        staff.staffObject = Add<MeshRenderer>("StaffModel", staff.topGrip, false).transform;
-        staff.staffTop = Node("StaffTop", staff.staffObject, false).transform;
-        staff.fireworks = Prefab(() => Add<ParticleSystem>("Fireworks", null, false)).gameObject;
-        Set(teacher, "staff", staff);
-        Set(teacher, "sticks", Node("Sticks", teacher.transform, false));
-        Set(teacher, "roll", Node("Roll", teacher.transform, false));
-        return teacher;
     }
 }

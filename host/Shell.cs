@@ -148,7 +148,10 @@ Object#2 is the second active object of that name (clones share one).";
             (go.GetComponent<InputField>() ?? throw new InvalidOperationException(go.name + " has no input field")).text = text;
     }
 
-    /// <summary>A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up.</summary>
+    /// <summary>
+    /// A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up; an
+    /// interactable UI button clicks (what the game's code wired to it runs, e.g. a popup's choices).
+    /// </summary>
     static void Click(GameObject go)
     {
         EventSystem.PointerHits.Clear();
@@ -158,6 +161,8 @@ Object#2 is the second active object of that name (clones share one).";
             Physics.PointerHits.Add(c);
         Input.PressMouseButton();
         Engine.Step();
+        if (go.GetComponent<Button>() is Button button && button.IsInteractable())
+            button.onClick.Invoke();
         Engine.Step();
         EventSystem.PointerHits.Clear();
         Physics.PointerHits.Clear();
