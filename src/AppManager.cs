@@ -183,11 +183,12 @@ public class AppManager : Singleton<AppManager>
 
     /// <summary>
     /// Hands a new config of the levels after the first (the first one is added by the caller)
-    /// and of the worlds' AR cards, indexed as the player's cards, to callback.
+    /// and of the worlds' AR cards, indexed as the player's cards, to callback, a frame later, as an answer from the
+    /// cloud would come (AllLevelsPanel's autoRun is set meanwhile).
     /// </summary>
     public void UpdateGameGonfig(Action<GameLevelConfig> callback)
     {
-        callback(new GameLevelConfig
+        AR.Utils.MonoBehaviorEx.Invoke(this, () => callback(new GameLevelConfig
         {
             levelConfigs = LevelsData.levels.Skip(1).Select(level =>
             {
@@ -197,7 +198,7 @@ public class AppManager : Singleton<AppManager>
             }).ToList(),
             arCards = Enumerable.Range(0, Singleton<CardsManager>.I.maxCardsCount).Select(Singleton<CardsManager>.I.GetCard)
                 .Select(card => new Levels.ArCard { ar_code = card.ar_code, index = card.index, name = card.name }).ToList()
-        });
+        }), 0f);
     }
 
     /// <summary>
