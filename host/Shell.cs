@@ -35,7 +35,7 @@ public class Shell : IDisposable
   slide Object value                   move the slider on Object
   pick Object index                    choose an option of the dropdown on Object
   key KeyCode                          press a key (Return, KeypadEnter, E)
-  click Object                         tap a 3-D object (or a UI element) under the pointer
+  click Object                         tap a 3-D object (or a UI element; a button clicks) under the pointer
   mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
   trigger Object Other                 Other enters the trigger on Object
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
