@@ -76,6 +76,7 @@ public class AssetLoader : MonoBehaviour
     {
         Bundles?.Clear();
         useDefaultBundles = false;
+        startLoading = false;
         isForceClearCache = true;
         Singleton<Session>.I.bundlesLoaded = false;
         // Bundles are unloaded before the cache is cleared so the next download does not reuse
@@ -188,7 +189,7 @@ public class AssetLoader : MonoBehaviour
         if (uri == null)
             yield break;
 
-        // Blocks a second concurrent download; only ReloadBundleLoading resets this flag.
+        // Blocks a second concurrent download; clearing the cache (also on a reload) resets this flag.
         if (startLoading)
             yield break;
 
