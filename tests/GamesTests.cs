@@ -184,14 +184,13 @@ public class GamesTests : HostTest
     }
 
     [Fact]
-    public void TheAbacusAnimatesTheNumberAGameSetsAndItsColumnsReadItBack()
+    public void TheAbacusAnimatesTheNumberAGameSetsOnItsRods()
     {
         Choose("Multiply", "press GameSettings.OnCapacityPress 1", "press ManualStarter.OnStartButton", "wait 2");
         int number = Abacus.currentNumber;
-        Abacus.NotifyDidgitChange();
 
         Assert.InRange(number, 10, 99);
-        Assert.Equal(number, Abacus.currentNumber);
+        Assert.Equal(number, int.Parse(string.Concat(Abacus.abacusColumns.Select(c => c.currentDigit))));
         AbacusColumn ones = Abacus.abacusColumns.Last();
         int digit = number % 10;
         // The top bead leaves its place for a five; as many bottom beads as the rest rise by one place.
