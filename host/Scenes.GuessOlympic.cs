@@ -31,11 +31,11 @@ public static partial class Scenes
         Set(guess, "timerImage", timer);
 
         // The answer pad's six choices carry their labels, which it fills; a tap hands the label to OnEnterNumber.
-        // Saved active: it finds itself and its buttons as the scene loads, and the app's reset hides it.
+        // Started once, then hidden, as the other answer pads.
         UIOlympicInput pad = prime.olympicInputPanel;
         for (int i = 1; i <= 6; i++)
             Add<Button>("Choice" + i, pad.transform).gameObject.AddComponent<TextMeshProUGUI>();
-        pad.gameObject.SetActive(true);
+        prime.gameObject.AddComponent<PadStarter>().pads = new Component[] { pad };
 
         UIOlympicPanel olympic = prime.olympicGenericPanel;
         Set(olympic, "numpadInput", pad);

@@ -143,7 +143,7 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 		}
 	}
 
-	void Awake()
+	void Start()
 	{
 		MyObject = this.gameObject;
 		buttons = gameObject.GetComponentsInChildren<Button>();
