@@ -72,7 +72,7 @@ public static partial class Scenes
 
     static partial void SorobanGuessOlympic(Transform root)
     {
-        Add<GuessNumber>("GuessNumber", root, false);
+        Add<GuessNumber>("GuessNumberGame", root, false);
         var olympic = Add<OlympicManager>("Olympiad", root, false);
         Set(olympic, "settings", JsonConvert.DeserializeObject<OlympicSettings[]>(Resources.Load<TextAsset>("OlympicSettings").text));
     }
