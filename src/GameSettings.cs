@@ -119,7 +119,7 @@ public class GameSettings : MonoBehaviour
         set => SetShowTime(value);
     }
 
-    public float GameTime => gameTimes[gameTimeId];
+    public float GameTime => AnswerTime > 0 ? AnswerTime : gameTimes[gameTimeId];
     public bool RandomNumbers { get => randomNumbers; set => SetRandom(value); }
     public bool OneString { get => oneString; set => SetOneString(value); }
     public bool ShowGlyphs { get => showGlyphs; set => SetShowGlyphs(value); }

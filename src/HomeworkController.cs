@@ -198,10 +198,7 @@ public class HomeworkController : Singleton<HomeworkController>
 		} else {
 			currentHomework++;
 			// Once every homework is used up, the list is reloaded from the server.
-			if (currentHomework >= old_homeworks.Length) {
-				InitManual(true);
-			}
-			GameSelection.I.GoHomework();
+			GameSelection.I.GoHomework(currentHomework >= old_homeworks.Length);
 		}
 	}
 
@@ -235,6 +232,8 @@ public class HomeworkController : Singleton<HomeworkController>
 			autoHomeworkPanel.ContinueHomework();
 		}
 		
+		// One wait at a time: a continued homework replaces the wait it left.
+		StopAllCoroutines();
 		StartCoroutine(WaitNextHomeworkSubmit());
 	}
 

@@ -21,6 +21,7 @@ public class UIAutoHomework : MonoBehaviour
 	/// </summary>
 	private bool langChangeSubscribed = false;
 	private KeyValuePair<bool, string> savedCycles;
+	private AutoHWMapAltResponse savedAltResponse;
 	private AutoHomeworkResponse savedHomework;
 
 	public AutoHomeworkResponse GetSavedHomework() => savedHomework;
@@ -108,6 +109,7 @@ public class UIAutoHomework : MonoBehaviour
 	{
 		// Saved so that a language change, and FinishHomework, can redraw with the same values.
 		savedCycles = new(isHomework, cyclesDone);
+		savedAltResponse = altResponse;
 
 		cyclesTxt.transform.parent.gameObject.SetActive(true);
 		cyclesTxt.text = isHomework ? $"{AppManager.GetLangString("cycles_done")}: {cyclesDone}" : AppManager.GetLangString("no_homework");
@@ -151,7 +153,7 @@ public class UIAutoHomework : MonoBehaviour
 
 	private void UpdateLanguage()
 	{
-		AutoHomeworkMapLoaded(savedCycles.Key, savedCycles.Value);
+		AutoHomeworkMapLoaded(savedCycles.Key, savedCycles.Value, savedAltResponse);
 		AutoHomeworkLoaded(savedHomework);
 	}
 }

@@ -15,6 +15,7 @@ public class UIHomework : MonoBehaviour
     /// homework.
     /// </summary>
     private KeyValuePair<bool, ManualHomeworkResponse> savedHomework;
+    private Api.Types.Homework savedNewHomework;
 
     private void Start()
     {
@@ -94,11 +95,11 @@ public class UIHomework : MonoBehaviour
     }
 
     /// <summary>
-    /// This path does not update savedHomework, so a language change redraws from the last
-    /// UpdateHomework data instead.
+    /// The new-API homework (null: none) is kept apart from savedHomework, for UpdateLanguage.
     /// </summary>
     internal void UpdateNewHomework(bool noHomework, Api.Types.Homework homework)
     {
+        savedNewHomework = homework;
         headerText.transform.parent.gameObject.SetActive(true);
 
         if (noHomework || (homework == null))
@@ -116,6 +117,9 @@ public class UIHomework : MonoBehaviour
 
     private void UpdateLanguage()
     {
-        UpdateHomework(savedHomework.Key, savedHomework.Value);
+        if (Session.IsNewApi)
+            UpdateNewHomework(savedNewHomework == null, savedNewHomework);
+        else
+            UpdateHomework(savedHomework.Key, savedHomework.Value);
     }
 }
