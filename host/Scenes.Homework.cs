@@ -16,13 +16,13 @@ public static partial class Scenes
         var manual = Add<UIHomework>("Manual", panel);
         Set(manual, "headerText", Tmp("Header", Node("HeaderBox", manual.transform).transform));
         Set(manual, "gamePanel", NextSet(manual.transform));
-        Set(manual, "cancelButton", Button("Cancel", manual.transform, "Cancel"));
+        Set(manual, "cancelButton", Hidden(Button("Cancel", manual.transform, "Cancel")));
 
         var auto = Add<UIAutoHomework>("Auto", panel);
         auto.cyclesTxt = Tmp("Cycles", Node("CyclesBox", auto.transform).transform);
         Set(auto, "setPanel", NextSet(auto.transform));
-        Set(auto, "cancelButton", Button("Cancel", auto.transform, "Cancel"));
-        auto.finishedMessage = Tmp("Finished", auto.transform);
+        Set(auto, "cancelButton", Hidden(Button("Cancel", auto.transform, "Cancel")));
+        auto.finishedMessage = Hidden(Tmp("Finished", auto.transform));
         Button("AnotherCycle", auto.finishedMessage.transform, "Another cycle");
 
         Button("Submit", panel, "Start");
