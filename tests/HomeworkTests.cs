@@ -1,0 +1,150 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A14-A16: manual homework, auto homework and the new API's homework list, from the start program.</summary>
+public class HomeworkTests : HostTest
+{
+    /// <summary>Signs in and opens the school app, which starts on the homework view of a student.</summary>
+    string Enter(string user) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", $"set Login {user}@school.test",
+        $"set Password {user}123", "press UIAuthorizationPanel.OnStartButton", "wait 1", "press FirebaseHelper.OnLogin", "wait 3");
+
+    /// <summary>The sum of the last sequence the server sent.</summary>
+    int Sum() => Regex.Matches(Output.ToString(), "\"sequence\":\\[([^\\]]*)\\]").Last().Groups[1].Value
+        .Split(',').Sum(n => int.Parse(n.Trim('"')));
+
+    /// <summary>Plays one addition task of the given length: the numbers flash, then the answer is typed and sent.</summary>
+    string Answer(int answer, int seconds = 9) => Do("wait " + seconds, "set Answer " + answer, "press UIKeyboardInput.OnSubmit", "wait 8");
+
+    int Count(string path) => Regex.Matches(Output.ToString(), "log: " + path + ",").Count;
+
+    [Fact]
+    public void ManualHomeworkPlaysTheEarliestSetsThenShowsTheNextHomework()
+    {
+        string screen = Enter("anna");
+        Assert.Equal(1, Count("api/loadMultHW"));
+        Assert.Equal(3, Count("api/loadHW"));
+        Assert.Contains("Header: Homework for " + System.DateTime.Today.ToString("yyyy-MM-dd"), screen);
+        Assert.Contains("Text: Speed: 1", screen);
+        Assert.Contains("Text: Actions: 5", screen);
+        Assert.Contains("Text: Tasks: 3", screen);
+        Assert.True(HomeworkController.I.IsCurrentHomeworkMandatory);
+
+        for (int set = 0; set < 2; set++)
+        {
+            Do("press HomeworkController.OnSubmit");
+            for (int game = 0; game < 3; game++)
+                screen = Answer(Sum());
+        }
+        Assert.Contains("&count=5", Output.ToString());
+        Assert.Equal(6, Regex.Matches(Output.ToString(), "task_id=hw-pm-1\n&type=0").Count);
+        Assert.Contains("Header: Homework for " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), screen);
+        Assert.Contains("Text: Show time: 3", screen);
+        Assert.False(HomeworkController.I.IsCurrentHomeworkMandatory);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AutoHomeworkPlaysTheSetOfTheTimeLeftUntilTheCycleEnds()
+    {
+        string screen = Enter("boris");
+        Assert.Contains("Cycles: Cycles done: 0/3", screen);
+        Assert.Contains("Level: 1", screen);
+        Assert.Contains("Text: Speed: 2", screen);
+
+        // A right answer takes the time the numbers were shown (4 x 2 s) off the timer once more; a wrong one does not.
+        Session session = Session.I;
+        float left = session.AutoHWTimer;
+        screen = Do("press HomeworkController.OnSubmit");
+        Assert.Contains("Time: 02:00", screen);
+        Answer(Sum(), 12);
+        Assert.InRange(left - session.AutoHWTimer, 16f, 16.5f);
+        Assert.Contains("&result=1\n", Output.ToString());
+        left = session.AutoHWTimer;
+        screen = Do("press HomeworkController.OnSubmit", "wait 12", "set Answer " + (Sum() + 1), "press UIKeyboardInput.OnSubmit", "wait 1");
+        Assert.Contains("Question: Try again?", screen);
+        Do("press UISorobanGamePanel.OnDenyReplay", "wait 6");
+        Assert.InRange(left - session.AutoHWTimer, 8f, 8.5f);
+        Assert.Contains("&result=0\n", Output.ToString());
+        for (int game = 0; game < 3; game++)
+        {
+            Do("press HomeworkController.OnSubmit");
+            screen = Answer(Sum(), 12);
+        }
+
+        // Under a minute left: the multiplication set, whose answer time (10 s) ends unanswered; the timer runs out meanwhile.
+        Assert.Contains("Header: Multiplication", screen);
+        Assert.Contains("Level: 2", screen);
+        screen = Do("press HomeworkController.OnSubmit", "wait 70");
+        Assert.Contains("Question: Try again?", screen);
+        screen = Do("press UISorobanMultiplyPanel.OnDenyReplay", "wait 6");
+        Assert.Contains("&time=10\n", Output.ToString());
+        Assert.Contains("&end_point=1", Output.ToString());
+        Assert.Contains("Cycles: Cycles done: 1/3", screen);
+        Assert.Contains("Finished: ", screen);
+
+        screen = Do("press UIAutoHomework.OnCyecleCompleteSubmit", "wait 1");
+        Assert.Equal(2, Count("api/getAutoHWMap"));
+        Assert.Contains("Level: 1", screen);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void CancellingHomeworkWhoseDateHasComeLogsOut()
+    {
+        Enter("anna");
+        string screen = Do("press UIHomework.OnCancel", "wait 1");
+        Assert.Contains("[UserType]", screen);
+        Assert.Equal("start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AutoSetIsTheFirstWhoseRangeHoldsTheTimeLeft()
+    {
+        Enter("boris");
+        Session.I.AutoHWTimer = 60;
+        HomeworkController.I.Init(false);
+        Assert.Contains("Header: Multiplication", Do("wait 1"));
+        Session.I.AutoHWTimer = 61;
+        HomeworkController.I.Init(false);
+        Assert.Contains("Header: Addition and subtraction", Do("wait 1"));
+    }
+
+    [Fact]
+    public void DailyLimitShowsItsMessageAfterALanguageChangeTooAndSubmitLeadsToTheGames()
+    {
+        string screen = Enter("clara");
+        Assert.Contains("Cycles: Cycles done: 2/2", screen);
+        Assert.Contains("Finished: You have done all the cycles for today. Come back tomorrow!", screen);
+        screen = Do("press UIPrimeController.ChangeLanguage 10");
+        Assert.Contains("Finished: You have done all the cycles for today. Come back tomorrow!", screen);
+
+        screen = Do("press HomeworkController.OnSubmit");
+        Assert.DoesNotContain("[homeworkPanel]", screen);
+        Assert.Contains("[gameTypePanel]", screen);
+    }
+
+    [Fact]
+    public void NewApiHomeworkListShowsTheFirstByOrder()
+    {
+        string screen = Enter("nora");
+        Assert.Contains("Header: Homework for " + System.DateTime.Today.ToString("dd.MM.yy"), screen);
+        Assert.Contains("Text: Topic: Simple 3", screen);
+        Assert.Contains("Text: On the abacus", screen);
+        Assert.Contains("Text: Show time: 04:00", screen);
+        Assert.Contains("Text: Show time: 04:00", Do("press UIPrimeController.ChangeLanguage 10"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void WithoutNewApiHomeworkTheGamesShowAndTheHomeworkButtonShowsTheEmptyState()
+    {
+        string screen = Enter("omar");
+        Assert.DoesNotContain("[homeworkPanel]", screen);
+        Assert.Contains("[gameTypePanel]", screen);
+
+        screen = Do("click PlusMinus", "press UISorobanPanel.OnHomeworkLoad", "wait 1");
+        Assert.Contains("Header: No homework", screen);
+    }
+}
