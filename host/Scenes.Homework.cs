@@ -1,31 +1,19 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The homework parts. On the school canvas: the homework panel (the manual view and the auto view, each with its
-/// next-set panel and cancel button; the auto view's finished message holds the "another cycle" button; the submit
-/// button) and the countdown panel. In "Soroban": the homework controller joined to them, and the table whose sushi
-/// rolls count the homework parts.
+/// The homework parts. In "Soroban", the homework controller's boards, kept with it (it shows and hides them itself, the
+/// selection shows and hides the controller, and the end of an auto cycle only turns the camera back to the
+/// selection): the manual view and the auto view, each with its next-set panel and cancel button (the auto view's
+/// finished message holds the "another cycle" button), and the submit button; the controller's calculate-type icons;
+/// the table whose sushi rolls count the homework parts. On the school canvas, the countdown panel.
 /// </summary>
 public static partial class Scenes
 {
     static partial void DressHomeworkPanels(UIPrimeController prime)
     {
-        Transform panel = prime.homeworkPanel;
-        var manual = Add<UIHomework>("Manual", panel);
-        Set(manual, "headerText", Tmp("Header", Node("HeaderBox", manual.transform).transform));
-        Set(manual, "gamePanel", NextSet(manual.transform));
-        Set(manual, "cancelButton", Hidden(Button("Cancel", manual.transform, "Cancel")));
-
-        var auto = Add<UIAutoHomework>("Auto", panel);
-        auto.cyclesTxt = Tmp("Cycles", Node("CyclesBox", auto.transform).transform);
-        Set(auto, "setPanel", NextSet(auto.transform));
-        Set(auto, "cancelButton", Hidden(Button("Cancel", auto.transform, "Cancel")));
-        auto.finishedMessage = Hidden(Tmp("Finished", auto.transform));
-        Button("AnotherCycle", auto.finishedMessage.transform, "Another cycle");
-
-        Button("Submit", panel, "Start");
         prime.timerPanel.timerLabel = Tmp("Time", prime.timerPanel.transform);
     }
 
@@ -44,18 +32,25 @@ public static partial class Scenes
 
     static partial void SorobanHomework(Transform root)
     {
-        RectTransform panel = UIPrimeController.I.homeworkPanel;
         var homework = root.GetComponentInChildren<HomeworkController>(true);
-        Set(homework, "manualHomeworkPanel", panel.GetComponentInChildren<UIHomework>(true));
-        homework.autoHomeworkPanel = panel.GetComponentInChildren<UIAutoHomework>(true);
-        homework.submitButton = panel.Find("Submit").GetComponent<Button>();
-        var calculate = new Sprite[3];
-        for (int i = 0; i < calculate.Length; i++)
-        {
-            calculate[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2);
-            calculate[i].name = "Calculate" + i;
-        }
-        Set(homework, "calculateTypes", calculate);
+        Transform boards = Canvas("HomeworkBoards", homework.transform).transform;
+        var manual = Add<UIHomework>("Manual", boards);
+        Set(manual, "headerText", Tmp("Header", Node("HeaderBox", manual.transform).transform));
+        Set(manual, "gamePanel", NextSet(manual.transform));
+        Set(manual, "cancelButton", Hidden(Button("Cancel", manual.transform, "Cancel")));
+        Set(homework, "manualHomeworkPanel", manual);
+
+        var auto = Add<UIAutoHomework>("Auto", boards);
+        auto.cyclesTxt = Tmp("Cycles", Node("CyclesBox", auto.transform).transform);
+        Set(auto, "setPanel", NextSet(auto.transform));
+        Set(auto, "cancelButton", Hidden(Button("Cancel", auto.transform, "Cancel")));
+        auto.finishedMessage = Hidden(Tmp("Finished", auto.transform));
+        Button("AnotherCycle", auto.finishedMessage.transform, "Another cycle");
+        homework.autoHomeworkPanel = auto;
+        homework.submitButton = Button("Submit", boards, "Start");
+
+        Set(homework, "calculateTypes", Enumerable.Range(0, 3)
+            .Select(i => Sprite.Create(new Texture2D(1, 1) { name = "Calculate" + i }, new Rect(0, 0, 1, 1), Vector2.one / 2)).ToArray());
 
         var table = Add<TableManager>("Table", root, false);
         table.sticks = Node("Sticks", table.transform, false).transform;

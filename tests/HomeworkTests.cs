@@ -121,7 +121,7 @@ public class HomeworkTests : HostTest
         Assert.Contains("Finished: You have done all the cycles for today. Come back tomorrow!", screen);
 
         screen = Do("press HomeworkController.OnSubmit");
-        Assert.DoesNotContain("[homeworkPanel]", screen);
+        Assert.DoesNotContain("[Auto]", screen);
         Assert.Contains("[gameTypePanel]", screen);
     }
 
@@ -141,7 +141,7 @@ public class HomeworkTests : HostTest
     public void WithoutNewApiHomeworkTheGamesShowAndTheHomeworkButtonShowsTheEmptyState()
     {
         string screen = Enter("omar");
-        Assert.DoesNotContain("[homeworkPanel]", screen);
+        Assert.DoesNotContain("[Manual]", screen);
         Assert.Contains("[gameTypePanel]", screen);
 
         screen = Do("click PlusMinus", "press UISorobanPanel.OnHomeworkLoad", "wait 1");
