@@ -62,11 +62,14 @@ public class HomeworkTests : HostTest
         Assert.InRange(left - session.AutoHWTimer, 16f, 16.5f);
         Assert.Contains("&result=1\n", Output.ToString());
         left = session.AutoHWTimer;
-        screen = Do("press HomeworkController.OnSubmit", "wait 12", "set Answer " + (Sum() + 1), "press UIKeyboardInput.OnSubmit", "wait 1");
+        screen = Do("press HomeworkController.OnSubmit", "wait 12");
+        int sum = Sum();
+        screen = Do("set Answer " + (sum + 1), "press UIKeyboardInput.OnSubmit", "wait 1");
         Assert.Contains("Question: Try again?", screen);
         Do("press UISorobanGamePanel.OnDenyReplay", "wait 6");
         Assert.InRange(left - session.AutoHWTimer, 8f, 8.5f);
-        Assert.Contains("&result=0\n", Output.ToString());
+        Assert.Contains($"&result=0\n&brief_timer={(int)session.AutoHWTimer}\n&end_point=0", Output.ToString());
+        Assert.Contains($"&correct_answer={sum}\n&input_answer={sum + 1}", Output.ToString());
         for (int game = 0; game < 3; game++)
         {
             Do("press HomeworkController.OnSubmit");
