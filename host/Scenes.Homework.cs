@@ -1,13 +1,12 @@
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The homework parts. In "Soroban", the homework controller's boards, kept with it (it shows and hides them itself, the
-/// selection shows and hides the controller, and the end of an auto cycle only turns the camera back to the
-/// selection): the manual view and the auto view, each with its next-set panel and cancel button (the auto view's
-/// finished message holds the "another cycle" button), and the submit button; the controller's calculate-type icons;
+/// The homework parts. In "Soroban", the homework controller's boards, kept with it (it shows and hides them itself,
+/// the selection shows and hides the controller, and the end of an auto cycle only turns the camera back to them):
+/// the manual view and the auto view, each with its next-set panel and cancel button (the auto view's finished
+/// message holds the "another cycle" button), and the submit button; the calculate-type icons (the game panel's);
 /// the table whose sushi rolls count the homework parts. On the school canvas, the countdown panel.
 /// </summary>
 public static partial class Scenes
@@ -49,8 +48,7 @@ public static partial class Scenes
         homework.autoHomeworkPanel = auto;
         homework.submitButton = Button("Submit", boards, "Start");
 
-        Set(homework, "calculateTypes", Enumerable.Range(0, 3)
-            .Select(i => Sprite.Create(new Texture2D(1, 1) { name = "Calculate" + i }, new Rect(0, 0, 1, 1), Vector2.one / 2)).ToArray());
+        Set(homework, "calculateTypes", UIPrimeController.I.sorobanGamePanel.CalculateTypes);
 
         var table = Add<TableManager>("Table", root, false);
         table.sticks = Node("Sticks", table.transform, false).transform;

@@ -139,8 +139,9 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
         base.OnDenyReplay();
         activeCallbacks.Add(CallbackAction.DataSave);
         int userAnswerInt;
-        // An answer that does not parse is recorded as -1.
-        if (!int.TryParse(boardCtrl.inputField.text, out userAnswerInt))
+        // The answer stays on the board while a retry is offered (the field was cleared); one that does not parse is
+        // recorded as -1.
+        if (!int.TryParse(boardCtrl.numberText.text, out userAnswerInt))
         {
             userAnswerInt = -1;
         }
