@@ -7,15 +7,17 @@ using Xunit;
 public class HomeworkTests : HostTest
 {
     /// <summary>Signs in and opens the school app, which starts on the homework view of a student.</summary>
-    string Enter(string user) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", $"set Login {user}@school.test",
-        $"set Password {user}123", "press UIAuthorizationPanel.OnStartButton", "wait 1", "press FirebaseHelper.OnLogin", "wait 3");
+    string Enter(string user) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn",
+        $"set Login {user}@school.test", $"set Password {user}123", "press UIAuthorizationPanel.OnStartButton",
+        "wait 1", "press FirebaseHelper.OnLogin", "wait 3");
 
     /// <summary>The sum of the last sequence the server sent.</summary>
     int Sum() => Regex.Matches(Output.ToString(), "\"sequence\":\\[([^\\]]*)\\]").Last().Groups[1].Value
         .Split(',').Sum(n => int.Parse(n.Trim('"')));
 
-    /// <summary>Plays one addition task of the given length: the numbers flash, then the answer is typed and sent.</summary>
-    string Answer(int answer, int seconds = 9) => Do("wait " + seconds, "set Answer " + answer, "press UIKeyboardInput.OnSubmit", "wait 8");
+    /// <summary>Plays one addition task: the numbers flash for some seconds, then the answer is typed, sent.</summary>
+    string Answer(int answer, int seconds = 9) =>
+        Do("wait " + seconds, "set Answer " + answer, "press UIKeyboardInput.OnSubmit", "wait 8");
 
     int Count(string path) => Regex.Matches(Output.ToString(), "log: " + path + ",").Count;
 
@@ -42,6 +44,8 @@ public class HomeworkTests : HostTest
         Assert.Contains("Header: Homework for " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), screen);
         Assert.Contains("Text: Show time: 3", screen);
         Assert.False(HomeworkController.I.IsCurrentHomeworkMandatory);
+        Assert.Contains("[gameTypePanel]", screen = Do("press UIHomework.OnCancel"));
+        Assert.DoesNotContain("[Manual]", screen);
         Assert.Empty(Engine.Errors);
     }
 
@@ -76,7 +80,7 @@ public class HomeworkTests : HostTest
             screen = Answer(Sum(), 12);
         }
 
-        // Under a minute left: the multiplication set, whose answer time (10 s) ends unanswered; the timer runs out meanwhile.
+        // Under a minute left: the multiplication set, whose answer time (10 s) ends unanswered; the timer runs out.
         Assert.Contains("Header: Multiplication", screen);
         Assert.Contains("Level: 2", screen);
         screen = Do("press HomeworkController.OnSubmit", "wait 70");
