@@ -17,7 +17,11 @@ public class ManualHomeworkResponse
     public int game_count;
     public int calculate;
     public int repeat;
-    public bool oneString;
+    /// <summary>
+    /// Read as oneString; the lower-cased body names it onestring.
+    /// </summary>
+    public bool onestring;
+    public bool oneString { get => onestring; set => onestring = value; }
     public string optype;
     public string opnum;
     public float show_time;

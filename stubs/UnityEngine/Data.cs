@@ -69,7 +69,33 @@ namespace UnityEngine
         {
             if (string.IsNullOrWhiteSpace(json))
                 throw new ArgumentException("JSON parse error: The document is empty.");
-            return Fill(JsonConvert.DeserializeObject(json, type, settings));
+            JToken token = JToken.Parse(json);
+            Strict(token, type);
+            return Fill(token.ToObject(type, JsonSerializer.Create(settings)));
+        }
+
+        /// <summary>Unity matches field names exactly: a key that differs in case from every field is not read.</summary>
+        static void Strict(JToken token, Type type)
+        {
+            if (type == null || type == typeof(string) || type.IsPrimitive)
+                return;
+            if (token is JArray array)
+            {
+                Type item = type.IsArray ? type.GetElementType() : Serialization.IsList(type) ? type.GetGenericArguments()[0] : null;
+                foreach (JToken element in array)
+                    Strict(element, item);
+            }
+            else if (token is JObject obj)
+            {
+                Dictionary<string, FieldInfo> fields = Serialization.Fields(type, false).GroupBy(f => f.Name).ToDictionary(g => g.Key, g => g.First());
+                foreach (JProperty property in obj.Properties().ToList())
+                {
+                    if (fields.TryGetValue(property.Name, out FieldInfo field))
+                        Strict(property.Value, field.FieldType);
+                    else
+                        property.Remove();
+                }
+            }
         }
 
         /// <summary>Unity's serializer never leaves a serialized array, list or [Serializable] field null.</summary>
