@@ -1275,8 +1275,8 @@ public class Session : Singleton<Session>
         MaxHomeworkId = 2;
         maxCapacity = 1;
 
-        // Guest credentials, applied without showing the start menu.
-        SetUserCredentials(new AuthUser { token = DEFAULT_TOKEN }, true);
+        // Guest credentials (status 7, as the guest defaults), applied without showing the start menu.
+        SetUserCredentials(new AuthUser { token = DEFAULT_TOKEN, status = 7 }, true);
     }
 
     /// <summary>
