@@ -74,7 +74,12 @@ Object#2 is the second active object of that name (clones share one).";
                 default: output.WriteLine("unknown command: " + words[0]); return true;
             }
         }
-        catch (Exception e) when (!(e is TargetInvocationException))
+        catch (TargetInvocationException e)
+        {
+            // As in the player: the handler's exception is logged and the app goes on.
+            Debug.LogException(e.InnerException);
+        }
+        catch (Exception e)
         {
             output.WriteLine("cannot: " + e.Message);
             return true;
