@@ -107,6 +107,7 @@ public static partial class Scenes
     static partial void BuildSorobanSchool()
     {
         GameObject root = Node("SorobanSchool", null, false);
+        BuildPanelCanvas("UI").GetComponent<UIPanelManager>().defaultPanels = new UIPanel[0];
         SceneCamera(root.transform);
         Teacher(root.transform);
 
@@ -129,6 +130,7 @@ public static partial class Scenes
     static partial void BuildMap()
     {
         GameObject root = Node("Map", null, false);
+        BuildPanelCanvas("UI").GetComponent<UIPanelManager>().defaultPanels = new UIPanel[0];
         Add<Camera>("Camera", root.transform, false);
         Node("SchoolsMap", root.transform, false);
     }

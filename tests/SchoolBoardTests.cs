@@ -41,6 +41,8 @@ public class SchoolBoardTests : HostTest
         Assert.Contains("Result: []", screen);
         Assert.True(board.resultField.interactable);
 
+        Assert.Contains("Message: Your message has been sent", Do("press UISchoolPanel.FeedbackPanelActive true", "set Message Hi",
+            "set Email kid@home.test", "press UIFeedbackPanel.Send"));
         screen = Do("press UISchoolPanel.OnQuit", "wait 1");
         Assert.Equal("Soroban", Scene);
         Assert.Contains("[gameTypePanel]", screen);
@@ -93,6 +95,7 @@ public class SchoolBoardTests : HostTest
         Assert.Equal("Map", Scene);
         Assert.Contains("[mapPanel]", screen);
         Assert.Contains("[feedbackPanel]", Do("press UIMapPanel.FeedbackPanelActive True"));
+        Assert.Contains("Message: Your message has been sent", Do("set Message Hi", "set Email kid@home.test", "press UIFeedbackPanel.Send"));
         Assert.DoesNotContain("[feedbackPanel]", Do("press UIMapPanel.FeedbackPanelActive False"));
 
         screen = Do("press UIMapPanel.OnQuit", "wait 1");
