@@ -237,7 +237,7 @@ public static partial class Scenes
 
     /// <summary>
     /// The chest's combination lock: six abacus columns of seven beads (the second and third only lend their places),
-    /// the sum on a small canvas of its own, and the touch handler that makes the beads clickable.
+    /// the sum on a small canvas of its own, and the touch handler (with its camera and plane) that makes the beads clickable.
     /// </summary>
     static LockController Lock()
     {
@@ -249,7 +249,8 @@ public static partial class Scenes
             column.transform.localPosition = Vector3.right * c;
             column.top2bottomItems = Enumerable.Range(0, 7).Select(k =>
             {
-                var bead = Add<AbacusKnuckle>("C" + c + "B" + k, column.transform, false);
+                var bead = Add<Collider>("C" + c + "B" + k, column.transform, false).gameObject.AddComponent<AbacusKnuckle>();
+                bead.gameObject.layer = LayerMask.NameToLayer("Abacus");
                 bead.transform.localPosition = Vector3.up * k;
                 bead.gameObject.AddComponent<MeshRenderer>();
                 return bead;
@@ -262,6 +263,12 @@ public static partial class Scenes
         lk.errorMat = new Material(Shader.Find("Wrong"));
         var touch = Add<AbacusNew>("Touch", lk.transform, false);
         touch.abacusController = lk;
+        // The camera looks at the beads' middle; the plane's local z runs against the beads' y, so a drag's delta is theirs.
+        touch.abacusCamera = Add<Camera>("LockCamera", lk.transform, false);
+        touch.abacusCamera.transform.localPosition = new Vector3(3.5f, 3f, -5f);
+        touch.abacusPlane = Add<Collider>("LockPlane", lk.transform, false).transform;
+        touch.abacusPlane.gameObject.layer = LayerMask.NameToLayer("AbacusPlane");
+        touch.abacusPlane.localRotation = Quaternion.Euler(90, 0, 0);
         lk.abacusHelper = touch;
         return lk;
     }

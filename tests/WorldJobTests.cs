@@ -145,6 +145,12 @@ public class WorldJobTests : HostTest
         int answer = LockController.Current.correctAnswer;
 
         Assert.Contains("[ChestPanel]", SetLock(answer + 100000));
+        // The first column's top bead dragged (under the pointer, over the lock's plane) goes to the bar: 1 becomes 6.
+        Physics.PointerHits.AddRange(new[] { GameObject.Find("C1B0").GetComponent<Collider>(), GameObject.Find("LockPlane").GetComponent<Collider>() });
+        Do("press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1");
+        Physics.PointerHits.Clear();
+        Do("wait 1");
+        Assert.Equal(answer + 600000, LockController.Current.currentNumber);
         screen = SetLock(answer);
         Assert.Contains("[TreasuresPanel]", screen);
         Assert.DoesNotContain("[ChestPanel]", screen);

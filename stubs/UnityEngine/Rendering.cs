@@ -20,8 +20,12 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public RenderTexture targetTexture { get; set; }
 
-        /// <summary>No geometry here: the ray leaves the camera along its forward axis (Physics answers from the host).</summary>
-        public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position, transform.forward);
+        /// <summary>
+        /// An orthographic view whose axis is the screen's origin: the ray leaves the camera's plane at the point's offset
+        /// (2 × orthographicSize for the screen's height) along the forward axis (Physics answers from the host).
+        /// </summary>
+        public Ray ScreenPointToRay(Vector3 pos) =>
+            new Ray(transform.position + transform.rotation * pos * (2 * orthographicSize / Screen.height), transform.forward);
 
         public void Render() { }
     }
