@@ -208,15 +208,15 @@ public static partial class Scenes
 
     /// <summary>
     /// The lock abacus the hands play on: five rods, the first the highest, each with the top bead, two hidden slot
-    /// markers and four earth beads, placed as the rod reads them.
+    /// markers and four earth beads, placed as the rod reads them. The lock comes after its beads, so that they start
+    /// (and take their renderers) before its start stops them.
     /// </summary>
     static Platformer.LockController HandsLock(Transform parent)
     {
-        var abacus = Add<Platformer.LockController>("Lock", parent, false);
-        abacus.displayText = Label("Display", abacus.transform);
-        abacus.abacusColumns = Enumerable.Range(0, 5).Select(c =>
+        Transform node = Node("Lock", parent, false).transform;
+        AbacusColumn[] columns = Enumerable.Range(0, 5).Select(c =>
         {
-            var column = Add<AbacusColumn>("Column" + c, abacus.transform, false);
+            var column = Add<AbacusColumn>("Column" + c, node, false);
             column.transform.localPosition = new Vector3(c * 0.5f, 0, 0);
             column.animSpeed = 10f;
             float[] ys = { 1.2f, 0.9f, 0.6f, 0.3f, 0f, -0.3f, -0.6f };
@@ -229,6 +229,12 @@ public static partial class Scenes
             }).ToArray();
             return column;
         }).ToArray();
+        var abacus = node.gameObject.AddComponent<Platformer.LockController>();
+        abacus.abacusColumns = columns;
+        abacus.displayText = Label("Display", abacus.transform);
+        abacus.defaultMat = new Material(Shader.Find("Default"));
+        abacus.coloredMat = new Material(Shader.Find("Right"));
+        abacus.errorMat = new Material(Shader.Find("Wrong"));
         return abacus;
     }
 }

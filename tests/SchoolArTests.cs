@@ -84,7 +84,12 @@ public class SchoolArTests : HostTest
     [Fact]
     public void HandsPlayTheStepsOfTheSumThenReset()
     {
-        Do("press Session.LoadAR", "wait 1", "press TestHandsAnimation.Run", "wait 20");
+        Do("press Session.LoadAR", "wait 1", "press TestHandsAnimation.Run", "wait 4");
+        var animator = Object.FindObjectOfType<AbacusAnimator>();
+        // The sum is shown in colour on its rods (their first earth bead), the rods before them plain.
+        Assert.Equal(new[] { "Default", "Default", "Default", "Right", "Right" },
+            animator.lockController.abacusColumns.Select(c => c.top2bottomItems[3].GetComponent<Renderer>().material?.name));
+        Do("wait 16");
 
         string log = Output.ToString();
         // 12 is set first (ten, then two); 19 adds a ten, then 9 on the ones: 2 + 9 takes 1 and carries a ten. A step
@@ -93,7 +98,6 @@ public class SchoolArTests : HostTest
         string[] steps = raised.Where((s, i) => i == 0 || s != raised[i - 1]).ToArray();
         Assert.Equal(new[] { "+10", "+2", "+10", "-1", "+10" }, steps);
         Assert.Contains("log: hands: done, 31", log);
-        var animator = Object.FindObjectOfType<AbacusAnimator>();
         Assert.StartsWith("r_hand_", animator.hands.rightHand.GetComponent<Animator>().lastState);
         Assert.Equal(0, animator.currentNumber);
         Assert.All(animator.lockController.abacusColumns, c => Assert.Equal(0, c.currentDigit));
