@@ -1274,6 +1274,7 @@ public class Session : Singleton<Session>
         maxTopicId = 2;
         MaxHomeworkId = 2;
         maxCapacity = 1;
+        Singleton<AppManager>.I.timerEnd = false;
 
         // Guest credentials (status 7, as the guest defaults), applied without showing the start menu.
         SetUserCredentials(new AuthUser { token = DEFAULT_TOKEN, status = 7 }, true);

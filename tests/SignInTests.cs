@@ -98,6 +98,12 @@ public class SignInTests : HostTest
         screen = Do("press UIUserTypePanel.OnSignIn", "press UIAuthorizationPanel.OnQuit");
         Assert.Contains("[UserType]", screen);
         Assert.DoesNotContain("[Authorization]", screen);
+
+        // A teacher without world time quits the games: "start" opens on the user type, not on the gallery.
+        screen = Do("press UIUserTypePanel.OnSignIn", "set Login mia@school.test", "set Password mia123",
+            "press UIAuthorizationPanel.OnStartButton", "press FirebaseHelper.OnLogin", "wait 3", "press GameSelection.OnQuit");
+        Assert.Contains("[UserType]", screen);
+        Assert.DoesNotContain("[Gallery]", screen);
         Assert.Empty(Engine.Errors);
     }
 
