@@ -64,9 +64,12 @@ public class SignInTests : HostTest
     [Fact]
     public void GuestEntersTheStartMenuWithGuestCredentials()
     {
-        string screen = Do(ToSignIn[0], "press UIUserTypePanel.OnGuest");
+        // A failed sign-in (the new API tried too) quit before: no trace of it.
+        string screen = Do(ToSignIn[0], ToSignIn[1], "set Login lee@school.test", "set Password wrong",
+            "press UIAuthorizationPanel.OnStartButton", "press UIAuthorizationPanel.OnQuit", "press UIUserTypePanel.OnGuest");
         Assert.Contains("[StartMenu]", screen);
         Assert.True(Session.I.IsGuest);
+        Assert.False(Session.I.SettingsAvailable);
         Assert.Equal("Guest", Session.I.UserName);
         Assert.Equal(AuthMode.Guest, FirebaseHelper.I.mode);
     }

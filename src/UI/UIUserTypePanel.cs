@@ -16,6 +16,7 @@ namespace UI
         public void OnGuest()
         {
             Singleton<FirebaseHelper>.I.mode = AuthMode.Guest;
+            Session.IsNewApi = false;
             Singleton<Session>.I.SetUserCredentials((Api.Types.Profile)null);
         }
     }
