@@ -50,6 +50,7 @@ public class MultiplyAutoHomeworkGame : MultiplyStandardGame
 
     protected override void OnLastGamePlayed()
     {
+        Singleton<Session>.I.PauseTimer();
         // Casting to int truncates, so any remaining time under one second counts as finished.
         if ((int)Singleton<Session>.I.AutoHWTimer <= 0f)
             Singleton<HomeworkController>.I.FinishAutoHomework();

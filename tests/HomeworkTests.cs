@@ -83,6 +83,13 @@ public class HomeworkTests : HostTest
         // Under a minute left: the multiplication set, whose answer time (10 s) ends unanswered; the timer runs out.
         Assert.Contains("Header: Multiplication", screen);
         Assert.Contains("Level: 2", screen);
+        // A right product ends a set with time left: on the board the countdown stands still.
+        Do("press HomeworkController.OnSubmit", "wait 1");
+        var product = Regex.Matches(Output.ToString(), "\"abacus\":(\\d+),\"factor\":(\\d+)").Last().Groups;
+        Assert.Contains("Header: Multiplication", Do($"set Product {int.Parse(product[1].Value) * int.Parse(product[2].Value)}", "key Return", "wait 9"));
+        left = session.AutoHWTimer;
+        Do("wait 20");
+        Assert.Equal(left, session.AutoHWTimer);
         screen = Do("press HomeworkController.OnSubmit", "wait 70");
         Assert.Contains("Question: Try again?", screen);
         screen = Do("press UISorobanMultiplyPanel.OnDenyReplay", "wait 6");
