@@ -71,7 +71,7 @@ public class GameSettings : MonoBehaviour
     /// Maps the topic index from homework to a multiplier button index: topic slot 1 selects button
     /// 9 and slot 9 selects button 2.
     /// </summary>
-    private readonly int[] workaroundMultIds = new int[] { 0, 9, 8, 3, 4, 5, 7, 6, 1, 2 };
+    public static readonly int[] workaroundMultIds = new int[] { 0, 9, 8, 3, 4, 5, 7, 6, 1, 2 };
     private bool langChangeSubscribed;
     private Button[] interactableButtons;
     public NewDataStat _newStat;

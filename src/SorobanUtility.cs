@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Api;
 using Newtonsoft.Json;
@@ -35,7 +36,8 @@ public static class SorobanUtility
 
     /// <summary>
     /// Short name of the highest topic flagged in topic, e.g. PlusMinus [0,1,1,1] gives "S5", Plus
-    /// [1,1] gives "F8", Multiply [1,1,1,0…] gives "M4"; "" when no flag is set.
+    /// [1,1] gives "F8"; for Multiply the highest multiplier button the flags select through
+    /// GameSettings.workaroundMultIds, so [1,1,1,0…] (×2, ×12, ×11) gives "M12"; "" when no flag is set.
     /// </summary>
     public static string GetTopicShortName(GameType gameType, int[] topic)
     {
@@ -48,7 +50,7 @@ public static class SorobanUtility
             case GameType.Minus:
                 return ThemeToString(12 + last);
             case GameType.Multiply:
-                return ThemeToString(53 + last);
+                return ThemeToString(53 + topic.Select((flag, i) => flag == 1 ? GameSettings.workaroundMultIds[i] : 0).Max());
             default:
                 return ThemeToString(last);
         }

@@ -43,6 +43,7 @@ public class HomeworkTests : HostTest
         Assert.Equal(6, Regex.Matches(Output.ToString(), "task_id=hw-pm-1\n&type=0").Count);
         Assert.Contains("Header: Homework for " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), screen);
         Assert.Contains("Text: Show time: 3", screen);
+        Assert.Contains("Text: Topic: M12", screen);
         Assert.False(HomeworkController.I.IsCurrentHomeworkMandatory);
         Assert.Contains("[gameTypePanel]", screen = Do("press UIHomework.OnCancel"));
         Assert.DoesNotContain("[Manual]", screen);
@@ -83,6 +84,7 @@ public class HomeworkTests : HostTest
         // Under a minute left: the multiplication set, whose answer time (10 s) ends unanswered; the timer runs out.
         Assert.Contains("Header: Multiplication", screen);
         Assert.Contains("Level: 2", screen);
+        Assert.Contains("Text: Topic: M12", screen);
         // A right product ends a set with time left: on the board the countdown stands still.
         Do("press HomeworkController.OnSubmit", "wait 1");
         var product = Regex.Matches(Output.ToString(), "\"abacus\":(\\d+),\"factor\":(\\d+)").Last().Groups;

@@ -19,7 +19,7 @@ public class SorobanUtilityTests
         Assert.Equal("B1", SorobanUtility.GetTopicShortName(GameType.PlusMinus, Last(12)));
         Assert.Equal("F8", SorobanUtility.GetTopicShortName(GameType.Plus, new[] { 1, 1 }));
         Assert.Equal("FB9", SorobanUtility.GetTopicShortName(GameType.Minus, Last(13)));
-        Assert.Equal("M12", SorobanUtility.GetTopicShortName(GameType.Multiply, Last(10)));
+        Assert.Equal("M4", SorobanUtility.GetTopicShortName(GameType.Multiply, Last(10)));
         Assert.Equal("", SorobanUtility.GetTopicShortName(GameType.PlusMinus, new int[12]));
     }
 
