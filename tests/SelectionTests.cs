@@ -54,6 +54,11 @@ public class SelectionTests : HostTest
         Assert.Contains("[gameTypePanel]", screen);
         Assert.DoesNotContain("[sorobanPanel]", screen);
         Assert.Null(GameObject.Find("PlusMinusMarker"));
+
+        // While a game plays, the marker's collider is disabled: a click on it is not taken.
+        screen = Do("click PlusMinus", "wait 1", "press ManualStarter.OnStartButton", "wait 1", "click PlusMinusMarker");
+        Assert.Contains("[sorobanGamePanel]", screen);
+        Assert.DoesNotContain("[gameTypePanel]", screen);
     }
 
     [Fact]

@@ -22,14 +22,14 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; private set; }
 
-        static IEnumerable<GameObject> Hits => PointerHits.Where(go => go != null && go.activeInHierarchy);
+        static IEnumerable<GameObject> Hits => PointerHits.Where(go => go != null && go.activeInHierarchy && go.GetComponent<Collider>()?.enabled != false);
 
         protected virtual void OnEnable() => enabledSystems.Add(this);
         protected virtual void OnDisable() => enabledSystems.Remove(this);
 
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
-        /// <summary>Fills the results with the active objects of PointerHits, in their order.</summary>
+        /// <summary>Fills the results with the active objects of PointerHits whose collider (if any) is enabled, in their order.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
