@@ -206,6 +206,11 @@ public class AppManager : Singleton<AppManager>
     /// </summary>
     public void Restart()
     {
+        // As GameManager.Exit before it leaves: out of the pause, with the time played today kept.
+        Singleton<GameManager>.I.SetPause(false);
+        Saves.SaveManager.currentSave.today = Singleton<Timer>.I.GetToday();
+        Saves.SaveManager.currentSave.gameTime = Singleton<Timer>.I.timer;
+        Saves.SaveManager.currentSave.Save();
         Singleton<FirebaseHelper>.I.OnLogin();
     }
 

@@ -117,7 +117,10 @@ public class WorldJobTests : HostTest
         Do("press StartMenu.OnPlay", "wait 6");
         Assert.Null(GameObject.Find("Bead1"));
         Assert.Equal(2, PlatformerSettings.I.currentParts);
+        float played = Timer.I.timer;
         Assert.Contains("Text: The story of Egypt", Do("button Menu", "press MenuPanel.Restart", "wait 0.5"));
+        Assert.Contains("[GamePanel]", Do("wait 5"));
+        Assert.InRange(Timer.I.timer, played, played + 1);
     }
 
     [Fact]
