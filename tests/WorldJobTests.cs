@@ -202,6 +202,7 @@ public class WorldJobTests : HostTest
         Do("press MapPanel.DragMap 30,20", "press MapZoom.OnScroll 0,2");
         Assert.Equal(new Vector2(-470, -480), image.anchoredPosition);
         Assert.Equal(1.2f, image.localScale.x, 3);
+        Assert.Equal(0.96f, map.markers.GetChild(0).localScale.x, 3);
 
         Do("button Map");
         Do(Collect(1, 4));
