@@ -144,6 +144,8 @@ public class GameManager : Singleton<GameManager>
         levelManager.numChest = level.countChest;
         levelManager.ShowChests();
         Singleton<MapManager>.I.showMapChest = level.showMapChest;
+        UI.BeadProgress.I.UpdateView();
+        settings.gamePanel.UpdateView();
     }
 
     /// <summary>

@@ -280,6 +280,10 @@ public class WorldJobTests : HostTest
         Do("button Debug", "button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5", "press StartMenu.Exit", "wait 0.5");
 
         Play("tester@test.example", "tester123");
+        Do("button Debug", "press DebugPanel.Save");
+        Do(Collect(1, 5));
+        Assert.Contains("Count: 0 / 1", Do("press DebugPanel.Load"));
+        Assert.Equal(0f, PlatformerSettings.I.gamePanel.partsIndicator.fillAmount);
         Do("button Debug", "pick Quality 1", "slide ViewDistance 300", "press DebugPanel.AddBeads", "set X 5", "set Z 7", "press DebugPanel.PlayerToPosition");
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal("300", Shown("FreeLook", "CinemachineFreeLook.m_Lens.FarClipPlane"));
