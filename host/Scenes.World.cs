@@ -34,6 +34,18 @@ public static partial class Scenes
         }
     }
 
+    /// <summary>Stands in for the Dungeon's potion (a scene object, its script not in the code): walking into it gives the potion.</summary>
+    public sealed class Potion : MonoBehaviour
+    {
+        void OnTriggerEnter(Collider other)
+        {
+            if (!other.CompareTag("Player"))
+                return;
+            gameObject.SetActive(false);
+            GameManager.I.scaleGrandPa.OnButton(true);
+        }
+    }
+
     /// <summary>The quality levels, as the settings' and the debug panel's lists name them.</summary>
     static readonly string[] Qualities = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 
@@ -122,7 +134,7 @@ public static partial class Scenes
 
     /// <summary>
     /// A level: the managers, the camera, the player, twelve bead parts, three chests opened in turn, two traps, lava,
-    /// a teleport and a checkpoint, the sounds, and the level's canvas.
+    /// a teleport and a checkpoint (and in the Dungeon the potion), the sounds, and the level's canvas.
     /// </summary>
     static void BuildLevel()
     {
@@ -215,6 +227,8 @@ public static partial class Scenes
         var checkpoint = Add<RespawnController>("Checkpoint", level.transform, false);
         checkpoint.gameObject.AddComponent<Collider>();
         checkpoint.transform.position = new Vector3(15, 1, 15);
+        if (AppManager.I.currentLevelData.name == "Dungeon")
+            Add<Potion>("Potion", level.transform, false).gameObject.AddComponent<Collider>();
 
         var markers = Add<MarkersManager>("MarkerManager", null, false);
         markers.markersTransform = Node("Markers", player.transform, false).transform;

@@ -242,7 +242,7 @@ public class WorldJobTests : HostTest
 
         Do("button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5");
         Assert.Contains("[GamePanel]", Do("press TabPanel.SetTabActive 0", "wait 0.1", "press Level(Clone)#2:LevelItemView.Play", "wait 6"));
-        Assert.Contains("Potion: <Potion>", Do("press ScaleGrandPa.OnButton True"));
+        Assert.Contains("Potion: <Potion>", Do("trigger Potion Player"));
         Do("button Potion", "wait 2");
         Assert.Equal(0.25f, ThirdPersonCharacter.I.transform.localScale.x, 3);
         screen = Do("button Potion", "wait 6");
