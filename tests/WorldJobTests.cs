@@ -117,7 +117,10 @@ public class WorldJobTests : HostTest
         Do("press StartMenu.OnPlay", "wait 6");
         Assert.Null(GameObject.Find("Bead1"));
         Assert.Equal(2, PlatformerSettings.I.currentParts);
+        float played = Timer.I.timer;
         Assert.Contains("Text: The story of Egypt", Do("button Menu", "press MenuPanel.Restart", "wait 0.5"));
+        Assert.Contains("[GamePanel]", Do("wait 5"));
+        Assert.InRange(Timer.I.timer, played, played + 1);
     }
 
     [Fact]
@@ -205,6 +208,7 @@ public class WorldJobTests : HostTest
         Do("press MapPanel.DragMap 30,20", "press MapZoom.OnScroll 0,2");
         Assert.Equal(new Vector2(-470, -480), image.anchoredPosition);
         Assert.Equal(1.2f, image.localScale.x, 3);
+        Assert.Equal(0.96f, map.markers.GetChild(0).localScale.x, 3);
 
         Do("button Map");
         Do(Collect(1, 4));
@@ -244,7 +248,7 @@ public class WorldJobTests : HostTest
 
         Do("button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5");
         Assert.Contains("[GamePanel]", Do("press TabPanel.SetTabActive 0", "wait 0.1", "press Level(Clone)#2:LevelItemView.Play", "wait 6"));
-        Assert.Contains("Potion: <Potion>", Do("press ScaleGrandPa.OnButton True"));
+        Assert.Contains("Potion: <Potion>", Do("trigger Potion Player"));
         Do("button Potion", "wait 2");
         Assert.Equal(0.25f, ThirdPersonCharacter.I.transform.localScale.x, 3);
         screen = Do("button Potion", "wait 6");
@@ -282,6 +286,10 @@ public class WorldJobTests : HostTest
         Do("button Debug", "button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5", "press StartMenu.Exit", "wait 0.5");
 
         Play("tester@test.example", "tester123");
+        Do("button Debug", "press DebugPanel.Save");
+        Do(Collect(1, 5));
+        Assert.Contains("Count: 0 / 1", Do("press DebugPanel.Load"));
+        Assert.Equal(0f, PlatformerSettings.I.gamePanel.partsIndicator.fillAmount);
         Do("button Debug", "pick Quality 1", "slide ViewDistance 300", "press DebugPanel.AddBeads", "set X 5", "set Z 7", "press DebugPanel.PlayerToPosition");
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal("300", Shown("FreeLook", "CinemachineFreeLook.m_Lens.FarClipPlane"));
