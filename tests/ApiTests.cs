@@ -12,7 +12,7 @@ using UnityEngine.Networking;
 using Xunit;
 
 /// <summary>
-/// New-API sign-in, the token and the unwrapping of replies, the IP look-up and the feedback mail, against the
+/// New-API sign-in, the token, the unwrapping of replies and the feedback mail, against the
 /// server stand-in and its SMTP receiver.
 /// </summary>
 public class ApiTests : GameTest
@@ -69,15 +69,6 @@ public class ApiTests : GameTest
         RunUntil(() => homework != null && access != null);
         Assert.Equal("S3", homework[0].game_topic);
         Assert.Equal(45, access.time);
-    }
-
-    [Fact]
-    public void IpLookUpGivesTheAddressTheServerSees()
-    {
-        string ip = null;
-        Singleton<Session>.I.StartCoroutine(SorobanUtility.GetIP(s => ip = s));
-        RunUntil(() => ip != null);
-        Assert.Equal("127.0.0.1", ip);
     }
 
     [Fact]

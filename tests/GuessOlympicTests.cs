@@ -46,9 +46,11 @@ public class GuessOlympicTests : HostTest
             Assert.NotEqual(last, next);
             last = next;
         }
-        // A single allowed digit can only give one number: the round goes on with it.
+        // A single allowed digit can only give one number: the round goes on with it. Each start makes a new game.
+        IGame first = DisplayController.I.ManualStarter.game;
         Do("wait 20", "press UIThemesManager.OnThemeChoosen 7");
         Assert.Equal(77, Rods(Do("press ManualStarter.OnStartButton")));
+        Assert.NotSame(first, DisplayController.I.ManualStarter.game);
         Assert.Equal(77, Rods(Do("set Answer 77", "key Return", "wait 0.5")));
     }
 

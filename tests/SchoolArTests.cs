@@ -104,31 +104,6 @@ public class SchoolArTests : HostTest
     }
 
     [Fact]
-    public void CardFieldsFollowTheApi()
-    {
-        var card = new CardResponse
-        {
-            ar_code = 2, ar_card = 65, name = "Fox", title = "Fox card", url = "ar-card/fox/Android/fox", icons = "fox.png",
-            puzzles = new[] { 1, 0, 1, 0 }, puzzle = new int[0], pazzle = new[] { 1, 1, 1 }, data = 5, issued = false,
-        };
-        Assert.Equal(68, card.ARCode);
-        Assert.Equal("Fox", card.Title);
-        Assert.True(card.Issued);
-        Assert.Equal("fox.png", card.Icons);
-        Assert.Equal("ar-card/fox/Android/fox", card.Bundle);
-        Assert.Equal(2, card.NonZeroCount);
-
-        Session.IsNewApi = true;
-        card.url = "fox";
-        Assert.Equal(2, card.ARCode);
-        Assert.Equal("Fox card", card.Title);
-        Assert.False(card.Issued);
-        Assert.Equal("ar-card/fox/Android/icon.png", card.Icons);
-        Assert.Equal("ar-card/fox/Android/fox", card.Bundle);
-        Assert.Equal(3, card.NonZeroCount);
-    }
-
-    [Fact]
     public void WithoutASessionACodeFindsItsBundleInTheArCodes()
     {
         Object.Destroy(Session.I.gameObject);

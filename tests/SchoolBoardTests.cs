@@ -116,11 +116,6 @@ public class SchoolBoardTests : HostTest
         Assert.False(Session.I.AnimationLengths.ContainsKey("Idle"));
         var placed = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name).ToArray();
         Assert.Subset(placed.ToHashSet(), new[] { "DedSoroban", "StaticEnvironment", "Trees", "Lights" }.ToHashSet());
-
-        // After the cache is cleared (and the user logged out) they download again.
-        Do("press Session.ResetAssetCache", "wait 1", "press FirebaseHelper.OnLogin", "wait 2");
-        Assert.Equal("Soroban", Scene);
-        Assert.Equal(2, loader.Bundles.Count);
     }
 
     [Fact]

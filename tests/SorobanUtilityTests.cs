@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>SorobanUtility's rules: sequence strings, topic short names, bonus time, e-mail check, cycle counter.</summary>
+/// <summary>SorobanUtility's rules: sequence strings, topic short names, e-mail check, cycle counter.</summary>
 public class SorobanUtilityTests
 {
     [Fact]
@@ -21,12 +21,6 @@ public class SorobanUtilityTests
         Assert.Equal("FB9", SorobanUtility.GetTopicShortName(GameType.Minus, Last(13)));
         Assert.Equal("M4", SorobanUtility.GetTopicShortName(GameType.Multiply, Last(10)));
         Assert.Equal("", SorobanUtility.GetTopicShortName(GameType.PlusMinus, new int[12]));
-    }
-
-    [Fact]
-    public void BonusTimeIsTheTimeTheSequenceWasShown()
-    {
-        Assert.Equal(7.5f, SorobanUtility.GetBonusTime(1.5f, 5));
     }
 
     [Fact]

@@ -13,6 +13,6 @@ public class StartTests : HostTest
         screen = Do("key Return");
         Assert.DoesNotContain("[Greetings]", screen);
         Assert.Contains("[UserType]", screen);
-        Assert.Contains("127.0.0.1", Output.ToString());
+        Assert.Equal("127.0.0.1", Session.I.myIP);
     }
 }
