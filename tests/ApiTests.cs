@@ -1,43 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Api;
 using Api.Types;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 
 /// <summary>
 /// New-API sign-in, the token, the unwrapping of replies and the feedback mail, against the
 /// server stand-in and its SMTP receiver.
 /// </summary>
-public class ApiTests : GameTest
+public class ApiTests : HostTest
 {
-    private readonly int smtpPort = FreePort();
-    private readonly WebApplication server;
-
-    public ApiTests()
-    {
-        server = ServerApp.Build("http://127.0.0.1:0", null, smtpPort);
-        server.StartAsync().Wait();
-        UnityWebRequest.ServerOverride = server.Urls.First();
-        Environment.SetEnvironmentVariable("GAME_SMTP", "127.0.0.1:" + smtpPort);
-        // A disabled Session does not start the app but runs the request coroutines.
-        new GameObject("Session", typeof(Session)).GetComponent<Session>().enabled = false;
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        UnityWebRequest.ServerOverride = Environment.GetEnvironmentVariable("GAME_SERVER");
-        Environment.SetEnvironmentVariable("GAME_SMTP", null);
-        server.StopAsync().Wait();
-    }
-
     [Fact]
     public void SignInGivesProfilesThenTheTokenLaterRequestsCarry()
     {
@@ -97,14 +71,5 @@ public class ApiTests : GameTest
             Thread.Sleep(10);
         }
         Assert.True(done());
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

@@ -19,8 +19,7 @@ public class GamesTests : HostTest
     /// <summary>Signs in, opens the school app and chooses the mode, then sets it up.</summary>
     void Choose(string mode, params string[] settings)
     {
-        Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", "set Login mia@school.test", "set Password mia123",
-            "press UIAuthorizationPanel.OnStartButton", "wait 1", "press FirebaseHelper.OnLogin", "wait 2", "click " + mode, "wait 1");
+        SignIn("mia", "wait 1", "press FirebaseHelper.OnLogin", "wait 2", "click " + mode, "wait 1");
         Do(settings);
     }
 

@@ -8,9 +8,7 @@ using Xunit;
 public class GuessOlympicTests : HostTest
 {
     /// <summary>A student with topic 30 signs in and puts off the homework due tomorrow for the standard games.</summary>
-    string SignedInGames() => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", "set Login pavel@school.test",
-        "set Password pavel123", "press UIAuthorizationPanel.OnStartButton", "wait 1", "press FirebaseHelper.OnLogin", "wait 2",
-        "press UIHomework.OnCancel", "wait 1");
+    string SignedInGames() => SignIn("pavel", "wait 1", "press FirebaseHelper.OnLogin", "wait 2", "press UIHomework.OnCancel", "wait 1");
 
     /// <summary>The number the abacus shows, while it shows one.</summary>
     static int Rods(string screen) => int.Parse(Regex.Match(screen, @"Rods: (\d+)").Groups[1].Value);

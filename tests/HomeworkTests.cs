@@ -7,9 +7,7 @@ using Xunit;
 public class HomeworkTests : HostTest
 {
     /// <summary>Signs in and opens the school app, which starts on the homework view of a student.</summary>
-    string Enter(string user) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn",
-        $"set Login {user}@school.test", $"set Password {user}123", "press UIAuthorizationPanel.OnStartButton",
-        "wait 1", "press FirebaseHelper.OnLogin", "wait 3");
+    string Enter(string user) => SignIn(user, "wait 1", "press FirebaseHelper.OnLogin", "wait 3");
 
     /// <summary>The sum of the last sequence the server sent.</summary>
     int Sum() => Regex.Matches(Output.ToString(), "\"sequence\":\\[([^\\]]*)\\]").Last().Groups[1].Value

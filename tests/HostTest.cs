@@ -26,7 +26,7 @@ public abstract class HostTest : GameTest
         Scenes.Start();
     }
 
-    static int FreePort()
+    protected static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -42,6 +42,14 @@ public abstract class HostTest : GameTest
             Shell.Run(command);
         return Shell.Screen();
     }
+
+    /// <summary>
+    /// Signs in from the greeting as name@school.test (or the whole login given) with the password name123, then runs
+    /// the further commands; returns what the screen shows.
+    /// </summary>
+    protected string SignIn(string name, params string[] then) => Do(new[] { "press UIGreetings.OnStartBtn",
+        "press UIUserTypePanel.OnSignIn", "set Login " + (name.Contains('@') ? name : name + "@school.test"),
+        "set Password " + name.Split('@')[0] + "123", "press UIAuthorizationPanel.OnStartButton" }.Concat(then).ToArray());
 
     public override void Dispose()
     {

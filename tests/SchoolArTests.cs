@@ -7,13 +7,10 @@ using Xunit;
 /// <summary>A24: the card gallery, the earned-cards list and a card's animation; A25: the hands demo in the AR scene.</summary>
 public class SchoolArTests : HostTest
 {
-    string SignIn(string login, string password) => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn",
-        "set Login " + login, "set Password " + password, "press UIAuthorizationPanel.OnStartButton");
-
     [Fact]
     public void GalleryPagesTheIssuedCardsThenTheWorldsAndLoadsACardsAnimation()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna");
         string screen = Do("press StartMenu.Gallery", "wait 1");
         Assert.Contains("Name: Owl", screen);
         Assert.Contains("Progress: 4/4", screen);
@@ -47,7 +44,7 @@ public class SchoolArTests : HostTest
     [Fact]
     public void EarnedCardsListEachCardOnceIssuedFirstWithItsProgress()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna");
         string screen = Do("press Session.LoadAR", "wait 1");
         Assert.Contains("Title: Owl\n  Done: done\n  Title: Fox\n  Locked: locked\n  Progress: 2/4\n", screen.Replace("\r", ""));
         Assert.Equal(2, Object.FindObjectsOfType<UICardItem>().Length);
@@ -56,7 +53,7 @@ public class SchoolArTests : HostTest
     [Fact]
     public void NewApiCardsAreTheIssuedAndProcessingOnesWithTheTeachersMark()
     {
-        SignIn("nora@school.test", "nora123");
+        SignIn("nora");
         string screen = Do("press StartMenu.Gallery", "wait 1");
         Assert.Contains("Name: Owl", screen);
         Assert.Contains("Name: Bear", Do("press ARCardsPanel.ChangeCard 1", "wait 1"));
@@ -68,7 +65,7 @@ public class SchoolArTests : HostTest
     [Fact]
     public void WorldCardCodesFindTheirBundleOnceTheCardIsEarned()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna");
         Do("press StartMenu.Gallery", "wait 1");
         var puzzles = Singleton<PuzzleManager>.I;
         Assert.Null(puzzles.GetCard(65));

@@ -10,9 +10,7 @@ using Xunit;
 public class SchoolBoardTests : HostTest
 {
     /// <summary>Signs in as the teacher of the two-profile account (standard games, topic 14, two digits) and enters the school app.</summary>
-    string EnterAsTeacher() => Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", "set Login lee@school.test",
-        "set Password lee123", "press UIAuthorizationPanel.OnStartButton", "toggle Profile(Clone)#1", "wait 1",
-        "press FirebaseHelper.OnLogin", "wait 2");
+    string EnterAsTeacher() => SignIn("lee", "toggle Profile(Clone)#1", "wait 1", "press FirebaseHelper.OnLogin", "wait 2");
 
     static string Scene => SceneManager.GetActiveScene().name;
 

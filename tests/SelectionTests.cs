@@ -11,11 +11,7 @@ public class SelectionTests : HostTest
         { "press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnGuest", "press FirebaseHelper.OnLogin", "wait 1" };
 
     /// <summary>Dan: a teacher (standard games, settings access) at topic 14.</summary>
-    static readonly string[] AsDan =
-    {
-        "press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", "set Login lee@school.test", "set Password lee123",
-        "press UIAuthorizationPanel.OnStartButton", "wait 1", "toggle Profile(Clone) on", "wait 1", "press FirebaseHelper.OnLogin", "wait 1",
-    };
+    string AsDan() => SignIn("lee", "wait 1", "toggle Profile(Clone) on", "wait 1", "press FirebaseHelper.OnLogin", "wait 1");
 
     static GameSettings Settings => DisplayController.I.gameSettings;
 
@@ -27,7 +23,7 @@ public class SelectionTests : HostTest
     [Fact]
     public void SignedInTheSchoolOpensOnTheStandardGamesLockedByTopic()
     {
-        string screen = Do(AsDan);
+        string screen = AsDan();
         Assert.Equal("Soroban", SceneManager.GetActiveScene().name);
         Assert.Contains("[gameTypePanel]", screen);
         Assert.Contains("UserName: Dan Lee", screen);
@@ -64,7 +60,7 @@ public class SelectionTests : HostTest
     [Fact]
     public void EachSettingChangesItsValueAndLabel()
     {
-        Do(AsDan);
+        AsDan();
         Do("click PlusMinus", "wait 1");
         string screen = Do("press GameSettings.OnCapacityPress 1", "press GameSettings.UpdateSpeed True", "press GameSettings.UpdateActions True",
             "press GameSettings.UpdateMultGameCount 1", "press UISorobanPanel.OnRepeat", "press Theme5:UIThemeBtn.OnClick",
@@ -121,7 +117,7 @@ public class SelectionTests : HostTest
     [Fact]
     public void SpeedStepsThroughTheTableThenByHundredths()
     {
-        Do(AsDan);
+        AsDan();
         Do("click PlusMinus", "wait 1");
         Assert.Contains("SpeedValue: 10", Do("press GameSettings.UpdateSpeed False"));
         Assert.Contains("SpeedValue: 0.3", Do(Repeat("press GameSettings.UpdateSpeed True", SorobanUtility.speedArray.Length - 1)));

@@ -9,10 +9,6 @@ using Xunit;
 /// </summary>
 public class SettingsTests : HostTest
 {
-    void SignIn(string email, string password) =>
-        Do("key Return", "press UIUserTypePanel.OnSignIn", "set Login " + email, "set Password " + password,
-            "press UIAuthorizationPanel.OnStartButton", "wait 1");
-
     [Fact]
     public void SettingsChangeAndSurviveARestartAndCloseOnAClickOutside()
     {
@@ -54,20 +50,21 @@ public class SettingsTests : HostTest
     }
 
     [Theory]
-    [InlineData("anna@school.test", "anna123", "Olympiad on Friday at 5 pm!")]
-    [InlineData("boris@school.test", "boris123", "No new messages")]
-    public void MessageButtonShowsThePushMessageOrNone(string email, string password, string text)
+    [InlineData("anna", "Olympiad on Friday at 5 pm!")]
+    [InlineData("boris", "No new messages")]
+    public void MessageButtonShowsThePushMessageOrNone(string user, string text)
     {
-        SignIn(email, password);
+        SignIn(user, "wait 1");
         Assert.Contains("MessagePanel]\n  Text: " + text, Do("press UIPublicPanel.ToggleMessage true"));
     }
 
     [Theory]
-    [InlineData("anna@school.test", "anna123", "north@franchise.test", "Anna Berg")]
-    [InlineData("boris@school.test", "boris123", "feedback@abacus-school.example", "Boris Vent")]
-    public void FeedbackIsCheckedThenMailedToTheFranchiseOrTheDefaultAddress(string email, string password, string to, string name)
+    [InlineData("anna", "north@franchise.test", "Anna Berg")]
+    [InlineData("boris", "feedback@abacus-school.example", "Boris Vent")]
+    public void FeedbackIsCheckedThenMailedToTheFranchiseOrTheDefaultAddress(string user, string to, string name)
     {
-        SignIn(email, password);
+        string email = user + "@school.test";
+        SignIn(user, "wait 1");
         Do("press UIPrimeController.FeedbackToggle true");
         Assert.DoesNotContain("[Popup]", Do("press UIFeedbackPanel.Send"));
         Assert.Contains("Message: Please enter a valid e-mail address", Do("set Message Thanks!", "set Email me@", "press UIFeedbackPanel.Send"));

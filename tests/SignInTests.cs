@@ -8,13 +8,10 @@ public class SignInTests : HostTest
 {
     static readonly string[] ToSignIn = { "press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn" };
 
-    string SignIn(string login, string password) => Do(ToSignIn[0], ToSignIn[1], "set Login " + login, "set Password " + password,
-        "press UIAuthorizationPanel.OnStartButton");
-
     [Fact]
     public void OldApiSignInAppliesTheProfileAndFillsTheCredentialsNextTime()
     {
-        string screen = SignIn("anna@school.test", "anna123");
+        string screen = SignIn("anna");
         Assert.Contains("[StartMenu]", screen);
         Assert.Contains("Nickname: Anna Berg", screen);
         var session = Session.I;
@@ -35,7 +32,8 @@ public class SignInTests : HostTest
     [Fact]
     public void MalformedEmailAndWrongPasswordShowTheirMessages()
     {
-        string screen = SignIn("anna-school.test", "anna123");
+        string screen = Do(ToSignIn[0], ToSignIn[1], "set Login anna-school.test", "set Password anna123",
+            "press UIAuthorizationPanel.OnStartButton");
         Assert.Contains("[Confirm]", screen);
         Assert.Contains("Message: Wrong login or password", screen);
 
@@ -49,7 +47,7 @@ public class SignInTests : HostTest
     [Fact]
     public void NewApiSignInUsesTheIssuedTokenForLaterRequests()
     {
-        string screen = SignIn("nora@school.test", "nora123");
+        string screen = SignIn("nora");
         Assert.Contains("Nickname: Nora Lind", screen);
         Assert.True(Session.IsNewApi);
         Assert.NotEmpty(ApiHelper.token);
@@ -77,7 +75,7 @@ public class SignInTests : HostTest
     [Fact]
     public void ABlockedProfileShowsBlockStatusAndReturnsToTheUserType()
     {
-        string screen = SignIn("lee@school.test", "lee123");
+        string screen = SignIn("lee");
         Assert.Contains("Profile(Clone): ( ) Dan Lee", screen);
         Assert.Contains("Profile(Clone): ( ) Eva Lee", screen);
 
@@ -91,7 +89,7 @@ public class SignInTests : HostTest
     [Fact]
     public void LoggingOutAndQuittingTheSignInResetTheSessionToTheUserType()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna");
         string screen = Do("press StartMenu.Exit");
         Assert.Contains("[UserType]", screen);
         Assert.DoesNotContain("[StartMenu]", screen);

@@ -19,14 +19,10 @@ public class StatsTests : HostTest
         base.Dispose();
     }
 
-    void SignIn(string email, string password) =>
-        Do("key Return", "press UIUserTypePanel.OnSignIn", "set Login " + email, "set Password " + password,
-            "press UIAuthorizationPanel.OnStartButton", "wait 1");
-
     [Fact]
     public void WeekShowsARowPerDayTotalsInTheChartAndTheDayView()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna", "wait 1");
         Singleton<DBManager>.I.InsertGuessNumberScore("1,2", 2, 4, 1, 60f, 1f);
 
         string screen = Do("press UIPrimeController.GoSorobanStatPanel true", "wait 1");
@@ -52,7 +48,7 @@ public class StatsTests : HostTest
     [Fact]
     public void NewApiUserWithoutResultsGetsAnEmptyListAndNoChart()
     {
-        SignIn("nora@school.test", "nora123");
+        SignIn("nora", "wait 1");
         string screen = Do("press UIPrimeController.GoSorobanStatPanel true", "wait 1", "press UIStatPanel.OnPieChart");
         Assert.Contains("За всё время: 0", Output.ToString());
         Assert.DoesNotContain("Date: ", screen);
@@ -62,7 +58,7 @@ public class StatsTests : HostTest
     [Fact]
     public void AutoHomeworkAnswersAreCountedByDayAndSpeedForTheDayView()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna", "wait 1");
         var stat = UnityEngine.Object.FindObjectOfType<NewDataStat>();
         stat.GetData("Anna", 1, 0, 2, 1.4f);
         stat.SetSaveKey(true, true);
@@ -78,7 +74,7 @@ public class StatsTests : HostTest
     [Fact]
     public void GuessNumberRowsAreReadForTheWeekAndPurgedAfterFourteenDays()
     {
-        SignIn("anna@school.test", "anna123");
+        SignIn("anna", "wait 1");
         var db = Singleton<DBManager>.I;
         db.InsertGuessNumberScore("3", 1, 2, 0, 20f, 1f);
         foreach (int days in new[] { 8, 13, 15 })

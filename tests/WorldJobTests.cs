@@ -14,16 +14,8 @@ using Xunit;
 /// </summary>
 public class WorldJobTests : HostTest
 {
-    string SignIn(string login = "anna@school.test", string password = "anna123") =>
-        Do("press UIGreetings.OnStartBtn", "press UIUserTypePanel.OnSignIn", "set Login " + login, "set Password " + password,
-            "press UIAuthorizationPanel.OnStartButton", "wait 1");
-
     /// <summary>Signs in and plays: the first level's story, then the level.</summary>
-    string Play(string login = "anna@school.test", string password = "anna123")
-    {
-        SignIn(login, password);
-        return Do("press StartMenu.OnPlay", "wait 6");
-    }
+    string Play(string user = "anna") => SignIn(user, "wait 1", "press StartMenu.OnPlay", "wait 6");
 
     static string[] Collect(int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => "trigger Bead" + i + " Player").ToArray();
 
@@ -57,7 +49,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void W1StartMenuShowsThePlayerTheLevelsWithTheirLocksTheMissionAndExits()
     {
-        string screen = SignIn();
+        string screen = SignIn("anna", "wait 1");
         Assert.Contains("Nickname: Anna Berg", screen);
         Assert.True(File.Exists(SaveManager.currentSave.file));
 
@@ -76,7 +68,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void W2WorldSettingsChangeAndAreSaved()
     {
-        SignIn();
+        SignIn("anna", "wait 1");
         string screen = Do("press StartMenu.Settings", "press SettingsPanel.OpenTab 0", "toggle MusicOn off", "press SettingsPanel.AddVolume -1",
             "press SettingsPanel.Apply", "press SettingsPanel.OpenTab 1", "toggle InvertY on", "press SettingsPanel.Apply",
             "press SettingsPanel.OpenTab 2", "press SettingsPanel.VSyncChange 1", "pick Quality 1", "press SettingsPanel.LanguageChange 1");
@@ -98,7 +90,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void W3PlayShowsTheStoryThenTheLevelWhosePauseMenuResumesRestartsAndExitsKeepingProgress()
     {
-        SignIn();
+        SignIn("anna", "wait 1");
         Assert.Contains("Text: The story of Egypt", Do("press StartMenu.OnPlay", "wait 1"));
         string screen = Do("wait 5");
         Assert.Contains("Count: 0 / 1", screen);
@@ -234,7 +226,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void W9BulletsChangeInTheMountainsAndThePotionShrinksAndGrowsInTheDungeon()
     {
-        SignIn();
+        SignIn("anna", "wait 1");
         SaveManager.currentSave.lastWorldIndex = 2;
         string screen = Do("press TabPanel.SetTabActive 0", "wait 0.1", "press Level(Clone)#3:LevelItemView.Play", "wait 6");
         Assert.Contains("Bullet: <Bullet>", screen);
@@ -285,7 +277,7 @@ public class WorldJobTests : HostTest
         Assert.DoesNotContain("AddBeads", screen);
         Do("button Debug", "button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5", "press StartMenu.Exit", "wait 0.5");
 
-        Play("tester@test.example", "tester123");
+        Play("tester@test.example");
         Do("button Debug", "press DebugPanel.Save");
         Do(Collect(1, 5));
         Assert.Contains("Count: 0 / 1", Do("press DebugPanel.Load"));
@@ -320,7 +312,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void A28DailyPlayTimeWarnsThenEndsPlayUntilTomorrow()
     {
-        string screen = Play("boris@school.test", "boris123");
+        string screen = Play("boris");
         Assert.Contains("Text: 59 seconds of play time left", screen);
         screen = Do("wait 60");
         Assert.Contains("Message: Your play time for today (1 min) is over. Come back tomorrow!", screen);
@@ -338,7 +330,7 @@ public class WorldJobTests : HostTest
     [Fact]
     public void A28TestersPlayOnPastTheLimit()
     {
-        Play("tester@test.example", "tester123");
+        Play("tester@test.example");
         Assert.Contains("[Confirm]", Do("wait 60"));
         string screen = Do("press ConfirmPanel.Yes");
         Assert.Contains("[GamePanel]", screen);
