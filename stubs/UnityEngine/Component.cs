@@ -18,19 +18,11 @@ namespace UnityEngine
         internal override void SetName(string value) { if (go != null) go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public bool CompareTag(string value) => go.CompareTag(value);
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in go.components.ToArray())
-                Engine.Send(c, methodName, value);
-        }
     }
 
     public class Behaviour : Component

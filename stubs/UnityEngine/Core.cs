@@ -39,15 +39,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Log(LogType.Log, message?.ToString());
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Engine.Log(LogType.Warning, message?.ToString());
         public static void LogError(object message) => Engine.Log(LogType.Error, message?.ToString());
         public static void LogException(Exception exception) => Engine.Log(LogType.Exception, exception?.ToString());
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
     public enum SystemLanguage
     {
@@ -99,11 +97,6 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-    }
-
     public static class QualitySettings
     {
         static int level = 2;
@@ -117,7 +110,7 @@ namespace UnityEngine
         public static string deviceModel => "Host";
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -180,9 +173,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public readonly Type m_Type0, m_Type1;
+        public readonly Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -190,7 +182,6 @@ namespace UnityEngine
 
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 }

@@ -38,8 +38,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -55,20 +53,6 @@ namespace UnityEngine
         public override bool keepWaiting => Time.unscaledTime < until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     /// <summary>An operation that finishes later; the frame loop polls it once per frame.</summary>
     public class AsyncOperation : YieldInstruction
     {
@@ -77,7 +61,6 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
         public virtual bool isDone => finished;
-        public virtual float progress => finished ? 1f : 0f;
 
         /// <summary>Called by the frame loop while a coroutine waits on it; work that runs elsewhere ends here.</summary>
         internal virtual void Poll() { }

@@ -145,8 +145,6 @@ namespace UnityEngine
         /// <summary>The game's Resources folder, copied beside the program.</summary>
         public static string Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static Object Load(string path) => Load<Object>(path);
-
         public static T Load<T>(string path) where T : Object
         {
             string file = FindFile(path);

@@ -17,7 +17,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         public GameObject(string name, params Type[] components)
@@ -78,9 +77,8 @@ namespace UnityEngine
                 return transform;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1 })
-                    if (needed != null && GetComponent(needed) == null)
-                        AddComponent(needed);
+                if (GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type);
             Attach(c);
             Engine.ComponentAdded(c);
@@ -89,7 +87,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -128,10 +125,5 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string value) =>
             Engine.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == value);
-
-        public static GameObject FindWithTag(string value) => FindGameObjectWithTag(value);
-
-        public static GameObject[] FindGameObjectsWithTag(string value) =>
-            Engine.SceneObjects().Where(go => go.activeInHierarchy && go.tag == value).ToArray();
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal virtual string GetName() => objectName;
         internal virtual void SetName(string value) => objectName = value ?? string.Empty;
 
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override string ToString() => name + " (" + GetType().Name + ")";
@@ -54,9 +53,7 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => Find(typeof(T), includeInactive).Cast<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => Find(type, false).FirstOrDefault();
 
         static IEnumerable<Object> Find(Type type, bool includeInactive)
         {
@@ -75,10 +72,6 @@ namespace UnityEngine
                     yield return so;
         }
     }
-
-    /// <summary>Unity's HideFlags, kept as data.</summary>
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
     public class ScriptableObject : Object
     {
@@ -107,6 +100,5 @@ namespace UnityEngine
         public TextAsset(byte[] bytes) { data = bytes; }
 
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material(Shader shader) { name = shader?.name; }
-        public Material(Material source) { name = source?.name; }
     }
 
     public class Renderer : Component
@@ -55,7 +54,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class RenderTexture : Texture
     {

@@ -25,12 +25,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; }
         public bool isLoaded => handle != 0 && SceneManager.loaded.Contains(this);
         public bool IsValid() => handle != 0;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return Engine.SceneObjects().Where(go => go.transform.parent == null && go.sceneHandle == h).ToArray();
-        }
     }
 
     public static class SceneManager
@@ -55,7 +49,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name) => loaded.LastOrDefault(s => s.name == name);
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(builders[sceneBuildIndex].Key);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {

@@ -79,7 +79,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
@@ -89,21 +88,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-
-        public void Translate(Vector3 translation) => localPosition += translation;
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero)
-                rotation = Quaternion.LookRotation(dir);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position);
-
-        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
@@ -116,14 +100,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentField)
-                if (t == other)
-                    return true;
-            return false;
-        }
-
         /// <summary>Finds a descendant by name or by a "a/b/c" path of names.</summary>
         public Transform Find(string path)
         {
@@ -135,12 +111,6 @@ namespace UnityEngine
                     return null;
             }
             return current;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-                child.SetParent(null);
         }
     }
 
