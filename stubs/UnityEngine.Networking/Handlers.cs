@@ -38,8 +38,6 @@ namespace UnityEngine.Networking
             base.Receive(body);
             texture = body.Length == 0 ? null : Texture2D.FromPng(name, body);
         }
-
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
 
     public sealed class DownloadHandlerAssetBundle : DownloadHandler

@@ -146,7 +146,6 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = string.Empty;
         public ContentType contentType;
         public int characterLimit;
-        public bool readOnly;
         public Text textComponent;
         public Graphic placeholder;
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
