@@ -26,7 +26,7 @@ public static class ServerApp
     {
         seedPath = Path.GetFullPath(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
         var s = new Store(seedPath);
-        var builder = WebApplication.CreateSlimBuilder();
+        var builder = WebApplication.CreateSlimBuilder(["--hostBuilder:reloadConfigOnChange=false"]);
         builder.WebHost.UseUrls(url);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         if (smtpPort > 0) builder.Services.AddHostedService(_ => new SmtpReceiver(smtpPort, s));
