@@ -20,14 +20,12 @@ namespace UnityEngine.EventSystems
         /// <summary>The EventSystem enabled last.</summary>
         public static EventSystem current => enabledSystems.Count == 0 ? null : enabledSystems[enabledSystems.Count - 1];
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
         static IEnumerable<GameObject> Hits => PointerHits.Where(go => go != null && go.activeInHierarchy && go.GetComponent<Collider>()?.enabled != false);
 
         protected virtual void OnEnable() => enabledSystems.Add(this);
         protected virtual void OnDisable() => enabledSystems.Remove(this);
 
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+        public void SetSelectedGameObject(GameObject selected) { }
 
         /// <summary>Fills the results with the active objects of PointerHits whose collider (if any) is enabled, in their order.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)

@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: lookups through the owner GameObject,
 // enabling, coroutines and Invoke. Part of the engine stand-in (see README); not Unity's code.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
