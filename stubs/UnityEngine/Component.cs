@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: lookups through the owner GameObject,
 // enabling, coroutines and Invoke. Part of the engine stand-in (see README); not Unity's code.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,19 +16,11 @@ namespace UnityEngine
         internal override void SetName(string value) { if (go != null) go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public bool CompareTag(string value) => go.CompareTag(value);
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in go.components.ToArray())
-                Engine.Send(c, methodName, value);
-        }
     }
 
     public class Behaviour : Component
