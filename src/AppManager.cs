@@ -208,9 +208,7 @@ public class AppManager : Singleton<AppManager>
     {
         // As GameManager.Exit before it leaves: out of the pause, with the time played today kept.
         Singleton<GameManager>.I.SetPause(false);
-        Saves.SaveManager.currentSave.today = Singleton<Timer>.I.GetToday();
-        Saves.SaveManager.currentSave.gameTime = Singleton<Timer>.I.timer;
-        Saves.SaveManager.currentSave.Save();
+        Singleton<GameManager>.I.SaveTime();
         Singleton<FirebaseHelper>.I.OnLogin();
     }
 

@@ -114,6 +114,12 @@ public class GameManager : Singleton<GameManager>
         level.totalKillEnemy = settings.totalKillEnemy;
         level.countChest = Singleton<LevelManager>.I.numChest;
         level.showMapChest = Singleton<MapManager>.I.showMapChest;
+        SaveTime();
+    }
+
+    /// <summary>Writes the time played today into the save and stores it.</summary>
+    public void SaveTime()
+    {
         SaveManager.currentSave.today = Singleton<Timer>.I.GetToday();
         SaveManager.currentSave.gameTime = Singleton<Timer>.I.timer;
         SaveManager.currentSave.Save();
