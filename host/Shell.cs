@@ -18,6 +18,8 @@ public class Shell : IDisposable
 {
     readonly TextWriter output;
     readonly Action<LogType, string> print;
+    /// <summary>What `point` put under the pointer, front first.</summary>
+    readonly List<GameObject> pointed = new List<GameObject>();
 
     public Shell(TextWriter output)
     {
@@ -35,7 +37,10 @@ public class Shell : IDisposable
   slide Object value                   move the slider on Object
   pick Object index                    choose an option of the dropdown on Object
   key KeyCode                          press a key (Return, KeypadEnter, E)
-  click Object                         tap a 3-D object or a UI element (a button fires its click listeners)
+  click Object                         tap a 3-D object or a UI element (a button fires its click listeners, a
+                                       touch area its pointer-down and -up handlers); pointed objects lie behind it
+  point [Object...]                    put objects under the pointer (UI and physics, front first) for the commands
+                                       that follow (a drag's presses, a tap on a touch area); alone it clears
   mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
   trigger Object Other                 Other enters the trigger on Object
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
@@ -63,6 +68,7 @@ Object#2 is the second active object of that name (clones share one).";
                 case "pick": Get<Dropdown>(words[1]).value = int.Parse(words[2]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
                 case "click": Click(Find(words[1])); break;
+                case "point": Point(words.Skip(1).Select(Find).ToList()); break;
                 case "mouse": Send(Find(words[1]), words[2]); break;
                 case "trigger": Send(Find(words[1]), "OnTriggerEnter", Find(words[2]).GetComponent<Collider>()); break;
                 case "button": SimpleInput.PressButton(words[1]); break;
@@ -197,22 +203,31 @@ Object#2 is the second active object of that name (clones share one).";
             (go.GetComponent<InputField>() ?? throw new InvalidOperationException(go.name + " has no input field")).text = text;
     }
 
-    /// <summary>A tap: the object is under the pointer (UI raycast and physics) while the button goes down and up; a
-    /// UI button fires its click.</summary>
-    static void Click(GameObject go)
+    /// <summary>A tap: the object is under the pointer (UI raycast and physics), the pointed objects behind it, while
+    /// the button goes down and up; a UI button fires its click, a touch area (EventTrigger) its pointer handlers.</summary>
+    void Click(GameObject go)
     {
-        EventSystem.PointerHits.Clear();
-        EventSystem.PointerHits.Add(go);
-        Physics.PointerHits.Clear();
-        if (go.GetComponent<Collider>() is Collider c)
-            Physics.PointerHits.Add(c);
+        Point(pointed.Prepend(go).ToList());
         Input.PressMouseButton();
+        var pointer = new PointerEventData(EventSystem.current);
+        Send(go, "OnPointerDown", pointer);
         Engine.Step();
         if (go.GetComponent<Button>() is Button button && button.IsInteractable())
             button.onClick.Invoke();
+        Send(go, "OnPointerUp", pointer);
         Engine.Step();
+        Point(pointed.Skip(1).ToList());
+    }
+
+    /// <summary>These objects, front first, are what the UI raycast and the physics raycast find under the pointer.</summary>
+    void Point(List<GameObject> objects)
+    {
+        pointed.Clear();
+        pointed.AddRange(objects);
         EventSystem.PointerHits.Clear();
+        EventSystem.PointerHits.AddRange(objects);
         Physics.PointerHits.Clear();
+        Physics.PointerHits.AddRange(objects.Select(o => o.GetComponent<Collider>()).Where(c => c != null));
     }
 
     static void Send(GameObject go, string message, params object[] args)

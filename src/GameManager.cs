@@ -143,7 +143,8 @@ public class GameManager : Singleton<GameManager>
             bead.gameObject.SetActive(!collected);
             parts += collected ? 1 : 0;
         }
-        settings.AllBeads = parts / settings.needParts;
+        // Each opened chest took needBeads of the beads the parts made.
+        settings.AllBeads = Mathf.Max(0, parts / settings.needParts - level.countChest * settings.needBeads);
         settings.currentParts = parts % settings.needParts;
         settings.totalBeads = level.totalBeads;
         settings.totalKillEnemy = level.totalKillEnemy;

@@ -19,7 +19,7 @@ public class WorldJobTests : HostTest
 
     static string[] Collect(int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => "trigger Bead" + i + " Player").ToArray();
 
-    /// <summary>Taps the lock's beads until it shows the number: each column down to nought, then its top and bottom beads.</summary>
+    /// <summary>Taps the lock's beads (through its touch area) until it shows the number: each column down to nought, then its top and bottom beads.</summary>
     string SetLock(int number)
     {
         string digits = number.ToString().PadLeft(6, '0');
@@ -29,15 +29,15 @@ public class WorldJobTests : HostTest
             if (digit == target)
                 continue;
             if (digit >= 5)
-                Do("press C" + c + "B0:AbacusKnuckle.OnClick");
+                Do("point C" + c + "B0", "click Touch");
             if (digit % 5 > 0)
-                Do("press C" + c + "B3:AbacusKnuckle.OnClick");
+                Do("point C" + c + "B3", "click Touch");
             if (target >= 5)
-                Do("press C" + c + "B0:AbacusKnuckle.OnClick");
+                Do("point C" + c + "B0", "click Touch");
             if (target % 5 > 0)
-                Do("press C" + c + "B" + (target % 5 + 2) + ":AbacusKnuckle.OnClick");
+                Do("point C" + c + "B" + (target % 5 + 2), "click Touch");
         }
-        return Do("wait 0.6");
+        return Do("point", "wait 0.6");
     }
 
     string Shown(string obj, string member)
@@ -141,17 +141,18 @@ public class WorldJobTests : HostTest
 
         Assert.Contains("[ChestPanel]", SetLock(answer + 100000));
         // The first column's top bead dragged (under the pointer, over the lock's plane) goes to the bar: 1 becomes 6.
-        Physics.PointerHits.AddRange(new[] { GameObject.Find("C1B0").GetComponent<Collider>(), GameObject.Find("LockPlane").GetComponent<Collider>() });
-        Do("press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1");
-        Physics.PointerHits.Clear();
-        Do("wait 1");
+        Do("point C1B0 LockPlane", "press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1", "point", "wait 1");
         Assert.Equal(answer + 600000, LockController.Current.currentNumber);
+        // A drag that grabs nothing leaves the lock in drag mode; the taps that follow still set the right digits.
+        Do("press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1", "wait 1");
         screen = SetLock(answer);
         Assert.Contains("[TreasuresPanel]", screen);
         Assert.DoesNotContain("[ChestPanel]", screen);
         Assert.Contains("Count: 0 / 1", screen);
         Assert.Single(CardsManager.I.playerCards[0], open => open);
         Assert.True(GameObject.Find("Chest2") != null);
+        // The bead spent on the opened chest stays spent when the level is played again.
+        Assert.Contains("Count: 0 / 1", Do("button Menu", "press MenuPanel.Exit", "press ConfirmPanel.Yes", "wait 0.5", "press StartMenu.OnPlay", "wait 6"));
     }
 
     [Fact]

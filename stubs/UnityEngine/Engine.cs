@@ -114,6 +114,7 @@ namespace UnityEngine
             AssetBundle.UnloadAllAssetBundles(false);
             DG.Tweening.DOTween.Clear();
             EventSystems.EventSystem.PointerHits.Clear();
+            Physics.PointerHits.Clear();
         }
 
         /// <summary>Sends OnApplicationQuit and saves the prefs, as the player does when it closes.</summary>
