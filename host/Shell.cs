@@ -18,8 +18,6 @@ public class Shell : IDisposable
 {
     readonly TextWriter output;
     readonly Action<LogType, string> print;
-    /// <summary>What `point` put under the pointer, front first.</summary>
-    readonly List<GameObject> pointed = new List<GameObject>();
 
     public Shell(TextWriter output)
     {
@@ -205,9 +203,10 @@ Object#2 is the second active object of that name (clones share one).";
 
     /// <summary>A tap: the object is under the pointer (UI raycast and physics), the pointed objects behind it, while
     /// the button goes down and up; a UI button fires its click, a touch area (EventTrigger) its pointer handlers.</summary>
-    void Click(GameObject go)
+    static void Click(GameObject go)
     {
-        Point(pointed.Prepend(go).ToList());
+        List<GameObject> behind = EventSystem.PointerHits.ToList();
+        Point(behind.Prepend(go).ToList());
         Input.PressMouseButton();
         var pointer = new PointerEventData(EventSystem.current);
         Send(go, "OnPointerDown", pointer);
@@ -216,14 +215,12 @@ Object#2 is the second active object of that name (clones share one).";
             button.onClick.Invoke();
         Send(go, "OnPointerUp", pointer);
         Engine.Step();
-        Point(pointed.Skip(1).ToList());
+        Point(behind);
     }
 
     /// <summary>These objects, front first, are what the UI raycast and the physics raycast find under the pointer.</summary>
-    void Point(List<GameObject> objects)
+    static void Point(List<GameObject> objects)
     {
-        pointed.Clear();
-        pointed.AddRange(objects);
         EventSystem.PointerHits.Clear();
         EventSystem.PointerHits.AddRange(objects);
         Physics.PointerHits.Clear();
