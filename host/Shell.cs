@@ -38,7 +38,8 @@ public class Shell : IDisposable
   click Object                         tap a 3-D object or a UI element (a button fires its click listeners, a
                                        touch area its pointer-down and -up handlers); pointed objects lie behind it
   point [Object...]                    put objects under the pointer (UI and physics, front first) for the commands
-                                       that follow (a drag's presses, a tap on a touch area); alone it clears
+                                       that follow (a drag's presses, a tap on a touch area); the pointer goes where
+                                       the first shows on its camera, and each press's x,y moves it; alone it clears
   mouse Object Message                 send a mouse message (OnMouseDown, OnMouseOver, OnMouseExit)
   trigger Object Other                 Other enters the trigger on Object
   button Name                          press an on-screen button (Menu, Debug, Map, Fire1, Potion)
@@ -66,7 +67,7 @@ Object#2 is the second active object of that name (clones share one).";
                 case "pick": Get<Dropdown>(words[1]).value = int.Parse(words[2]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
                 case "click": Click(Find(words[1])); break;
-                case "point": Point(words.Skip(1).Select(Find).ToList()); break;
+                case "point": Aim(words.Skip(1).Select(Find).ToList()); break;
                 case "mouse": Send(Find(words[1]), words[2]); break;
                 case "trigger": Send(Find(words[1]), "OnTriggerEnter", Find(words[2]).GetComponent<Collider>()); break;
                 case "button": SimpleInput.PressButton(words[1]); break;
@@ -142,7 +143,9 @@ Object#2 is the second active object of that name (clones share one).";
         if (typeof(BaseEventData).IsAssignableFrom(type))
         {
             float[] v = value.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-            return new PointerEventData(EventSystem.current) { delta = new Vector2(v[0], v[1]), scrollDelta = new Vector2(v[0], v[1]) };
+            var delta = new Vector2(v[0], v[1]);
+            pointer += delta;
+            return new PointerEventData(EventSystem.current) { position = pointer, delta = delta, scrollDelta = delta };
         }
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
@@ -216,6 +219,22 @@ Object#2 is the second active object of that name (clones share one).";
         Send(go, "OnPointerUp", pointer);
         Engine.Step();
         Point(behind);
+    }
+
+    /// <summary>The pointer's place on the screen: set by `point`, moved by each typed press's x,y.</summary>
+    static Vector2 pointer;
+
+    /// <summary>The `point` command: the objects go under the pointer, and the pointer goes where the first one shows on
+    /// the nearest camera above it in the hierarchy (for a lock's bead, the lock's camera).</summary>
+    static void Aim(List<GameObject> objects)
+    {
+        Point(objects);
+        for (Transform t = objects.FirstOrDefault()?.transform; t != null; t = t.parent)
+            if (t.GetComponentInChildren<Camera>() is Camera camera)
+            {
+                pointer = camera.WorldToScreenPoint(objects[0].transform.position);
+                return;
+            }
     }
 
     /// <summary>These objects, front first, are what the UI raycast and the physics raycast find under the pointer.</summary>

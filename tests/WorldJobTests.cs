@@ -19,6 +19,10 @@ public class WorldJobTests : HostTest
 
     static string[] Collect(int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => "trigger Bead" + i + " Player").ToArray();
 
+    /// <summary>Drags a lock's bead by dy pixels a move: the pointer starts on it, the first move grabs it, the second moves it.</summary>
+    static string[] Drag(string bead, int dy) => new[] { "point " + bead + " LockPlane", "press Touch:AbacusNew.OnBeginDrag 0," + dy,
+        "press Touch:AbacusNew.OnDrag 0," + dy, "press Touch:AbacusNew.OnDrag 0," + dy, "press Touch:AbacusNew.OnEndDrag 0,0", "point", "wait 1" };
+
     /// <summary>Taps the lock's beads (through its touch area) until it shows the number: each column down to nought, then its top and bottom beads.</summary>
     string SetLock(int number)
     {
@@ -140,9 +144,12 @@ public class WorldJobTests : HostTest
         int answer = LockController.Current.correctAnswer;
 
         Assert.Contains("[ChestPanel]", SetLock(answer + 100000));
-        // The first column's top bead dragged (under the pointer, over the lock's plane) goes to the bar: 1 becomes 6.
-        Do("point C1B0 LockPlane", "press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1", "point", "wait 1");
+        // The first column's top bead dragged up (under the pointer, over the lock's plane) goes to the bar: 1 becomes 6;
+        // dragged down it leaves it again.
+        Do(Drag("C1B0", 60));
         Assert.Equal(answer + 600000, LockController.Current.currentNumber);
+        Do(Drag("C1B0", -60));
+        Assert.Equal(answer + 100000, LockController.Current.currentNumber);
         // A drag that grabs nothing leaves the lock in drag mode; the taps that follow still set the right digits.
         Do("press Touch:AbacusNew.OnBeginDrag 0,1", "press Touch:AbacusNew.OnDrag 0,1", "press Touch:AbacusNew.OnEndDrag 0,1", "wait 1");
         screen = SetLock(answer);

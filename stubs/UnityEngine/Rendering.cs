@@ -27,6 +27,14 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 pos) =>
             new Ray(transform.position + transform.rotation * pos * (2 * orthographicSize / Screen.height), transform.forward);
 
+        /// <summary>Where a point shows on the screen, the inverse of ScreenPointToRay; z is its depth in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float pixel = 2 * orthographicSize / Screen.height;
+            return new Vector3(local.x / pixel, local.y / pixel, local.z);
+        }
+
         public void Render() { }
     }
 
