@@ -211,12 +211,12 @@ Object#2 is the second active object of that name (clones share one).";
         List<GameObject> behind = EventSystem.PointerHits.ToList();
         Point(behind.Prepend(go).ToList());
         Input.PressMouseButton();
-        var pointer = new PointerEventData(EventSystem.current);
-        Send(go, "OnPointerDown", pointer);
+        var tap = new PointerEventData(EventSystem.current);
+        Send(go, "OnPointerDown", tap);
         Engine.Step();
         if (go.GetComponent<Button>() is Button button && button.IsInteractable())
             button.onClick.Invoke();
-        Send(go, "OnPointerUp", pointer);
+        Send(go, "OnPointerUp", tap);
         Engine.Step();
         Point(behind);
     }

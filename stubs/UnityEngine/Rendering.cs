@@ -25,15 +25,17 @@ namespace UnityEngine
         /// (2 × orthographicSize for the screen's height) along the forward axis (Physics answers from the host).
         /// </summary>
         public Ray ScreenPointToRay(Vector3 pos) =>
-            new Ray(transform.position + transform.rotation * pos * (2 * orthographicSize / Screen.height), transform.forward);
+            new Ray(transform.position + transform.rotation * pos * Pixel, transform.forward);
 
         /// <summary>Where a point shows on the screen, the inverse of ScreenPointToRay; z is its depth in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float pixel = 2 * orthographicSize / Screen.height;
-            return new Vector3(local.x / pixel, local.y / pixel, local.z);
+            return new Vector3(local.x / Pixel, local.y / Pixel, local.z);
         }
+
+        /// <summary>A pixel's size in the world: the screen's height spans 2 × orthographicSize.</summary>
+        float Pixel => 2 * orthographicSize / Screen.height;
 
         public void Render() { }
     }
