@@ -29,10 +29,10 @@ public class PopupController : Singleton<PopupController>
     public void Show(string text, float showTime = 1.5f, PopupType warningType = PopupType.Default, Action callback = null, string[] buttons = null, Action[] buttonsCallback = null)
     {
         skipAllMessage = false;
-        messageQueue.Enqueue(new PopupItem(text, showTime, warningType, buttons, buttonsCallback));
+        messageQueue.Enqueue(new PopupItem(text, showTime, warningType, buttons, buttonsCallback) { callback = callback });
 
 		if (currentWarningCrt == null)
-			currentWarningCrt = StartCoroutine(ShowWarningQueue(callback));
+			currentWarningCrt = StartCoroutine(ShowWarningQueue());
 	}
 
     public void SkipMessage()
@@ -51,7 +51,7 @@ public class PopupController : Singleton<PopupController>
 	//								ПРИВАТНЫЕ МЕТОДЫ
 	//
 	//---------------------------------------------------------------------------------------------------------------------------------------
-	IEnumerator ShowWarningQueue(Action callback)
+	IEnumerator ShowWarningQueue()
 	{
 		while (messageQueue.Count > 0)
 		{
@@ -89,7 +89,7 @@ public class PopupController : Singleton<PopupController>
 
 			warningPanels[id].ChangeTransparency(0);
 			warningPanels[id].SetActive(false);
-			callback?.Invoke();
+			current.callback?.Invoke();
 		}
 
 		currentWarningCrt = null;

@@ -7,6 +7,7 @@ public struct PopupItem
     public string text;
     public string[] buttons;
     public System.Action[] buttonsCallback;
+    public System.Action callback;
 
     /// <summary>
     /// The arrays are stored as given, so later changes by the caller show through.

@@ -17,6 +17,12 @@ public class InteractionTests : HostTest
         Assert.InRange(fade.alpha, 0.01f, 0.99f);
         Assert.Contains("Message: Your message has been sent", Do("wait 0.5"));
         Assert.DoesNotContain("[Popup]", Do("wait 2"));
+
+        string done = "";
+        PopupController.I.Show("first", 0.5f, callback: () => done += "1");
+        PopupController.I.Show("second", 0.5f, callback: () => done += "2");
+        Do("wait 3");
+        Assert.Equal("12", done);
     }
 
     string EnterSchool() => Do("key Return", "press FirebaseHelper.OnLogin", "wait 1");
