@@ -137,6 +137,11 @@ public class AssetLoader : MonoBehaviour
 
     private void ShowBundleError(string text)
     {
+        // The download has ended, so a later InitLoad starts it again from the first bundle.
+        startLoading = false;
+        foreach (var bundle in Bundles.Values)
+            bundle.Unload(true);
+        Bundles.Clear();
         UIPrimeController.GoLoadingPanel(false);
         // Outside the gaming scene the error is dropped after hiding the loading panel, with no
         // retry or fallback offered.
@@ -170,8 +175,8 @@ public class AssetLoader : MonoBehaviour
 
     public void ReloadBundleLoading()
     {
-        // The flag is reset first; otherwise DownloadBundles would exit at its startLoading guard
-        // and never retry.
+        // The flag is reset first (a failed download has reset it too), so DownloadBundles passes
+        // its startLoading guard.
         startLoading = false;
         ForceClearCache();
         StartCoroutine(DownloadBundles(lastCallback, lastUri, lastVersion));
@@ -189,7 +194,8 @@ public class AssetLoader : MonoBehaviour
         if (uri == null)
             yield break;
 
-        // Blocks a second concurrent download; clearing the cache (also on a reload) resets this flag.
+        // Blocks a second concurrent download; a failed download and clearing the cache (also on a
+        // reload) reset this flag.
         if (startLoading)
             yield break;
 

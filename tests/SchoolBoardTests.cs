@@ -130,6 +130,12 @@ public class SchoolBoardTests : HostTest
             string screen = Do("press UIGreetings.OnStartBtn", "press FirebaseHelper.OnLogin", "wait 1");
             Assert.Contains("Button1: <Retry>", screen);
             Assert.Contains("Button2: <Use default>", screen);
+            // Left unanswered, the popup goes; the School button tries the download again, from the first bundle
+            // when only the second failed.
+            Directory.CreateDirectory(Path.Combine(DataDir, "server", "files", "bundles"));
+            File.Copy(Path.Combine(System.AppContext.BaseDirectory, "files", "bundles", "Ded"), Path.Combine(DataDir, "server", "files", "bundles", "Ded"));
+            for (int i = 0; i < 2; i++)
+                Assert.Contains("bundles/Static\n  Button1: <Retry>", Do("wait 6", "press FirebaseHelper.OnLogin", "wait 1"));
 
             screen = Do("click Button1", "wait 1");
             Assert.Contains("Button1: <Retry>", screen);
