@@ -50,10 +50,12 @@ public class DBManager : Singleton<DBManager>
             // through UnityWebRequest instead.
             if (dbSource.Contains("://") || dbSource.Contains(":///"))
             {
-                UnityWebRequest request = UnityWebRequest.Get(dbSource);
-                yield return request.SendWebRequest();
-                LogHelper.ProcessResponse(request, true);
-                dbBytes = request.downloadHandler.data;
+                using (UnityWebRequest request = UnityWebRequest.Get(dbSource))
+                {
+                    yield return request.SendWebRequest();
+                    LogHelper.ProcessResponse(request, true);
+                    dbBytes = request.downloadHandler.data;
+                }
             }
             else
             {
@@ -308,6 +310,7 @@ public class DBManager : Singleton<DBManager>
                     }
                 }
 
+                reader.Close();
                 cmd.Dispose();
             }
 
@@ -376,6 +379,8 @@ public class DBManager : Singleton<DBManager>
                     reader.GetValues(values);
                     lines.Add(values);
                 }
+
+                reader.Close();
             }
         }
 

@@ -2167,26 +2167,30 @@ IEnumerator WriteAutoHWStatCrt(GameType gameType, ICallback callback, int correc
     IEnumerator GetCurrentCard(Action<CardResponse> callback)
     {
         // type is 1 on iPhone and 0 everywhere else, matching GetPlatformIntType.
-        UnityWebRequest req = UnityWebRequest.Get(SERVER_URL + GET_CURRENT_CARD + "?type=" + (Application.platform == RuntimePlatform.IPhonePlayer ? "1" : "0") + "&token=" + Token + "&lang=" + Language.ToString().ToLower());
-        yield return req.SendWebRequest();
+        using (UnityWebRequest req = UnityWebRequest.Get(SERVER_URL + GET_CURRENT_CARD + "?type=" + (Application.platform == RuntimePlatform.IPhonePlayer ? "1" : "0") + "&token=" + Token + "&lang=" + Language.ToString().ToLower()))
+        {
+            yield return req.SendWebRequest();
 
-        LogHelper.ProcessResponse(req);
+            LogHelper.ProcessResponse(req);
 
-        CardResponse response = JsonUtility.FromJson<CardResponse>(req.downloadHandler.text);
-        callback(response);
+            CardResponse response = JsonUtility.FromJson<CardResponse>(req.downloadHandler.text);
+            callback(response);
+        }
     }
 
     IEnumerator GetAllCards(Action<CardResponse[]> callback)
     {
         WWWForm form = new WWWForm();
         form.AddField("token", Token);
-        UnityWebRequest req = UnityWebRequest.Get(SERVER_URL + GET_ALL_CARDS + "?type=" + GetPlatformIntType() + "&token=" + Token + "&lang=" + Language.ToString().ToLower());
-        yield return req.SendWebRequest();
+        using (UnityWebRequest req = UnityWebRequest.Get(SERVER_URL + GET_ALL_CARDS + "?type=" + GetPlatformIntType() + "&token=" + Token + "&lang=" + Language.ToString().ToLower()))
+        {
+            yield return req.SendWebRequest();
 
-        LogHelper.ProcessResponse(req);
+            LogHelper.ProcessResponse(req);
 
-        CardResponse[] response = JsonArrayHelper.FromJson<CardResponse>(req.downloadHandler.text);
-        callback?.Invoke(response);
+            CardResponse[] response = JsonArrayHelper.FromJson<CardResponse>(req.downloadHandler.text);
+            callback?.Invoke(response);
+        }
     }
 
     IEnumerator ProfileSelect(string token, Action<ProfileSelectResponce> callback)
@@ -2218,28 +2222,30 @@ IEnumerator WriteAutoHWStatCrt(GameType gameType, ICallback callback, int correc
 
     IEnumerator GetAllCardsStudent(Action<CardResponse[]> callback)
     {
-        UnityWebRequest webReq = UnityWebRequest.Get(SERVER_URL + GET_ALL_CARDS_STUDENT + "?type=" + GetPlatformIntType() + "&token=" + Token);
+        using (UnityWebRequest webReq = UnityWebRequest.Get(SERVER_URL + GET_ALL_CARDS_STUDENT + "?type=" + GetPlatformIntType() + "&token=" + Token))
+        {
+            yield return webReq.SendWebRequest();
 
-        yield return webReq.SendWebRequest();
+            LogHelper.ProcessResponse(webReq);
 
-        LogHelper.ProcessResponse(webReq);
-
-        CardResponse[] response = JsonArrayHelper.FromJson<CardResponse>(webReq.downloadHandler.text);
-        callback(response);
+            CardResponse[] response = JsonArrayHelper.FromJson<CardResponse>(webReq.downloadHandler.text);
+            callback(response);
+        }
     }
 
     IEnumerator GetCardInfo(CardResponse card, Action<CardResponse> callback)
     {
-        UnityWebRequest webReq = UnityWebRequest.Get(SERVER_URL + GET_CARD_INFO + "?type=" + GetPlatformIntType() + "&token=" + Token + "&id=" + card._id);
+        using (UnityWebRequest webReq = UnityWebRequest.Get(SERVER_URL + GET_CARD_INFO + "?type=" + GetPlatformIntType() + "&token=" + Token + "&id=" + card._id))
+        {
+            yield return webReq.SendWebRequest();
 
-        yield return webReq.SendWebRequest();
+            LogHelper.ProcessResponse(webReq);
 
-        LogHelper.ProcessResponse(webReq);
-
-        CardResponse response = JsonUtility.FromJson<CardResponse>(webReq.downloadHandler.text);
-        // Card info may omit puzzles. The card's existing puzzles are kept in that case.
-        if (response.puzzles == null) { response.puzzles = card.puzzles; }
-        callback(response);
+            CardResponse response = JsonUtility.FromJson<CardResponse>(webReq.downloadHandler.text);
+            // Card info may omit puzzles. The card's existing puzzles are kept in that case.
+            if (response.puzzles == null) { response.puzzles = card.puzzles; }
+            callback(response);
+        }
     }
 
     IEnumerator GetAccessAr(Action<bool> callback)

@@ -12,16 +12,21 @@ public class UIFeedbackPanel : MonoBehaviour
     private Color defaultMessagePlaceholderColor;
     private Color defaultEmailPlaceHolderColor;
     private Color defaultEmailColor;
+    private bool defaultColorsRead;
 
     /// <summary>
-    /// The default colours are read on every Init. If a field is still red from a failed send, red
-    /// becomes the saved "default".
+    /// The default colours are read on the first Init only, before a failed send can turn a field
+    /// red.
     /// </summary>
     public void Init()
     {
-        defaultMessagePlaceholderColor = message.placeholder.color;
-        defaultEmailPlaceHolderColor = email.placeholder.color;
-        defaultEmailColor = email.textComponent.color;
+        if (!defaultColorsRead)
+        {
+            defaultMessagePlaceholderColor = message.placeholder.color;
+            defaultEmailPlaceHolderColor = email.placeholder.color;
+            defaultEmailColor = email.textComponent.color;
+            defaultColorsRead = true;
+        }
 
         message.text = string.Empty;
         email.text = Session.I.CurrentEmail;

@@ -17,11 +17,13 @@ public class UIHint : MonoBehaviour
 
     /// <summary>
     /// The hide coroutine runs even when hints are off, in which case it only hides an already
-    /// hidden hint. WaitForSecondsRealtime keeps the timing when timeScale is 0.
+    /// hidden hint; an earlier one is stopped, so the last delay holds. WaitForSecondsRealtime keeps
+    /// the timing when timeScale is 0.
     /// </summary>
     private void ShowHint(float delay)
     {
         hint.gameObject.SetActive(Session.ShowHints);
+        StopAllCoroutines();
         StartCoroutine(WaitAndHide(delay));
     }
 

@@ -389,7 +389,8 @@ public class UIStatPanel : MonoBehaviour
         }
 
         // Days are visited oldest first, and AddDateItem puts each new row first, so the newest
-        // day ends up at the top.
+        // day ends up at the top; the rows of an earlier pass go first.
+        ClearList();
         foreach (DateTime dateTime in byTypeAndDates.Keys)
         {
             UIStatDateItem dateItem = AddDateItem(dateTime);
