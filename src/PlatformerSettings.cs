@@ -43,14 +43,14 @@ class PlatformerSettings : Singleton<PlatformerSettings>
     }
 
     /// <summary>
-    /// Negative counts can drain parts. Example with needParts 4: parts at 0 and one bead held
-    /// becomes 3 parts and one bead fewer.
+    /// Negative counts can drain parts. Example with needParts 4: parts at 0 and one bead held,
+    /// less one part, becomes 3 parts and one bead fewer.
     /// </summary>
     public void AddBeadPart(int count = 1)
     {
         currentParts += count;
 
-        if (currentParts <= 0 && AllBeads != 0)
+        if (currentParts < 0 && AllBeads != 0)
         {
             AllBeads -= 1;
             currentParts = needParts - 1;
@@ -112,8 +112,9 @@ class PlatformerSettings : Singleton<PlatformerSettings>
 
     public void AddBead(int count)
     {
-        // The result is kept within 0..needBeads, e.g. 28 + 5 with needBeads 30 gives 30.
-        int newVal = Mathf.Clamp(AllBeads + count, 0, needBeads);
+        // The result is kept within 0..needBeads, e.g. 28 + 5 with needBeads 30 gives 30; a total already above
+        // needBeads is not lowered to it.
+        int newVal = Mathf.Clamp(AllBeads + count, 0, Mathf.Max(AllBeads, needBeads));
         if (newVal != AllBeads)
         {
             AllBeads = newVal;

@@ -181,6 +181,7 @@ public class WorldJobTests : HostTest
     /// <summary>A wrong answer costs a bead and asks again; without beads it costs a part (if any) and lets go.</summary>
     [Theory]
     [InlineData(4, 0, 0, true)]
+    [InlineData(12, 2, 0, true)]
     [InlineData(2, 0, 1, false)]
     [InlineData(0, 0, 0, false)]
     public void WrongTrapAnswerCostsABeadOrAPart(int collected, int beadsLeft, int partsLeft, bool asksAgain)

@@ -73,6 +73,10 @@ public class WorldTests : GameTest
         Assert.Equal(0, settings.currentParts);
         Assert.All(items, item => Assert.False(item.gameObject.activeSelf));
         Assert.Equal("1 / 30", BeadProgress.I.progressText.text);
+        settings.AddBeadPart();
+        settings.AddBeadPart(-1);
+        Assert.Equal(1, settings.AllBeads);
+        Assert.Equal(0, settings.currentParts);
         Assert.Empty(Engine.Errors);
     }
 
