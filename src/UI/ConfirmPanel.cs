@@ -38,7 +38,7 @@ namespace UI
         /// </summary>
         public void Yes()
         {
-            Hide();
+            base.Hide();
 
             ShowCallbackPanel();
             CallbackInvoke();

@@ -40,10 +40,10 @@ namespace Utils
                 {
                     if (uri != null)
                     {
-                        // The old bundle is unloaded with its loaded assets before the download
-                        // finishes, so a failed download leaves the field pointing at an unloaded
-                        // bundle.
-                        if (levelsBundle != null) levelsBundle.Unload(true);
+                        // The old bundle is unloaded before the download (a bundle loads only while
+                        // no copy of it is loaded), but the assets loaded from it stay, so a failed
+                        // download keeps the levels data in use.
+                        if (levelsBundle != null) levelsBundle.Unload(false);
                         CynotiaApiHelper.GetAssetBundle(uri.AbsoluteUri, AppManager.LevelHash,
                             bundle =>
                             {
@@ -63,7 +63,7 @@ namespace Utils
                 {
                     if (uri != null)
                     {
-                        if (localizationBundle != null) localizationBundle.Unload(true);
+                        if (localizationBundle != null) localizationBundle.Unload(false);
                         CynotiaApiHelper.GetAssetBundle(uri.AbsoluteUri, AppManager.LocalizationHash,
                             bundle =>
                             {

@@ -16,10 +16,10 @@ namespace Utils
 
         public Camera pCamera = null;
         /// <summary>
-        /// Starts at 0, so the first link is recoloured on frames with no hover even before any
-        /// link was hovered; text with no links throws here.
+        /// Starts at -1 (no link hovered yet), so nothing is recoloured before a link was hovered
+        /// and text with no links is left alone.
         /// </summary>
-        private int lastLink = 0;
+        private int lastLink = -1;
 
         private Color32 hyperlinkColor = new Color32(255, 156, 0, 255);
 
@@ -66,6 +66,7 @@ namespace Utils
 
         private List<Color32[]> SetLinkToColor(int linkIndex, Color32 color)
         {
+            if (linkIndex == -1) return new List<Color32[]>();
             var linkInfo = pTextMeshPro.textInfo.linkInfo[linkIndex];
 
             var oldVertexColors = new List<Color32[]>();
