@@ -53,7 +53,7 @@ namespace Sounds
             set
             {
                 PlayerPrefs.SetInt("SoundOn", value ? 1 : 0);
-                UpdateVolume(SoundType.Music);
+                UpdateVolume(SoundType.BeadCollect);
             }
         }
 

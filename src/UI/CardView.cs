@@ -51,10 +51,11 @@ namespace UI
                 achievementsImage.enabled = iconsContent.activeSelf;
             }
 
-            // A null card hides the image and returns before _currentCard is assigned, so stats
-            // keep showing the previous card.
+            // A null card clears the current card and hides the image; the stats texts are left
+            // as they are.
             if (card == null)
             {
+                _currentCard = null;
                 cardImage.gameObject.SetActive(false);
                 return;
             }

@@ -45,9 +45,10 @@ namespace UI
             // base.Hide runs only when the card's slide finishes.
             if (closes) return;
             closes = true;
-            // Finishes any tweens targeted at this panel so the exit starts from a settled
-            // position.
-            DOTween.Complete(this);
+            // Finishes the entry slides on the card and achievements so the exit starts from a
+            // settled position.
+            DOTween.Complete(cardView.transform);
+            DOTween.Complete(achievements);
             cardView.transform.DOLocalMoveX(_initPos.x - _width, animTime).SetEase(Ease.OutSine).OnComplete(
                 () =>
                 {

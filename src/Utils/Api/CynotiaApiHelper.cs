@@ -68,12 +68,14 @@ namespace Utils.Api
 
                 // Waits out the remainder of the timeout window. For example, a failure after 1.5
                 // s with a timeout of 5 waits 3.5 s, so attempts start about 5 s apart.
+                request.Dispose();
                 yield return new WaitForSeconds(GetWaitSeconds(startTimer));
                 reqCount++;
             }
             // Runs only after the loop ends, which means after a success or the logout case; the
             // callback is never called while requests keep failing.
             callback?.Invoke(request.downloadHandler.text);
+            request.Dispose();
         }
 
         /// <summary>
