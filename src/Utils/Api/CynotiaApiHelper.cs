@@ -66,9 +66,9 @@ namespace Utils.Api
 
                 offlinePanel.StartTimer(timeout);
 
+                request.Dispose();
                 // Waits out the remainder of the timeout window. For example, a failure after 1.5
                 // s with a timeout of 5 waits 3.5 s, so attempts start about 5 s apart.
-                request.Dispose();
                 yield return new WaitForSeconds(GetWaitSeconds(startTimer));
                 reqCount++;
             }
