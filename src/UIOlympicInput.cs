@@ -133,7 +133,7 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 			else answers.Add(rand);
 		}
 		// insert correct answer
-		answers.Insert(Random.Range(0, answers.Count), answer);
+		answers.Insert(Random.Range(0, answers.Count + 1), answer);
 
 		// Labels beyond the sixth keep their previous text.
 		TextMeshProUGUI[] buttons = MyObject.GetComponentsInChildren<TextMeshProUGUI>();

@@ -110,13 +110,17 @@ public class GuessOlympicTests : HostTest
     {
         UIOlympicInput pad = UIPrimeController.I.olympicInputPanel;
         pad.gameObject.SetActive(true);
-        for (int round = 0; round < 20; round++)
+        var places = new System.Collections.Generic.HashSet<int>();
+        for (int round = 0; round < 100; round++)
         {
             pad.SetCorrectAnswer(answer);
             int[] choices = pad.GetComponentsInChildren<TextMeshProUGUI>(true).Select(t => int.Parse(t.text)).ToArray();
             Assert.Equal(6, choices.Distinct().Count());
             Assert.Single(choices, answer);
             Assert.All(choices, c => Assert.True(c >= 0));
+            places.Add(System.Array.IndexOf(choices, answer));
         }
+        // The right answer may stand on any of the six buttons, the last one too.
+        Assert.Equal(6, places.Count);
     }
 }
