@@ -41,7 +41,7 @@ public class UISorobanMultiplyPanel : Replay, IGameStarter, IReusable, ICallback
     private object[] reusableArgs;
     /// <summary>
     /// Starts true so OnGameQuit does nothing until InitGame has shown a task; OnSubmit sets it
-    /// back to true, which also stops the auto-homework countdown in Update.
+    /// back to true, which also stops the answer timer (the auto-homework countdown) in Update.
     /// </summary>
     private bool blockExit = true;
     /// <summary>
@@ -483,6 +483,9 @@ public class UISorobanMultiplyPanel : Replay, IGameStarter, IReusable, ICallback
                 OnManualSubmit();
             }
         }
+        // Elsewhere there is no countdown, but the answer time still counts for the result.
+        else if (!blockExit)
+            answerTimer -= Time.deltaTime;
 
         if (answerInput.interactable)
         {

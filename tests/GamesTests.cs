@@ -179,6 +179,8 @@ public class GamesTests : HostTest
         Assert.DoesNotContain("Product:", screen);
         Assert.Single(Regex.Matches(Output.ToString(), "api/writeMultStat"));
         Assert.Contains("factor=2", Output.ToString());
+        // The right product came some three seconds after the number showed: the time used is sent with it.
+        Assert.Contains("&time=3.00\n", Output.ToString());
         Assert.Empty(Engine.Errors);
     }
 
