@@ -150,8 +150,9 @@ public class HomeworkController : Singleton<HomeworkController>
             }
         }
 
-        // Submitting is ignored while loading is still in progress and no homework has been set.
-        if (!doneLoading && !Session.I.IsHomeworkSet)
+        // Submitting is ignored while loading is still in progress and no homework has been set,
+        // or while a manual list reloads: its slots are empty until the four answers are in.
+        if (!doneLoading && (!Session.I.IsHomeworkSet || Session.I.HomeworkType == HomeworkType.Manual))
 			return;
 
         var input = UIPrimeController.I.keyboardPanel;

@@ -43,6 +43,10 @@ public class HomeworkTests : HostTest
         Assert.Contains("Text: Show time: 3", screen);
         Assert.Contains("Text: Topic: M12", screen);
         Assert.False(HomeworkController.I.IsCurrentHomeworkMandatory);
+        // Submit pressed while the list reloads, before the server's answers are in, is not taken.
+        GameSelection.I.GoHomework(true);
+        HomeworkController.I.OnSubmit();
+        Assert.Contains("Text: Topic: M12", Do("wait 1"));
         Assert.Contains("[gameTypePanel]", screen = Do("press UIHomework.OnCancel"));
         Assert.DoesNotContain("[Manual]", screen);
         Assert.Empty(Engine.Errors);
