@@ -285,9 +285,9 @@ public class SorobanAnimator : Singleton<SorobanAnimator> {
     /// </summary>
     private void ResetPosition () {
         transform.localPosition = Vector3.Lerp (transform.localPosition, defaultPos, 2 * Time.deltaTime);
-        transform.localEulerAngles = Vector3.Slerp (transform.localEulerAngles, defaultEuler, 2 * Time.deltaTime);
+        transform.localRotation = Quaternion.Slerp (transform.localRotation, Quaternion.Euler (defaultEuler), 2 * Time.deltaTime);
 
-        if ((transform.localPosition - defaultPos).magnitude < 0.1f && Vector3.Angle (transform.localEulerAngles, defaultEuler) < 5f) {
+        if ((transform.localPosition - defaultPos).magnitude < 0.1f && Quaternion.Angle (transform.localRotation, Quaternion.Euler (defaultEuler)) < 5f) {
             transform.localPosition = defaultPos;
             transform.localEulerAngles = defaultEuler;
             resetPosition = false;

@@ -45,9 +45,14 @@ public class InteractionTests : HostTest
         Assert.True(teacher.PlayingQueue);
         Assert.False(Do("wait 2.5").Contains("[Skip]") || teacher.PlayingQueue);
 
+        // A reaction that left him turned a little past his rest (at 0) eases him back the short way, then he rests.
         Do("mouse Teacher OnMouseDown");
+        teacher.transform.localEulerAngles = new Vector3(0, 330, 0);
         Assert.DoesNotContain("[Skip]", Do("press UISkipAnimation.OnClick"));
         Assert.False(teacher.PlayingQueue);
+        Assert.InRange(teacher.transform.localEulerAngles.y, 331f, 355f);
+        Do("wait 3");
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, teacher.transform.localRotation));
     }
 
     [Fact]
