@@ -100,9 +100,12 @@ public class GameSelectionItem : Clickable
         // answer time.
         gameSettings.PresetGame(null);
         gameSettings.GameType = type;
-        // _newStat is used without a null check here, unlike in Start.
-        _newStat.GameType = Convert.ToInt32(type);
-        _newStat._loadData.LoadOnlyDayInfo();
+        // _newStat is null when Start found no object with the tag, as Start allows.
+        if (_newStat != null)
+        {
+            _newStat.GameType = Convert.ToInt32(type);
+            _newStat._loadData.LoadOnlyDayInfo();
+        }
 
         UIPrimeController ui = Singleton<UIPrimeController>.I;
         var numpad = ui.keyboardPanel;

@@ -413,7 +413,7 @@ public class GameSettings : MonoBehaviour
         }
         UpdateCapacityText();
         Debug.Log("Ты изменил разряд");
-        _newStat.GetData((int)Capacity);
+        _newStat?.GetData((int)Capacity);
     }
 
     public void OnSpeedChange(int id)
@@ -453,7 +453,7 @@ public class GameSettings : MonoBehaviour
             }
 
             Debug.Log(SpeedValue);
-            _newStat.GetData(SpeedValue);
+            _newStat?.GetData(SpeedValue);
         }
 
         // Rounded to two decimals to remove float drift from the 0.01 steps.

@@ -15,7 +15,8 @@ public class TableManager : Singleton<TableManager> {
     public Vector3 IKSushiPosition {
         get {
             if (numberOfRolls > 0) {
-                return rolls[numberOfRolls - 1].GetChild(0).position - rolls[numberOfRolls - 1].right * .1f;
+                int last = Mathf.Min(numberOfRolls, rolls.Length) - 1;
+                return rolls[last].GetChild(0).position - rolls[last].right * .1f;
             } else {
                 return Vector3.zero;
             }
