@@ -162,7 +162,7 @@ public class SchoolBoard : Clickable
             }
             else
             {
-                if (int.Parse(result) == exampleResult)
+                if (int.TryParse(result, out int answer) && answer == exampleResult)
                 {
                     resultField.textComponent.color = correctColor;
                     StartCoroutine(EndExample());

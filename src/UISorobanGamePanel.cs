@@ -288,7 +288,7 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
         // Clears the callbacks left by the previous round before this round's Start is added.
         activeCallbacks.Reset();
         activeCallbacks.Add(CallbackAction.Start);
-        game.Init(this, gameSettings, sequence, gameType, delay, repeat, oneString, dateStr, activeCallbacks, boardCtrl, repeatText, BlinkRMethodName, anotherTryPanel);
+        game.Init(this, gameSettings, sequence, gameType, delay, repeat, this.oneString, dateStr, activeCallbacks, boardCtrl, repeatText, BlinkRMethodName, anotherTryPanel);
         readySteadyGoCrt = StartCoroutine(ReadySteadyGo());
     }
 

@@ -115,8 +115,6 @@ namespace AR
 
             var num = step.number;
 
-            if (stepProcessing != null) stepProcessing(num);
-
             var hand = step.rightHand ? hands.rightHand : hands.leftHand;
             var anotherHand = hand.Another();
             var handAction = AbacusAnimationHelper.GetHandAction(currentNumber, step);
@@ -139,6 +137,8 @@ namespace AR
             }
 
             hand.handAction = handAction;
+
+            if (stepProcessing != null) stepProcessing(num);
 
             // The value is updated when the move starts, not when the animation ends.
             currentNumber += num;

@@ -79,8 +79,6 @@ namespace AR
         
         public void ToRelativeParentPosition(Vector3 vector3)
         {
-            // The offset is applied twice, so the parent moves by double the given vector.
-            transform.parent.localPosition += vector3;
             transform.parent.localPosition += vector3;
         }
 
