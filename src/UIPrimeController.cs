@@ -209,7 +209,7 @@ public class UIPrimeController : Singleton<UIPrimeController>
 
     public void GoConfirmPanel(System.Action yes, System.Action no, string text = "", string yesButtonText = "")
     {
-        UI.UIPanelManager.I.Show<ConfirmPanel>().Init(text, yes, null, no != null);
+        UI.UIPanelManager.I.Show<ConfirmPanel>().Init(text, yes, null, no != null, no);
     }
 
     public void GoOfflinePanel(bool isActive)

@@ -11,14 +11,16 @@ namespace UI
         public Text titleText;
         public GameObject noButtonGameObject;
         private Action _callback;
+        private Action _noCallback;
         private UIPanel _callbackPanel;
 
         private bool _noButton;
 
-        public void Init(string text, Action callback, UIPanel callbackPanel, bool noButton = true)
+        public void Init(string text, Action callback, UIPanel callbackPanel, bool noButton = true, Action noCallback = null)
         {
             // The title falls back to the localized "confirm" string.
             Init(AppManager.GetLangString("confirm"), text, callback, callbackPanel, noButton);
+            _noCallback = noCallback;
         }
         public void Init(string title, string text, Action callback, UIPanel callbackPanel, bool noButton = true)
         {
@@ -27,6 +29,7 @@ namespace UI
 
             noButtonGameObject.SetActive(noButton);
             _callback = callback;
+            _noCallback = null;
             _callbackPanel = callbackPanel;
             titleText.text = title;
             messageText.text = text;
@@ -45,14 +48,15 @@ namespace UI
         }
 
         /// <summary>
-        /// No never invokes the callback while the no button is present. Hide only invokes it when
-        /// the panel was built without a no button.
+        /// No never invokes the callback while the no button is present, only the decline action
+        /// given with it. Hide only invokes the callback when the panel was built without a no button.
         /// </summary>
         public void No()
         {
             ShowCallbackPanel();
 
             Hide();
+            _noCallback?.Invoke();
         }
 
         private void CallbackInvoke()
