@@ -394,7 +394,6 @@ public static partial class Scenes
         map.mapImage = zoom.gameObject.AddComponent<Image>();
         map.markers = Node("MapMarkers", zoom.transform).transform;
         Set(zoom, "markers", map.markers);
-        Set(zoom, "minZoomMark", 0.2f);
         Set(map, "mapZoom", zoom);
         map.markerPrefab = Prefab(() =>
         {

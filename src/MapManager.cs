@@ -35,6 +35,7 @@ public class MapManager : Singleton<MapManager>
             if (mapCamera.targetTexture.width != rect.width || mapCamera.targetTexture.height != rect.height)
             {
                 mapCamera.targetTexture.Release();
+                Destroy(mapCamera.targetTexture);
                 // A new target with a 24-bit depth buffer is created only when a target already
                 // exists and its size differs.
                 mapCamera.targetTexture = new RenderTexture((int)rect.width, (int)rect.height, 24);

@@ -9,7 +9,7 @@ public class MapZoom : MonoBehaviour, IScrollHandler
     public ScrollRect scrollRect;
 
     [SerializeField] float maxZoomMap = 10;
-    [SerializeField] float minZoomMark = 10;
+    [SerializeField] float minZoomMark = 0.2f;
 
     [HideInInspector] public Vector3 initialScale;
 
