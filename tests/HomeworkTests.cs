@@ -34,6 +34,12 @@ public class HomeworkTests : HostTest
         for (int set = 0; set < 2; set++)
         {
             Do("press HomeworkController.OnSubmit");
+            // A bad answer stands as -1 on the board (repeat keeps the student's number), and the task is played again.
+            if (set == 0)
+            {
+                Assert.Contains("Number: -1\n", Do("wait 9", "set Answer x", "press UIKeyboardInput.OnSubmit"));
+                Do("wait 8");
+            }
             for (int game = 0; game < 3; game++)
                 screen = Answer(Sum());
         }
@@ -80,6 +86,12 @@ public class HomeworkTests : HostTest
         for (int game = 0; game < 3; game++)
         {
             Do("press HomeworkController.OnSubmit");
+            // A bad answer stands as -1 on the board; the task is tried again, its time given back.
+            if (game == 0)
+            {
+                Assert.Contains("Number: -1\n", Do("wait 12", "set Answer x", "press UIKeyboardInput.OnSubmit", "wait 1"));
+                Do("press UISorobanGamePanel.OnAcceptReplay");
+            }
             screen = Answer(Sum(), 12);
         }
 
