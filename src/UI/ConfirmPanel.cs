@@ -19,17 +19,16 @@ namespace UI
         public void Init(string text, Action callback, UIPanel callbackPanel, bool noButton = true, Action noCallback = null)
         {
             // The title falls back to the localized "confirm" string.
-            Init(AppManager.GetLangString("confirm"), text, callback, callbackPanel, noButton);
-            _noCallback = noCallback;
+            Init(AppManager.GetLangString("confirm"), text, callback, callbackPanel, noButton, noCallback);
         }
-        public void Init(string title, string text, Action callback, UIPanel callbackPanel, bool noButton = true)
+        public void Init(string title, string text, Action callback, UIPanel callbackPanel, bool noButton = true, Action noCallback = null)
         {
             _noButton = noButton;
 
 
             noButtonGameObject.SetActive(noButton);
             _callback = callback;
-            _noCallback = null;
+            _noCallback = noCallback;
             _callbackPanel = callbackPanel;
             titleText.text = title;
             messageText.text = text;
