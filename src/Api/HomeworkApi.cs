@@ -86,15 +86,15 @@ namespace Api
         public static void CommitGameSeq(Types.GameSequence sequence, bool success)
         {
             if (sequence.gameType == GameType.Mult)
-                СommitMultSeq(sequence, success);
+                CommitMultSeq(sequence, success);
             else
-                СommitSeq(sequence, success);
+                CommitSeq(sequence, success);
         }
         /// <summary>
         /// Reports one solved sequence and ignores the reply (null callback). Settings come from
         /// currentHomework rather than from the sequence, so both must describe the same homework.
         /// </summary>
-        static void СommitSeq(Types.GameSequence sequence, bool success)
+        static void CommitSeq(Types.GameSequence sequence, bool success)
         {
             string serOps = Newtonsoft.Json.JsonConvert.SerializeObject(sequence.operations);
 
@@ -115,7 +115,7 @@ namespace Api
         /// <summary>
         /// Mult commits send the raw multValue string under "operation", with no width or topic.
         /// </summary>
-        static void СommitMultSeq(Types.GameSequence sequence, bool success)
+        static void CommitMultSeq(Types.GameSequence sequence, bool success)
         {
             string serOps = Newtonsoft.Json.JsonConvert.SerializeObject(sequence.multValue);
 
@@ -143,8 +143,7 @@ namespace Api
             Get((list) => {
                 if (list != null)
                 {
-                    bool current = list.Any((homework) => homework.id == currentHomework.id);
-                    if (current)
+                    if (list.Any((homework) => homework.id == currentHomework.id))
                     {
                         string serialized = Newtonsoft.Json.JsonConvert.SerializeObject(homeworkResults);
                         var dict = new Dictionary<string, string>();
