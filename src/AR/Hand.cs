@@ -60,10 +60,10 @@ namespace AR
             // pending move.
             this.Invoke(() =>
             {
-                // isFirst is never set true in the shown code, so the initial pose is skipped and
-                // Move2 runs directly.
-                if (isFirst) Move1();
-                else Move2();
+                // isFirst is never set true, so the initial pose is skipped and
+                // PlayAction runs directly.
+                if (isFirst) PlayInitialPose();
+                else PlayAction();
                 isFirst = false;
             }, delay);
         }
@@ -72,7 +72,7 @@ namespace AR
         {
             // Stops pending delayed moves and clip callbacks before returning to start.
             StopAllCoroutines();
-            Move3();
+            PlayFinalPose();
             animate = false;
         }
         
@@ -102,12 +102,12 @@ namespace AR
                 Time.deltaTime * hands.speed);
         }
 
-        private void Move1()
+        private void PlayInitialPose()
         {
-            Play(handPrefix + "initial_pose", Move2);
+            Play(handPrefix + "initial_pose", PlayAction);
         }
 
-        private void Move2()
+        private void PlayAction()
         {
             Vector3 abacusOffset;
             // The right hand moves left per column from zero; the left hand moves right by the
@@ -121,7 +121,7 @@ namespace AR
             // handAction is dereferenced here before the null check below, so a null action fails
             // on this line.
             parentTarget =
-                startPosition + abacusOffset + (float) (handAction.isRight ? -1 : 1) * Vector3.right * hands.horizontalOffset +
+                startPosition + abacusOffset + (handAction.isRight ? -1 : 1) * Vector3.right * hands.horizontalOffset +
                 hands.verticalOffset * Vector3.up;
             
             if (handAction == null) return;
@@ -144,7 +144,7 @@ namespace AR
             Play(stateName, EndMove, true);
         }
 
-        private void Move3()
+        private void PlayFinalPose()
         {
             // Skips the final pose if it is already playing, so it does not restart.
             if (currentStateName != null && !currentStateName.Contains("final_pose"))
