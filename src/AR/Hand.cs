@@ -77,9 +77,9 @@ namespace AR
         }
         
         
-        public void ToRelativeParentPosition(Vector3 vector3)
+        public void ToRelativeParentPosition(Vector3 offset)
         {
-            transform.parent.localPosition += vector3;
+            transform.parent.localPosition += offset;
         }
 
         private void EndMove()

@@ -71,10 +71,10 @@ namespace AR
             rightHand.enabled = false;
         }
 
-        public void ToRelativeParentPosition(Vector3 vector3)
+        public void ToRelativeParentPosition(Vector3 offset)
         { 
-            leftHand.ToRelativeParentPosition(vector3);
-            rightHand.ToRelativeParentPosition(vector3);
+            leftHand.ToRelativeParentPosition(offset);
+            rightHand.ToRelativeParentPosition(offset);
         }
     }
 }
