@@ -113,8 +113,6 @@ namespace AR
                 return;
             }
 
-            var num = step.number;
-
             var hand = step.rightHand ? hands.rightHand : hands.leftHand;
             var anotherHand = hand.Another();
             var handAction = AbacusAnimationHelper.GetHandAction(currentNumber, step);
@@ -138,10 +136,10 @@ namespace AR
 
             hand.handAction = handAction;
 
-            if (stepProcessing != null) stepProcessing(num);
+            if (stepProcessing != null) stepProcessing(step.number);
 
             // The value is updated when the move starts, not when the animation ends.
-            currentNumber += num;
+            currentNumber += step.number;
 
             lockController.SetNumber(currentNumber);
 
