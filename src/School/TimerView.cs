@@ -41,8 +41,7 @@ namespace School
 			// Formats the remaining seconds as a clock: 90 gives "01:30", and mm wraps back to 00
 			// after an hour.
 			System.DateTime dateTime = default(System.DateTime).AddSeconds(maxTime - time);
-			System.DateTime st = dateTime;
-			string text = st.ToString("mm:ss", CultureInfo.InvariantCulture);
+			string text = dateTime.ToString("mm:ss", CultureInfo.InvariantCulture);
 			timerText.text = text;
 			if (homeworkTimerText != null)
 			{
