@@ -173,10 +173,9 @@ namespace School
         public AbacusKnuckle GetKnuckleFromRaycast(PointerEventData ped, out RaycastHit hit)
         {
             var ray = abacusCamera.ScreenPointToRay(ped.position);
-            var isHit = Physics.Raycast(ray, out RaycastHit newHit, 100f, _abacusLayerMask);
+            var isHit = Physics.Raycast(ray, out hit, 100f, _abacusLayerMask);
             Debug.DrawRay(ray.origin, ray.direction);
-            hit = newHit;
-            return isHit ? newHit.collider.GetComponent<AbacusKnuckle>() : null;
+            return isHit ? hit.collider.GetComponent<AbacusKnuckle>() : null;
         }
 
         /// <summary>
