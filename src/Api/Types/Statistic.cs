@@ -24,11 +24,11 @@ namespace Api.Types
                     totalTime += int.Parse(split.Last());
                 }
 
-                return (((float)totalTime) / (float)seq.Length);
+                return ((float)totalTime / seq.Length);
             }
             else
             {
-                totalTime = (int)Width * 4000; //Width is Multiplicand
+                totalTime = Width * 4000; //Width is Multiplicand
                 return totalTime;
             }
         }
