@@ -19,8 +19,7 @@ namespace Api.Types
             multValue = mult;
 
             var list = new List<Operation>();
-            var strs = mult.Split('x');
-            foreach (string item in strs)
+            foreach (string item in mult.Split('x'))
                 list.Add(new Operation(item));
 
             operations = list.ToArray();
@@ -35,7 +34,7 @@ namespace Api.Types
         public int GetResult()
         {
             if (gameType == GameType.Mult)
-                return operations.Select((operation) => operation.GetNumber()).Aggregate((operation, operation1) => operation * operation1);
+                return operations.Select((operation) => operation.GetNumber()).Aggregate((product, factor) => product * factor);
 
             return operations.Sum((operation) => operation.GetNumber());
         }
