@@ -51,11 +51,11 @@ namespace Api.Types
             return level < 2 ? 2 : level;
         }
         
-        private int GetLevel(string topicLevel)
+        private int GetLevel(string prefix)
         {
             // Strips a prefix of the given length; the rest must be an integer or int.Parse
             // throws.
-            return int.Parse(game_topic.Substring(topicLevel.Length));
+            return int.Parse(game_topic.Substring(prefix.Length));
         }
     }
 }

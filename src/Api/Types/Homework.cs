@@ -96,9 +96,9 @@ namespace Api.Types
             return $"{topicString} {topicLevel}";
         }
 
-        int GetLevel(string topicLevel)
+        int GetLevel(string prefix)
         {
-            return int.Parse(game_topic.Substring(topicLevel.Length));
+            return int.Parse(game_topic.Substring(prefix.Length));
         }
 
         /// <summary>
