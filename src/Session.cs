@@ -64,7 +64,7 @@ public class Session : Singleton<Session>
     public string UserName { get; set; } = string.Empty;
     public static string DEFAULT_TOKEN = "GUEST";
     public static int DEFAULT_ROLE_ID = 5;
-    public static string OLD_DEFAULT_ROLE_ID = "student";
+    public static string OLD_DEFAULT_ROLE = "student";
     public HomeworkType HomeworkType = HomeworkType.Manual;
 
     public static string LANGUAGE_PATH = "LanguageTexts/SorobanLang";
@@ -1055,9 +1055,9 @@ public class Session : Singleton<Session>
         AllCardsCallback(null);
     }
 
-    private void AccessArCallback(bool s)
+    private void AccessArCallback(bool hasAccess)
     {
-        ArCityEnable = s;
+        ArCityEnable = hasAccess;
     }
 
     private void AllCardsCallback(CardResponse[] cards)
@@ -1077,13 +1077,13 @@ public class Session : Singleton<Session>
 
         // Clips come either from the built-in set or from the loaded "Ded" bundle. The "Ded" key
         // must exist when default bundles are off.
-        var clipsClass = assetLoader.useDefaultBundles  ? assetLoader.animationClips : assetLoader.Bundles["Ded"].LoadAllAssets<AnimationClip>();
-        for (int i = 0; i < clipsClass.Length; i++)
+        var clips = assetLoader.useDefaultBundles  ? assetLoader.animationClips : assetLoader.Bundles["Ded"].LoadAllAssets<AnimationClip>();
+        for (int i = 0; i < clips.Length; i++)
         {
             // Idle is excluded from the length table. Duplicate clip names would throw on Add.
-            if (clipsClass[i].name.Equals("Idle"))
+            if (clips[i].name.Equals("Idle"))
                 continue;
-            AnimationLengths.Add(clipsClass[i].name, clipsClass[i].length);              
+            AnimationLengths.Add(clips[i].name, clips[i].length);              
         }
     }
 
@@ -1227,7 +1227,7 @@ public class Session : Singleton<Session>
             {
                 // The old API reports a role name. Only "student" maps to role 5
                 // (DEFAULT_ROLE_ID), and every other name maps to 0.
-                RoleId = user.role.Equals(OLD_DEFAULT_ROLE_ID) ? 5 : 0;
+                RoleId = user.role.Equals(OLD_DEFAULT_ROLE) ? DEFAULT_ROLE_ID : 0;
             }
 
             status = user.status;
@@ -1241,10 +1241,10 @@ public class Session : Singleton<Session>
                 HomeworkType = HomeworkType.None;
                 // Matching is case- and whitespace-insensitive. Any value other than manual or
                 // auto leaves HomeworkType as None.
-                string str = user.hw_type.Trim().ToLower();
-                if (str.Equals("manual"))
+                string hwType = user.hw_type.Trim().ToLower();
+                if (hwType.Equals("manual"))
                     HomeworkType = HomeworkType.Manual;
-                if (str.Equals("auto"))
+                if (hwType.Equals("auto"))
                     HomeworkType = HomeworkType.Auto;
             }
             
@@ -1450,11 +1450,11 @@ public class Session : Singleton<Session>
     {
         // Base64 of the UTF-8 bytes. For example, "ab" is sent as "YWI=". This is an encoding, not
         // encryption.
-        string base66Password = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(password));
+        string base64Password = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(password));
 
         WWWForm form = new WWWForm();
         form.AddField("log", login);
-        form.AddField("pwd", base66Password);
+        form.AddField("pwd", base64Password);
 
         form.AddField("app_version", "2.0.0");
         form.AddField("ip", myIP);
@@ -1598,12 +1598,12 @@ public class Session : Singleton<Session>
         
         callback(currentSequenceResponse);
         // The sum is computed only in the Windows editor, for the debug log.
-        string res = Application.platform == RuntimePlatform.WindowsEditor? currentSequenceResponse?.sequence.ParseSequenceStr().Sum().ToString() : "";
+        string sequenceSum = Application.platform == RuntimePlatform.WindowsEditor? currentSequenceResponse?.sequence.ParseSequenceStr().Sum().ToString() : "";
 
-        Debug.Log(responseText + " : " + res);
+        Debug.Log(responseText + " : " + sequenceSum);
     }
 
-    void GCallback(int[] sequence)
+    void GeneratedSequenceCallback(int[] sequence)
     {
         
         string[] strSequence = new string[sequence.Length];
@@ -1835,7 +1835,7 @@ public class Session : Singleton<Session>
 
         // Milliseconds since the Unix epoch in UTC, as a double. For example, one second past the
         // epoch sends "1000".
-        double mls = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalMilliseconds;
+        double mls = (System.DateTime.UtcNow - System.DateTime.UnixEpoch).TotalMilliseconds;
         form.AddField("current_date", mls.ToString());
         string responseStr = "";
         yield return StartCoroutine(ApiHelper.SendRequest(url,
@@ -2104,7 +2104,7 @@ IEnumerator WriteAutoHWStatCrt(GameType gameType, ICallback callback, int correc
         // so extra server columns are dropped.
         for (int headerIndx = 0; headerIndx < response.headers.Length && headerIndx < node["headers"].Count; headerIndx++)
         {
-            response.headers[headerIndx] = (string)node["headers"][headerIndx];
+            response.headers[headerIndx] = node["headers"][headerIndx];
         }
 
         int dataCount = 0;
