@@ -141,8 +141,7 @@ public class GameSettings : MonoBehaviour
     {
         if (_newStat == null)
         {
-            var obj = GameObject.FindGameObjectWithTag("NewStat");
-            _newStat = obj?.GetComponent<NewDataStat>();
+            _newStat = GameObject.FindGameObjectWithTag("NewStat")?.GetComponent<NewDataStat>();
         }
 
         // The flag keeps the language handler subscribed at most once across repeated enable
