@@ -252,8 +252,7 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
             dateText.text = dateStr;
         }
 
-        SceneCameraPlace camPlace = SceneCameraPlace.GameActionCloseView;
-        SceneCamera.Instance.SetCameraPlace(camPlace, null);
+        SceneCamera.Instance.SetCameraPlace(SceneCameraPlace.GameActionCloseView, null);
 
         boardCtrl.ResetBoard();
         boardCtrl.ResetColor();
@@ -356,8 +355,8 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
 
             for (int i = 0; i < sequence.Length; i++)
             {
-                string isNegativeSign = sequence[i] >= 0 ? "+" : string.Empty;
-                string strToDisplay = isNegativeSign + sequence[i].ToString();
+                string plusSign = sequence[i] >= 0 ? "+" : string.Empty;
+                string strToDisplay = plusSign + sequence[i].ToString();
 
                 if (gameSettings.ShowGlyphs)
                 {
@@ -386,16 +385,15 @@ public class UISorobanGamePanel : Replay, IReusable, ICallback, ISubmitAcceptor
             for (int i = 0; i < sequence.Length; i++)
             {
                 boardCtrl.ResetColor();
-                string isNegativeSign = sequence[i] >= 0 ? "+" : string.Empty;
-                string strToDisplay = isNegativeSign + sequence[i].ToString();
+                string plusSign = sequence[i] >= 0 ? "+" : string.Empty;
+                string strToDisplay = plusSign + sequence[i].ToString();
                 if (gameSettings.ShowGlyphs)
                 {
                     strToDisplay = strToDisplay.Replace('+', glyphs[0]);
                     strToDisplay = strToDisplay.Replace('-', glyphs[1]);
                 }
 
-                string numStr = strToDisplay;
-                boardCtrl.SetNumberString(numStr);
+                boardCtrl.SetNumberString(strToDisplay);
                 AudioController.I.PlaySequenceItem(i);
                 yield return new WaitForSeconds(customDelay);
                 boardCtrl.FadeColor();
