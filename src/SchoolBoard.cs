@@ -76,12 +76,11 @@ public class SchoolBoard : Clickable
 
         for (int i = 0; i < val.Length; i++)
         {
-            var c = val[i];
-            string temp = c.ToString();
-            if (allowedChars.Contains(temp))
+            string symbol = val[i].ToString();
+            if (allowedChars.Contains(symbol))
             {
                 bool addFlag = true;
-                if (availableActions.Contains(temp))
+                if (availableActions.Contains(symbol))
                 {
                     if (exampleSchool.Length == 0)
                     {
@@ -101,7 +100,7 @@ public class SchoolBoard : Clickable
                 }
 
                 if (addFlag)
-                    exampleSchool += temp;
+                    exampleSchool += symbol;
             }
             else
             {
@@ -119,10 +118,9 @@ public class SchoolBoard : Clickable
 
         for (int i = 0; i < val.Length; i++)
         {
-            var c = val[i];
-            string temp = c.ToString();
-            if (availableNumbers.Contains(temp))
-                result += temp;
+            string symbol = val[i].ToString();
+            if (availableNumbers.Contains(symbol))
+                result += symbol;
         }
 
         resultField.text = result;
@@ -136,7 +134,7 @@ public class SchoolBoard : Clickable
             string expression = exampleField.text.Trim();
             var operands = expression.Split(availableActions.ToCharArray());
 
-            bool flag = operands.Length == 2 && operands[0].Length <= 4 && operands[1].Length <= capacity && operands[0].Length > 0 && operands[1].Length > 0;
+            bool isValid = operands.Length == 2 && operands[0].Length <= 4 && operands[1].Length <= capacity && operands[0].Length > 0 && operands[1].Length > 0;
 
             if (ParseExampleString(expression, out GameType gameType, out int firstValue, out int secondValue, out exampleResult))
             {
@@ -254,7 +252,7 @@ public class SchoolBoard : Clickable
     private bool ParseExampleString(string exampleStr, out GameType gameType, out int number0, out int number1, out int result)
     {
         int actionIndex = 0;
-        bool flag;
+        bool isValid;
 
         for (int i = 0; i < availableActions.Length; i++)
         {
@@ -266,14 +264,14 @@ public class SchoolBoard : Clickable
         }
 
         string[] operands = exampleStr.Split(availableActions.ToCharArray());
-        flag = operands.Length == 2 && operands[0].Length > 0 && operands[1].Length > 0;
+        isValid = operands.Length == 2 && operands[0].Length > 0 && operands[1].Length > 0;
 
         gameType = GameType.Plus;
         result = 0;
         number0 = 0;
         number1 = 0;
 
-        if (!flag)
+        if (!isValid)
             return false;
 
         int.TryParse(operands[0], out number0);
@@ -284,22 +282,22 @@ public class SchoolBoard : Clickable
             case 0:
                 gameType = GameType.Plus;
                 result = number0 + number1;
-                flag = operands[0].Length <= 4 && operands[1].Length <= capacity && result >= 0;
+                isValid = operands[0].Length <= 4 && operands[1].Length <= capacity && result >= 0;
                 break;
             case 1:
                 gameType = GameType.Minus;
                 result = number0 - number1;
-                flag = operands[0].Length <= 6 && operands[1].Length <= capacity && result >= 0;
+                isValid = operands[0].Length <= 6 && operands[1].Length <= capacity && result >= 0;
                 break;
             case 2:
                 gameType = GameType.Multiply;
                 result = number0 * number1;
-                flag = operands[0].Length <= capacity && allowedMultiplicators.Contains(number1);
+                isValid = operands[0].Length <= capacity && allowedMultiplicators.Contains(number1);
                 break;
         }
 
 
-        return flag;
+        return isValid;
     }
 
     private void SetMultiplicators()
