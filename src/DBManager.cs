@@ -18,17 +18,17 @@ public class DBManager : Singleton<DBManager>
 {
     const string fileName = "SoroboomDB.db";
 
-    string dbPath;
+    string connectionString;
 
     void Awake()
     {
-        // Survives scene loads, so dbPath set in Start stays valid for later screens.
+        // Survives scene loads, so connectionString set in Start stays valid for later screens.
         DontDestroyOnLoad(this);
     }
 
     /// <summary>
     /// Runs as a coroutine because reading from streaming assets may need a web request on
-    /// platforms where that path is a URL. Until it finishes, dbPath is null and the other methods
+    /// platforms where that path is a URL. Until it finishes, connectionString is null and the other methods
     /// cannot open a connection.
     /// </summary>
     IEnumerator Start()
@@ -37,7 +37,7 @@ public class DBManager : Singleton<DBManager>
          
         // Connection string for Mono.Data.Sqlite; the file path itself is kept separately for the
         // existence check and the copy.
-        dbPath = $"URI=file:{dbDestination}";
+        connectionString = $"URI=file:{dbDestination}";
 
         // The bundled database is copied only when no local file exists, so an existing database
         // and its scores are never overwritten.
@@ -71,7 +71,7 @@ public class DBManager : Singleton<DBManager>
             System.IO.File.WriteAllBytes(dbDestination, dbBytes);
             Debug.Log("Copied db file");
         }
-        Debug.Log(dbPath);
+        Debug.Log(connectionString);
 
         // Runs after the copy so tables are added to the copied file, and before the purge, which
         // needs GuessNumber to exist.
@@ -87,7 +87,7 @@ public class DBManager : Singleton<DBManager>
     public void CreateSchema()
     {
         
-        using (var conn = new SqliteConnection(dbPath))
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
@@ -111,8 +111,8 @@ public class DBManager : Singleton<DBManager>
     {
         // Milliseconds since the Unix epoch in UTC, the same unit PlayTimestamp uses in the other
         // queries.
-        long playTimestamp = (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds);
-        using (var conn = new SqliteConnection(dbPath))
+        long playTimestamp = (long)(DateTime.UtcNow.Subtract(DateTime.UnixEpoch).TotalMilliseconds);
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
@@ -142,8 +142,8 @@ public class DBManager : Singleton<DBManager>
 
         // Milliseconds since the Unix epoch in UTC; the 14-day purge and the day filter compare
         // against this unit.
-        long playTimestamp = (long) (DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds);
-        using (var conn = new SqliteConnection(dbPath))
+        long playTimestamp = (long) (DateTime.UtcNow.Subtract(DateTime.UnixEpoch).TotalMilliseconds);
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
@@ -184,10 +184,9 @@ public class DBManager : Singleton<DBManager>
         DateTime now = DateTime.UtcNow;
         // Example: with days = 7, rows played in the last seven days, counted from now, are kept.
         now = now.AddDays(-days);
-        TimeSpan t = (now) - (new DateTime(1970, 1, 1));
-        beforeTimestamp = (long) t.TotalMilliseconds;
+        beforeTimestamp = (long)(now - DateTime.UnixEpoch).TotalMilliseconds;
         statDatas = new List<StatData>();
-        using (var conn = new SqliteConnection(dbPath))
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
@@ -252,10 +251,9 @@ public class DBManager : Singleton<DBManager>
         
         DateTime now = DateTime.UtcNow;
         now = now.AddDays(-14);
-        TimeSpan t = (now) - (new DateTime(1970, 1, 1));
-        beforeTimestamp = (long) t.TotalMilliseconds;
+        beforeTimestamp = (long)(now - DateTime.UnixEpoch).TotalMilliseconds;
 
-        using (var conn = new SqliteConnection(dbPath))
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
@@ -278,8 +276,8 @@ public class DBManager : Singleton<DBManager>
     /// </summary>
     public void InsertOlympicScore(int levelId, int correctAnswers, float time)
     {
-        long playTimestamp = (long) (DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds);
-        using (var conn = new SqliteConnection(dbPath))
+        long playTimestamp = (long) (DateTime.UtcNow.Subtract(DateTime.UnixEpoch).TotalMilliseconds);
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             int currentId = -1;
@@ -363,7 +361,7 @@ public class DBManager : Singleton<DBManager>
     public List<object[]> GetOlympicLadder(int levelId)
     {
         List<object[]> lines = new List<object[]>();
-        using (var conn = new SqliteConnection(dbPath))
+        using (var conn = new SqliteConnection(connectionString))
         {
             conn.Open();
             using (var cmd = conn.CreateCommand())
