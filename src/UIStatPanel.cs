@@ -185,7 +185,7 @@ public class UIStatPanel : MonoBehaviour
                         {
                             // fields[1] holds milliseconds since the Unix epoch in UTC, e.g.
                             // 86400000 is 1970-01-02 00:00 UTC, then shifted to local time.
-                            var date = new DateTime(1970, 1, 1);
+                            var date = DateTime.UnixEpoch;
                             date = DateTime.SpecifyKind(date.AddMilliseconds(milliseconds), DateTimeKind.Utc);
                             dt = date.ToLocalTime();
                         }
@@ -259,7 +259,7 @@ public class UIStatPanel : MonoBehaviour
                         // In this game the timestamp is fields[0] rather than fields[1].
                         if (double.TryParse(fields[0], out double milliseconds))
                         {
-                            var date = new DateTime(1970, 1, 1);
+                            var date = DateTime.UnixEpoch;
                             date = DateTime.SpecifyKind(date.AddMilliseconds(milliseconds), DateTimeKind.Utc); 
                             dt = date.ToLocalTime();  
                         }
@@ -315,7 +315,7 @@ public class UIStatPanel : MonoBehaviour
                         DateTime dt = DateTime.Now;
                         if (double.TryParse(fields[1], out double milliseconds))
                         {
-                            var date = new DateTime(1970, 1, 1);
+                            var date = DateTime.UnixEpoch;
                             date = DateTime.SpecifyKind(date.AddMilliseconds(milliseconds), DateTimeKind.Utc);
                             dt = date.ToLocalTime();
                         }
@@ -470,12 +470,12 @@ public class UIStatPanel : MonoBehaviour
     {
         if (item.gameType == GameType.PlusMinus || item.gameType == GameType.Plus || item.gameType == GameType.Minus || item.gameType == GameType.Multiply)
         {
-            GameObject prefab = Instantiate(itemSingleDatePrefab);
+            GameObject row = Instantiate(itemSingleDatePrefab);
             // calculateId indexes calculateImages and isCorrect picks resultImages[1] or [0], so
             // both arrays need enough entries in the inspector.
-            prefab.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.correctAnswers + item.incorrectAnswers, calculateImages[item.calculateId], resultImages[item.isCorrect ? 1 : 0]);
-            prefab.transform.SetParent(content.transform);
-            prefab.transform.localScale = Vector3.one;
+            row.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.correctAnswers + item.incorrectAnswers, calculateImages[item.calculateId], resultImages[item.isCorrect ? 1 : 0]);
+            row.transform.SetParent(content.transform);
+            row.transform.localScale = Vector3.one;
         }
         else if (item.gameType == GameType.GuessNumber)
         {
@@ -483,17 +483,17 @@ public class UIStatPanel : MonoBehaviour
             // and only counts above zero get a row.
             if (item.correctAnswers > 0)
             {
-                GameObject prefab = Instantiate(itemSingleDatePrefab);
-                prefab.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.correctAnswers, calculateImages[item.calculateId], resultImages[1]);
-                prefab.transform.SetParent(content.transform);
-                prefab.transform.localScale = Vector3.one;
+                GameObject row = Instantiate(itemSingleDatePrefab);
+                row.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.correctAnswers, calculateImages[item.calculateId], resultImages[1]);
+                row.transform.SetParent(content.transform);
+                row.transform.localScale = Vector3.one;
             }
             if (item.incorrectAnswers > 0)
             {
-                GameObject prefab = Instantiate(itemSingleDatePrefab);
-                prefab.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.incorrectAnswers, calculateImages[item.calculateId], resultImages[0]);
-                prefab.transform.SetParent(content.transform);
-                prefab.transform.localScale = Vector3.one;
+                GameObject row = Instantiate(itemSingleDatePrefab);
+                row.GetComponent<UIStatSingleDateItem>().Init(item.dateTime.ToShortTimeString(), (int)item.capacity, Session.I.GetLanguageString("MiniGameName" + (int)item.gameType), item.speed, item.theme, item.incorrectAnswers, calculateImages[item.calculateId], resultImages[0]);
+                row.transform.SetParent(content.transform);
+                row.transform.localScale = Vector3.one;
             }
         }
     }
