@@ -260,10 +260,10 @@ public class UISorobanMultiplyPanel : Replay, IGameStarter, IReusable, ICallback
     /// <summary>
     /// Called from the IGame to update the panel of games to play
     /// </summary>
-    /// <param name="change">New amount of games to play</param>
-    public void UpdateGameCount(int change)
+    /// <param name="count">New amount of games to play</param>
+    public void UpdateGameCount(int count)
     {
-        gameCount = change;
+        gameCount = count;
         UpdateInGameCountText();
     }
 
