@@ -415,17 +415,17 @@ public class HomeworkController : Singleton<HomeworkController>
 
 		noHomework = false;
 
-		var list = new List<KeyValuePair<GameType, DateTime>>();
+		var homeworkDates = new List<KeyValuePair<GameType, DateTime>>();
 		if (old_homeworks[(int)GameType.Multiply] != null)
-			list.Add(new KeyValuePair<GameType, DateTime>(GameType.Multiply, DateTime.Parse(old_homeworks[(int)GameType.Multiply].date)));
+			homeworkDates.Add(new KeyValuePair<GameType, DateTime>(GameType.Multiply, DateTime.Parse(old_homeworks[(int)GameType.Multiply].date)));
 		if (old_homeworks[(int)GameType.PlusMinus] != null)
-			list.Add(new KeyValuePair<GameType, DateTime>(GameType.PlusMinus, DateTime.Parse(old_homeworks[(int)GameType.PlusMinus].date)));
+			homeworkDates.Add(new KeyValuePair<GameType, DateTime>(GameType.PlusMinus, DateTime.Parse(old_homeworks[(int)GameType.PlusMinus].date)));
 		if (old_homeworks[(int)GameType.Plus] != null)
-			list.Add(new KeyValuePair<GameType, DateTime>(GameType.Plus, DateTime.Parse(old_homeworks[(int)GameType.Plus].date)));
+			homeworkDates.Add(new KeyValuePair<GameType, DateTime>(GameType.Plus, DateTime.Parse(old_homeworks[(int)GameType.Plus].date)));
 		if (old_homeworks[(int)GameType.Minus] != null)
-			list.Add(new KeyValuePair<GameType, DateTime>(GameType.Minus, DateTime.Parse(old_homeworks[(int)GameType.Minus].date)));
+			homeworkDates.Add(new KeyValuePair<GameType, DateTime>(GameType.Minus, DateTime.Parse(old_homeworks[(int)GameType.Minus].date)));
 
-		if (list.Count == 0) {
+		if (homeworkDates.Count == 0) {
 			noHomework = true;
 			manualHomeworkPanel.UpdateHomework(noHomework, null);
 			Session.I.IsHomeworkSet = false;
@@ -436,17 +436,17 @@ public class HomeworkController : Singleton<HomeworkController>
 		// MinValue stands for "not set yet", so the first date always replaces it.
 		var minDate = DateTime.MinValue;
 
-		for (int i = 0; i < list.Count; i++) {
-			if (minDate == DateTime.MinValue || list[i].Value < minDate) {
-				minDate = list[i].Value;
+		for (int i = 0; i < homeworkDates.Count; i++) {
+			if (minDate == DateTime.MinValue || homeworkDates[i].Value < minDate) {
+				minDate = homeworkDates[i].Value;
 			}
 		}
 
 		var resultList = new List<ManualHomeworkResponse>();
 
-		for (int i = 0; i < list.Count; i++) {
-			if (list[i].Value == minDate) {
-				resultList.Add(old_homeworks[(int)list[i].Key]);
+		for (int i = 0; i < homeworkDates.Count; i++) {
+			if (homeworkDates[i].Value == minDate) {
+				resultList.Add(old_homeworks[(int)homeworkDates[i].Key]);
 			}
 		}
 
