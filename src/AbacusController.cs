@@ -133,10 +133,10 @@ public class AbacusController : MonoBehaviour
     {
         // column counts from the right, with 0 as the ones digit. E.g. 5 columns and "00042":
         // column 0 reads '2' at index 4 and animates column index 4.
-        int columnNumber = column < _currentNumberStr.Length ? int.Parse(_currentNumberStr[(_currentNumberStr.Length - 1) - column].ToString()) : 0;
+        int columnDigit = column < _currentNumberStr.Length ? int.Parse(_currentNumberStr[(_currentNumberStr.Length - 1) - column].ToString()) : 0;
         int columnIndex = (abacusColumns.Length - 1) - column;
 
-        AnimateColumn(columnNumber, columnIndex);
+        AnimateColumn(columnDigit, columnIndex);
     }
 
     public void SetFactor(int factor)
