@@ -283,9 +283,9 @@ public class UISorobanPanel : MonoBehaviour, IGameStarter
             AppManager.GetLangString("repeatTextOFF");
     }
 
-    private void UpdateBtnColor(Button b, bool isActive)
+    private void UpdateBtnColor(Button button, bool isActive)
     {
-        b.GetComponent<Image>().color = isActive ? Color.white : Color.grey;
+        button.GetComponent<Image>().color = isActive ? Color.white : Color.grey;
     }
 
     private void UpdateArrayBtnColor(Button[] btns, bool isActive)
