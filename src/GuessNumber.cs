@@ -20,7 +20,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 	private float showTime;
 	private bool gameRunning;
 	private float timer;
-	private int abacus;
+	private int shownNumber;
 	private AbacusController abacusCtrl;
 	private GameSettings gameSettings;
 	private Action<Vector2> returnAction;
@@ -120,7 +120,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 		int inputanswer;
 
 		// A non-numeric answer counts as wrong, the same as a mismatched number.
-		if (int.TryParse(answer, out inputanswer) && inputanswer == abacus) {
+		if (int.TryParse(answer, out inputanswer) && inputanswer == shownNumber) {
 			correctAnswers++;
 			UIPrimeController.I.guessNumberPanel.ShowRightAnswer();
 			AudioController.I.PlayCorrectAnswer();
@@ -209,7 +209,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 
 		// The callback is cleared after one call so a round reports its result only once.
 		if (returnAction != null) {
-			returnAction(new Vector2((float)correctAnswers, gameTime));
+			returnAction(new Vector2(correctAnswers, gameTime));
 			returnAction = null;
 		}
 	}
@@ -220,7 +220,7 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 
 		abacusCtrl.ToggleKnuckles(true);
 
-		int newNumber = abacus;
+		int newNumber = shownNumber;
 		// Draws again until the number differs from the previous one, so the same value never
 		// appears twice in a row; a single theme id can only give one number, which is kept.
 		do {
@@ -231,13 +231,13 @@ public class GuessNumber : Singleton<GuessNumber>, IGameStarter, IReusable, ICal
 			// A string that does not parse, such as one too long for int, is treated as a repeat
 			// and drawn again.
 			if (!int.TryParse(numberStr, out newNumber)) {
-				newNumber = abacus;
+				newNumber = shownNumber;
 			}
-		} while (newNumber == abacus && gameSettings.ThemeIds.Count > 1);
-		abacus = newNumber;
+		} while (newNumber == shownNumber && gameSettings.ThemeIds.Count > 1);
+		shownNumber = newNumber;
 
 		abacusCtrl.ClearFactor();
-		abacusCtrl.AnimateNumber(abacus);
+		abacusCtrl.AnimateNumber(shownNumber);
 
 		// A show time of zero or less keeps the number visible for the whole answer period.
 		if (showTime <= 0) return;
