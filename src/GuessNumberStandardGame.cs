@@ -35,7 +35,7 @@ public class GuessNumberStandardGame : IGame
 	/// Reports to the host's Finish with a zero result and always tells the caller that the game is
 	/// over.
 	/// </summary>
-	public bool RestConfirmAnswer (ref int arg)
+	public bool RestConfirmAnswer (ref int gameCount)
 	{
 		((IReusable)host).Finish(Vector2.zero);
 		return true;

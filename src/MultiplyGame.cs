@@ -12,7 +12,7 @@ public abstract class MultiplyGame : IGame
 
 	public abstract void ConfirmAnswer(params object[] args);
 
-	public abstract bool RestConfirmAnswer(ref int arg);
+	public abstract bool RestConfirmAnswer(ref int gameCount);
 
 	/// <summary>
 	/// Arguments are read by position, so the caller must give these nine values in this order.
