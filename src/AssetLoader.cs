@@ -226,9 +226,9 @@ public class AssetLoader : MonoBehaviour
             yield break;
         }
 
-        var bundle1 = DownloadHandlerAssetBundle.GetContent(request);
+        var dedBundle = DownloadHandlerAssetBundle.GetContent(request);
 
-        if (bundle1 == null)
+        if (dedBundle == null)
         {
             ShowBundleError("Failed to unpack AssetBundle!");
             Utils.LogHelper.ReportWarning("Failed to unpack AssetBundle!");
@@ -237,7 +237,7 @@ public class AssetLoader : MonoBehaviour
 
         // Add throws on a duplicate key, so Bundles must be empty here; ForceClearCache clears it
         // before a reload.
-        Bundles.Add("Ded", bundle1);
+        Bundles.Add("Ded", dedBundle);
 
         request = UnityWebRequestAssetBundle.GetAssetBundle(uri[1], version[1]);
         // The second download's progress starts where the first part ended, at 1 / loadingParts.
@@ -254,15 +254,15 @@ public class AssetLoader : MonoBehaviour
             yield break;
         }
 
-        var bundle2 = DownloadHandlerAssetBundle.GetContent(request);
-        if (bundle2 == null)
+        var staticBundle = DownloadHandlerAssetBundle.GetContent(request);
+        if (staticBundle == null)
         {
             ShowBundleError("Failed to unpack AssetBundle!");
             Utils.LogHelper.ReportWarning("Failed to unpack AssetBundle!");
             yield break;
         }
 
-        Bundles.Add("Static", bundle2);
+        Bundles.Add("Static", staticBundle);
 
         // The callback waits for the end of the frame before running.
         yield return new WaitForEndOfFrame();
