@@ -65,10 +65,10 @@ public class AudioController : Singleton<AudioController>
                 continue;
             }
 
-            var noteClip = sequence[j].AudioSequence()
+            var speechClip = sequence[j].AudioSequence()
                 .Combine();
             // When speech clips cannot be combined, the short beep is used in their place.
-            sequenceAudio[j] = noteClip ?? emptyNote;
+            sequenceAudio[j] = speechClip ?? emptyNote;
         }
     }
 
@@ -100,10 +100,10 @@ public class AudioController : Singleton<AudioController>
                 continue;
             }
 
-            var noteClip = number
+            var speechClip = number
                 .AudioSequence()
                 .Combine();
-            sequenceAudio[j] = noteClip ?? emptyNote;
+            sequenceAudio[j] = speechClip ?? emptyNote;
         }
     }
 
@@ -139,40 +139,35 @@ public class AudioController : Singleton<AudioController>
 
     public float PlayLongBeep()
     {
-        var clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "beep"));
-        ASource.clip = clip;
+        ASource.clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "beep"));
         ASource.Play();
         return ASource.clip.length;
     }
 
     public float PlayShortBeep()
     {
-        var clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "pik"));
-        ASource.clip = clip;
+        ASource.clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "pik"));
         ASource.Play();
         return ASource.clip.length;
     }
 
     public float PlayCorrectAnswer()
     {
-        var clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "right"));
-        ASource.clip = clip;
+        ASource.clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "right"));
         ASource.Play();
         return ASource.clip.length;
     }
 
     public float PlayWrongAnswer()
     {
-        var clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "wrong"));
-        ASource.clip = clip;
+        ASource.clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "wrong"));
         ASource.Play();
         return ASource.clip.length;
     }
 
     public float PlayDance(int id)
     {
-        var clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "SorobanDance"));
-        ASource.clip = clip;
+        ASource.clip = Resources.Load<AudioClip>(Path.Combine(Session.AUDIO_PATH, "SorobanDance"));
         ASource.Play();
         return ASource.clip.length;
     }
