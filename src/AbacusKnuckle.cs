@@ -170,8 +170,7 @@ public class AbacusKnuckle : MonoBehaviour
     private bool CheckDistance(AbacusKnuckle knuckle)
     {
         var dist = Vector3.Distance(knuckle.transform.localPosition, transform.localPosition);
-        var flag = dist + 0.001 <= offset;
-        return flag;
+        return dist + 0.001 <= offset;
     }
     #endregion
 
