@@ -43,7 +43,7 @@ public class AbacusColumn : MonoBehaviour
         }
         else
         {
-            int multiplierDigit = currentDigit >= 5 ? 5 : 0;
+            int topValue = currentDigit >= 5 ? 5 : 0;
 
             for (int i = 0; i < bottomKnnuckles.Length; i++)
             {
@@ -53,7 +53,7 @@ public class AbacusColumn : MonoBehaviour
                     // to it; otherwise the digit drops to i. E.g. digit 3: clicking count 2 gives
                     // 1, clicking count 4 gives 4. Digit 7: clicking count 1 gives 5.
                     int digit = i + 1;
-                    int sumDigit = multiplierDigit + digit;
+                    int sumDigit = topValue + digit;
                     if (sumDigit > currentDigit)
                     {
                         currentDigit = sumDigit;
