@@ -69,6 +69,6 @@ public class BoardController : MonoBehaviour
     {
         // The caret is shown faintly only while the field holds text and is fully transparent when
         // it is empty.
-        inputField.caretColor = (Color32) new Color32(101, 0, 0, value.Length > 0 ? (byte) 50 : (byte) 0);
+        inputField.caretColor = new Color32(101, 0, 0, value.Length > 0 ? (byte) 50 : (byte) 0);
     }
 }
