@@ -65,8 +65,7 @@ public class GameSelectionItem : Clickable
         defaultPosition = transform.position;
         defaultRotation = transform.rotation;
 
-        var obj = GameObject.FindGameObjectWithTag("NewStat");
-        _newStat = obj?.GetComponent<NewDataStat>();
+        _newStat = GameObject.FindGameObjectWithTag("NewStat")?.GetComponent<NewDataStat>();
         _newStat?.SetOnlySaveKey(1);
     }
 

@@ -16,8 +16,7 @@ public class GameTypeIndicator : Singleton<GameTypeIndicator>
         DisableAll();
         if (_newStat == null)
         {
-            var obj = GameObject.FindGameObjectWithTag("NewStat");
-            _newStat = obj?.GetComponent<NewDataStat>();
+            _newStat = GameObject.FindGameObjectWithTag("NewStat")?.GetComponent<NewDataStat>();
         }
     }
 
