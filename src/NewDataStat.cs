@@ -115,9 +115,9 @@ public class NewDataStat : MonoBehaviour
         }
     }
 
-    public void SetOnlySaveKey(int _calculate)
+    public void SetOnlySaveKey(int calculate)
     {
-        _keyForDay = DateTime.Today.ToShortDateString() + "_" + _name + "_" + _calculate;
+        _keyForDay = DateTime.Today.ToShortDateString() + "_" + _name + "_" + calculate;
     }
 
     public void IncrementResult(bool isCorrect)
