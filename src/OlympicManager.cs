@@ -121,11 +121,10 @@ public class OlympicManager : MonoBehaviour, IGameStarter, IReusable
 
     void PrepareSettings()
     {
-        // This local shadows the settings field inside this method.
-        ManualHomeworkResponse settings = GenerateThemeSettings(OlympicId);
+        ManualHomeworkResponse themeSettings = GenerateThemeSettings(OlympicId);
         gameSettings.GameType = GameType.Olympic;
         gameSettings.Init(false);
-        gameSettings.PresetGame(settings);
+        gameSettings.PresetGame(themeSettings);
         Singleton<UIPrimeController>.I.GoOlympic().ShowGameCount(gameCounter);
     }
 
