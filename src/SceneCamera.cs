@@ -42,13 +42,13 @@ public class SceneCamera : MonoBehaviour
         if (index >= cameraPlaces.Length)
             index = 0;
 
-        RatioPlacePair _ratio2places = cameraPlaces[index].GetByRatio(ratio);
+        RatioPlacePair ratioPlace = cameraPlaces[index].GetByRatio(ratio);
 
-        if (_ratio2places == null)
+        if (ratioPlace == null)
             return;
 
-        cameraPosition = _ratio2places.Place.position;
-        cameraRotation = _ratio2places.Place.rotation;
+        cameraPosition = ratioPlace.Place.position;
+        cameraRotation = ratioPlace.Place.rotation;
         moving = true;
         CurrentCameraPlace = place;
     }
