@@ -118,16 +118,16 @@ public class SorobanAnimator : Singleton<SorobanAnimator> {
     /// keys Happy0 to Happy2.
     /// </summary>
     public void Happy(ICallback callback = null) {
-        int ran = useDefault ? 0 : UnityEngine.Random.Range(0, 3);
-        bool grip = (ran == 0);
+        int variant = useDefault ? 0 : UnityEngine.Random.Range(0, 3);
+        bool grip = (variant == 0);
         AnimationContainer contaner = new AnimationContainer {
             callback = callback,
             triggerId = tHappyId,
             paramId = pHappyId,
-            paramIdValue = ran,
+            paramIdValue = variant,
             showStaff = grip,
             gripType = grip ? 1 : 0,
-            fixedDelay = animationDictionary["Happy" + ran]};
+            fixedDelay = animationDictionary["Happy" + variant]};
 
         AddAnimation(contaner);
     }
@@ -135,14 +135,14 @@ public class SorobanAnimator : Singleton<SorobanAnimator> {
     /// Angry variants 0 and 3 show the staff. Requires keys Angry0 to Angry3.
     /// </summary>
     public void Angry(ICallback callback = null) {
-        int ran = useDefault ? 0 : UnityEngine.Random.Range(0, 4);
+        int variant = useDefault ? 0 : UnityEngine.Random.Range(0, 4);
         AnimationContainer contaner = new AnimationContainer {
             callback = callback,
             triggerId = tAngryId,
             paramId = pAngryId,
-            paramIdValue = ran,
-            showStaff = (ran == 0 || ran == 3),
-            fixedDelay = animationDictionary["Angry" + ran]
+            paramIdValue = variant,
+            showStaff = (variant == 0 || variant == 3),
+            fixedDelay = animationDictionary["Angry" + variant]
         };
         AddAnimation(contaner);
     }
