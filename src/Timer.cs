@@ -21,7 +21,7 @@ public class Timer : Singleton<Timer>
 
     string _today;
 
-    bool _needMessage = true, _needMessage2 = true;
+    bool _needSecondsWarning = true, _needMinutesWarning = true;
 
     public void SetPause(bool flag)
     {
@@ -33,7 +33,7 @@ public class Timer : Singleton<Timer>
     /// </summary>
     public void SetTargetTime(int mCount,  string today)
     {
-        _needMessage = true;
+        _needSecondsWarning = true;
         this._targetSec = mCount*60;
         this._today = today;
     }
@@ -66,18 +66,18 @@ public class Timer : Singleton<Timer>
         {
             // Each warning is shown once: the first at minLeft minutes left, the second within the
             // final minute.
-            if (secondsLeft <= minLeft * 60 && _needMessage2 && secondsLeft > 0)
+            if (secondsLeft <= minLeft * 60 && _needMinutesWarning && secondsLeft > 0)
             {
                 UI.UIPanelManager.I.Show<UI.ScreenMessagePanel>()
                     .Init(string.Format(AppManager.GetLangString("timer_left_minutes"), minLeft));
-                _needMessage2 = false;
+                _needMinutesWarning = false;
             }
 
-            if (_needMessage && secondsLeft <= 60 && secondsLeft > 0)
+            if (_needSecondsWarning && secondsLeft <= 60 && secondsLeft > 0)
             {
                 UI.UIPanelManager.I.Show<UI.ScreenMessagePanel>()
                     .Init(string.Format(AppManager.GetLangString("timer_left_seconds"), secondsLeft));
-                _needMessage = false;
+                _needSecondsWarning = false;
             }
         }
 
@@ -125,9 +125,9 @@ public class Timer : Singleton<Timer>
     void UpdateTimerText()
     {
         // Whole seconds are shown as mm:ss, e.g. 125 becomes 02:05.
-        int num = (int)timer;
-        int sec = num % 60;
-        int min = num / 60;
+        int totalSeconds = (int)timer;
+        int sec = totalSeconds % 60;
+        int min = totalSeconds / 60;
 
         text.text = $"{min:00}:{sec:00}";
     }
