@@ -23,10 +23,9 @@ public class TreeTrigger : Clickable {
     /// </summary>
     private void Update () {
         if (shakeCounter > 0) {
-            float dx = shakeDelta;
-            float deltaX = Random.Range(-dx, dx);
-            float deltaY = Random.Range(-dx, dx);
-            float deltaZ = Random.Range(-dx, dx);
+            float deltaX = Random.Range(-shakeDelta, shakeDelta);
+            float deltaY = Random.Range(-shakeDelta, shakeDelta);
+            float deltaZ = Random.Range(-shakeDelta, shakeDelta);
 
             transform.localPosition += new Vector3(deltaX, deltaY, deltaZ);
 
