@@ -134,7 +134,7 @@ public class UIAutoHomework : MonoBehaviour
 		if (homework == null) return;
 
 		savedHomework = homework;
-		string printType = SorobanUtility.GetTopicShortName((GameType)homework.game_type, homework.topic);
+		string topicShortName = SorobanUtility.GetTopicShortName((GameType)homework.game_type, homework.topic);
 		setPanel.SetNextHomework(AppManager.GetLangString($"MiniGameName{homework.game_type}"),
 							   homework.digits,
 							   homework.speed,
@@ -145,8 +145,8 @@ public class UIAutoHomework : MonoBehaviour
 							   homework.optype,
 							   homework.opnum,
 							   homework.game_level,
-							   Singleton<HomeworkController>.I.CalculateTypesSprites[(int)homework.calculate],
-							   printType);
+							   Singleton<HomeworkController>.I.CalculateTypesSprites[homework.calculate],
+							   topicShortName);
 
 		cancelButton.gameObject.SetActive(true);
 	}

@@ -61,7 +61,7 @@ public class UIHomework : MonoBehaviour
         }
 
         headerText.text = AppManager.GetLangString("homework_for") + " " + homework.date;
-        string printType = SorobanUtility.GetTopicShortName(homework.gameType, homework.topic);
+        string topicShortName = SorobanUtility.GetTopicShortName(homework.gameType, homework.topic);
         string miniGameNameText = AppManager.GetLangString($"MiniGameName{(int)homework.gameType}");
 
         gamePanel.SetNextHomework(miniGameNameText,
@@ -74,8 +74,8 @@ public class UIHomework : MonoBehaviour
                                    optype: homework.optype,
                                    opnum: homework.opnum,
                                    gameLevel: 0,
-                                   Singleton<HomeworkController>.I.CalculateTypesSprites[(int)homework.calculate],
-                                   printType);
+                                   Singleton<HomeworkController>.I.CalculateTypesSprites[homework.calculate],
+                                   topicShortName);
 
         cancelButton.gameObject.SetActive(true);
     }
