@@ -71,8 +71,8 @@ public class UIDisplayData : MonoBehaviour
 
     public void AddItem(bool eabacus, float speed, int rightAnswers, int allAnswers)
     {
-        var obj =  eabacus? _parentAbacus : _parentMind;
-        Instantiate(_itemViewPrefab, obj).UpdateView( speed,  rightAnswers,  allAnswers); 
+        var parent =  eabacus? _parentAbacus : _parentMind;
+        Instantiate(_itemViewPrefab, parent).UpdateView( speed,  rightAnswers,  allAnswers); 
     }
 
     /// <summary>
