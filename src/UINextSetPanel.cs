@@ -100,26 +100,26 @@ public class UINextSetPanel : MonoBehaviour {
 			fields[i].text = AppManager.GetLangString("NextGameTasks") + " " + tasks;
 			i++;
 		}
-		string someName = string.Empty;
+		string optypeText = string.Empty;
 		if (optype.ToLower().Equals("rounding"))
-			someName = AppManager.GetLangString("RoundingToggleText");
+			optypeText = AppManager.GetLangString("RoundingToggleText");
 		else if (optype.ToLower().Equals("symmetry"))
-			someName = AppManager.GetLangString("SymmetryToggleText");
-		if (!someName.Equals(string.Empty))
+			optypeText = AppManager.GetLangString("SymmetryToggleText");
+		if (!optypeText.Equals(string.Empty))
 		{
 			fields[i].transform.parent.gameObject.SetActive(true);
-			fields[i].text = someName;
+			fields[i].text = optypeText;
 			i++;
 		}
-		string someNumber = string.Empty;
+		string opnumText = string.Empty;
 		if (opnum.ToLower().Equals("fifty"))
-			someNumber = AppManager.GetLangString("OpNumText") + " 50";
+			opnumText = AppManager.GetLangString("OpNumText") + " 50";
 		else if (opnum.ToLower().Equals("hundred"))
-			someNumber = AppManager.GetLangString("OpNumText") + " 100";
-		if (!someNumber.Equals(string.Empty))
+			opnumText = AppManager.GetLangString("OpNumText") + " 100";
+		if (!opnumText.Equals(string.Empty))
 		{
 			fields[i].transform.parent.gameObject.SetActive(true);
-			fields[i].text = someNumber;
+			fields[i].text = opnumText;
 			i++;
 		}
 		if (!topic.Equals(string.Empty))
