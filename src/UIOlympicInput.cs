@@ -101,7 +101,7 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 		{
 			// Scatter numbers keep the first and last digit and replace each inner digit with
 			// another from 1 to 9 within SCATTER of it; e.g. 452 can become 422 or 482.
-			string num =  numberAnswer[0].ToString();
+			string scatterDigits =  numberAnswer[0].ToString();
 			// foreach digit in number
 			for (int i = 1; i < numberAnswer.Length - 1; i++)
 			{
@@ -112,10 +112,10 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 					if (digit != j && j >= 1 && j <= 9)
 						digits.Add(j);
 				int digitInScatter = digits[Random.Range(0, digits.Count)];
-				num += digitInScatter.ToString();
+				scatterDigits += digitInScatter.ToString();
 			}
-			num += numberAnswer[^1].ToString();
-			int finalNum = int.Parse(num);
+			scatterDigits += numberAnswer[^1].ToString();
+			int finalNum = int.Parse(scatterDigits);
 			// Duplicates and the answer itself are retried rather than counted.
 			if (finalNum == answer || answers.Contains(finalNum)) n--;
 			else answers.Add(finalNum);
@@ -128,18 +128,18 @@ public class UIOlympicInput : MonoBehaviour, INumpadInput
 		if (diffNum < 0) minIndent = -(indent + diffNum);
 		for (int i = 0; i < numsNear; i++)
 		{
-			int rand = answer + Random.Range(minIndent, indent);
-			if (rand == answer || answers.Contains(rand)) i--;
-			else answers.Add(rand);
+			int nearAnswer = answer + Random.Range(minIndent, indent);
+			if (nearAnswer == answer || answers.Contains(nearAnswer)) i--;
+			else answers.Add(nearAnswer);
 		}
 		// insert correct answer
 		answers.Insert(Random.Range(0, answers.Count + 1), answer);
 
 		// Labels beyond the sixth keep their previous text.
-		TextMeshProUGUI[] buttons = MyObject.GetComponentsInChildren<TextMeshProUGUI>();
-		for (int i = 0; i < buttons.Length && i < answers.Count; i++)
+		TextMeshProUGUI[] labels = MyObject.GetComponentsInChildren<TextMeshProUGUI>();
+		for (int i = 0; i < labels.Length && i < answers.Count; i++)
 		{
-			buttons[i].text = answers[i].ToString();
+			labels[i].text = answers[i].ToString();
 		}
 	}
 
