@@ -23,18 +23,18 @@ public class UIPieChart : MonoBehaviour
     /// </summary>
     public void AddPart(float part, Color color)
     {
-        float fullparts = 0;
+        float usedDegrees = 0;
         for (int i = 0; i < parts.Count; i++)
         {
-            fullparts += parts[i].Key;
+            usedDegrees += parts[i].Key;
         }
-        float neededArea = 360 * part;
+        float partDegrees = 360 * part;
 
         GameObject newpart = new GameObject(color.ToString());
         newpart.transform.SetParent(transform);
         newpart.transform.localPosition = Vector3.zero;
         newpart.transform.localScale = Vector3.one;
-        newpart.transform.localEulerAngles = new Vector3(0, 0, -fullparts);
+        newpart.transform.localEulerAngles = new Vector3(0, 0, -usedDegrees);
         var image = newpart.AddComponent<Image>();
         image.sprite = sprite;
         image.color = color;
@@ -44,7 +44,7 @@ public class UIPieChart : MonoBehaviour
         image.fillAmount = part;
         newpart.GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().rect.width, GetComponent<RectTransform>().rect.height);
         // Stored as degrees (360 * part), which is what the rotation sum above adds up.
-        parts.Add(new KeyValuePair<float, Image>(neededArea, image));
+        parts.Add(new KeyValuePair<float, Image>(partDegrees, image));
     }
 
     List<KeyValuePair<float, Image>> parts = new List<KeyValuePair<float, Image>>();
