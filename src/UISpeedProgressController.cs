@@ -28,9 +28,7 @@ public class UISpeedProgressController : MonoBehaviour
                 alpha = 1;
             }
 
-            Color color = new Color(red, green, blue, alpha);
-
-            progressLeaves[i].color = color;
+            progressLeaves[i].color = new Color(red, green, blue, alpha);
         }
     }
 }
