@@ -22,9 +22,9 @@ public class UIStatSingleDateItem : MonoBehaviour
         // label's current text.
         foreach (var textField in GetComponentsInChildren<TextMeshProUGUI>())
         {
-            string val = Session.I.GetLanguageString(textField.gameObject.name);
-            if (!val.Equals(string.Empty))
-                textField.text = val;
+            string translation = Session.I.GetLanguageString(textField.gameObject.name);
+            if (!translation.Equals(string.Empty))
+                textField.text = translation;
         }
 
         this.dateTime.text = dateStr;
