@@ -6,9 +6,9 @@ public class UpdateUI : MonoBehaviour
     public int scoreAmount;
     public Text scoreText;
 
-    public void UpdateView(GameAction flag)
+    public void UpdateView(GameAction action)
     {
-        switch (flag)
+        switch (action)
         {
             case GameAction.Plus:
                 scoreAmount += 1;
