@@ -8,7 +8,7 @@ namespace Sounds
     {
         public AudioSource musicSource;
 
-        private Dictionary<string, AudioSource> _clips;
+        private Dictionary<string, AudioSource> _sources;
 
         public static float defaultMusicVolume = .5f;
         public static float defaultSoundVolume = .5f;
@@ -61,14 +61,14 @@ namespace Sounds
         {
             // Sources are keyed by child GameObject name, so each SoundType needs a child named
             // exactly like it, or the lookup throws KeyNotFoundException.
-            var clip = I._clips[type.ToString()];
+            var source = I._sources[type.ToString()];
             UpdateVolume(type);
-            clip.PlayOneShot(clip.clip);
+            source.PlayOneShot(source.clip);
         }
 
         public static void PlayClip(SoundType type, AudioClip clip, float relativeVolume = 1f, float pitch = 1f)
         {
-            var audio = I._clips[type.ToString()];
+            var audio = I._sources[type.ToString()];
             UpdateVolume(type, relativeVolume, pitch);
             audio.PlayOneShot(clip);
         }
@@ -81,7 +81,7 @@ namespace Sounds
         {
             if (I == null)
                 return;
-            var audio = I._clips[type.ToString()];
+            var audio = I._sources[type.ToString()];
             var isEnabled = type == SoundType.Music ? MusicOn : SoundOn;
             // Pitch is set on the shared source for that type, so it carries over to later
             // one-shots until the next update.
@@ -112,7 +112,7 @@ namespace Sounds
         private void Awake()
         {
             // ToDictionary throws if two children, inactive ones included, share a name.
-            _clips = GetComponentsInChildren<AudioSource>(true)
+            _sources = GetComponentsInChildren<AudioSource>(true)
                 .ToDictionary(sound => sound.gameObject.name);
             UpdateVolume(SoundType.Music);
         }
