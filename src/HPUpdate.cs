@@ -6,13 +6,13 @@ public class HPUpdate : MonoBehaviour
 {
     public Text hpText;
 
-    public void SetHPText(int i)
+    public void SetHPText(int healthPoints)
     {
         // Zero health shows "x x" instead of a number.
-        if (i == 0)
+        if (healthPoints == 0)
             hpText.text = "x x";
         else
-            hpText.text = "x" + i;
+            hpText.text = "x" + healthPoints;
 
         // The scale is restored to one after the shake so it cannot settle at an off size.
         transform.DOShakeScale(1, 0.8f, 5, 15, true).OnComplete(() => transform.localScale = Vector3.one);
