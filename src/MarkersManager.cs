@@ -35,7 +35,7 @@ class MarkersManager : Singleton<MarkersManager>
         var noOffBeads = LevelManager.I.beads.Where(item => item.gameObject.activeSelf).ToList();
         var beads = noOffBeads.Where(item => item.typeBead != TypeCollectable.Witch).ToList();
 
-        var bs = GetNearBead(beads.Any() ? beads : noOffBeads);
+        var nearestFirst = GetNearBead(beads.Any() ? beads : noOffBeads);
 
 
         if (_collectMarker == null)
@@ -44,7 +44,7 @@ class MarkersManager : Singleton<MarkersManager>
         }
         // With no active beads the list is empty, FirstOrDefault gives null, and the marker hides
         // itself.
-        _collectMarker.UpdateCollect(bs.FirstOrDefault());
+        _collectMarker.UpdateCollect(nearestFirst.FirstOrDefault());
     }
 
     public void SetActive(bool flag)
