@@ -48,19 +48,19 @@ public class MapZoom : MonoBehaviour, IScrollHandler
     }
 
     /// <summary>
-    /// For zooming in, desiredScale is clamped between initialScale and maxZoom times initialScale.
+    /// For zooming in, desiredScale is clamped between initialScale and zoomLimit times initialScale.
     /// </summary>
-    private Vector3 ClampDesiredScale(Vector3 desiredScale, float maxZoom, bool zoomIn = true)
+    private Vector3 ClampDesiredScale(Vector3 desiredScale, float zoomLimit, bool zoomIn = true)
     {
         if(zoomIn)
         {
             desiredScale = Vector3.Max(initialScale, desiredScale);
-            desiredScale = Vector3.Min(initialScale * maxZoom, desiredScale);
+            desiredScale = Vector3.Min(initialScale * zoomLimit, desiredScale);
         }
         else
         {
             desiredScale = Vector3.Min(initialScale, desiredScale);
-            desiredScale = Vector3.Max(initialScale * maxZoom, desiredScale);
+            desiredScale = Vector3.Max(initialScale * zoomLimit, desiredScale);
         }
         return desiredScale; 
     }
