@@ -84,11 +84,9 @@ namespace UI
             var canvas = GetComponentInChildren<Canvas>();
             // Registers only direct children of the first Canvas found, including inactive ones.
             // Two panels of the same type make ToDictionary throw.
-            Dictionary<System.Type, UIPanel> panels = GetComponentsInChildren<UIPanel>(true)
+            _panels = GetComponentsInChildren<UIPanel>(true)
                 .Where((panel, i) => panel.transform.parent == canvas.transform)
                 .ToDictionary(panel => panel.GetType());
-
-            _panels = panels;
 
             // The first pass only deactivates panels, so Hide overrides never run on panels that
             // have not been set up yet.
