@@ -33,13 +33,13 @@ namespace UI
             {
                 if (Session.IsNewApi)
                 {
-                    Api.UserApi.GetCards(s =>
+                    Api.UserApi.GetCards(cardList =>
                     {
-                        if (s != null)
+                        if (cardList != null)
                         {
                             // Keeps cards that are issued or still processing, and orders them so
                             // issued cards come before processing ones.
-                            var cards = s.Where(r => r.Issued || r.processing).OrderBy(r => r.processing).ToArray();
+                            var cards = cardList.Where(r => r.Issued || r.processing).OrderBy(r => r.processing).ToArray();
                             CardStatCallback(cards);
                         }
                         else
@@ -121,8 +121,7 @@ namespace UI
             // by that count to pick a local card.
             if (countCardsOffIssuance > 0 && _currentCard < countCardsOffIssuance)
             {
-                var item = _arCards[_currentCard];
-                cardsPanel.UpdateView(item);
+                cardsPanel.UpdateView(_arCards[_currentCard]);
             }
             else
             {
