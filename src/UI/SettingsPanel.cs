@@ -28,9 +28,9 @@ namespace UI
         private int _langIndex;
         private int _vSyncIndex;
 
-        private List<string> qualityOptions2 = new List<string>() { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        private List<string> qualityOptions1 = new List<string>() { "Очень низкие", "Низкие", "Средние", "Высокие", "Очень высокие", "Ультра" };
-        private List<string> qualityOptions0 = new List<string>() { "Дуже низькі", "Низькі", "Середні", "Високі", "Дуже високі", "Ультра" };
+        private List<string> qualityOptionsEn = new List<string>() { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        private List<string> qualityOptionsRu = new List<string>() { "Очень низкие", "Низкие", "Средние", "Высокие", "Очень высокие", "Ультра" };
+        private List<string> qualityOptionsUk = new List<string>() { "Дуже низькі", "Низькі", "Середні", "Високі", "Дуже високі", "Ультра" };
 
 
         private bool _isActiveTab;
@@ -64,18 +64,16 @@ namespace UI
             // Each step is 1/(sliderParts*count), clamped to 0–1. With 12 parts and count 1 that
             // is 1/12. Negative count lowers the volume, and a count of 0 gives infinity, which
             // the clamp pins to 1.
-            var newFloat = Mathf.Clamp(AudioManager.MusicVolume + 1f / (sliderParts * count), 0, 1f);
-            var value = newFloat;
-            volumeImage.fillAmount = value;
-            AudioManager.MusicVolume = newFloat;
+            var volume = Mathf.Clamp(AudioManager.MusicVolume + 1f / (sliderParts * count), 0, 1f);
+            volumeImage.fillAmount = volume;
+            AudioManager.MusicVolume = volume;
         }
 
         public void AddSounds(int count)
         {
-            var newFloat = Mathf.Clamp(AudioManager.SoundVolume + 1f / (sliderParts * count), 0, 1f);
-            var value = newFloat;
-            soundsImage.fillAmount = value;
-            AudioManager.SoundVolume = newFloat;
+            var volume = Mathf.Clamp(AudioManager.SoundVolume + 1f / (sliderParts * count), 0, 1f);
+            soundsImage.fillAmount = volume;
+            AudioManager.SoundVolume = volume;
         }
 
         public void LanguageChange(int direction)
@@ -97,7 +95,7 @@ namespace UI
             languageText.text = key.ToUpper();
 
             AppManager.LanguageIndex = _langIndex;
-            SetLang(CameraManager.FpsMax);
+            SetVSyncText(CameraManager.FpsMax);
         }
 
         public void VSyncChange(int direction)
@@ -115,7 +113,7 @@ namespace UI
 
             _vSyncIndex = index;
 
-            SetLang(frameCount[_vSyncIndex]);
+            SetVSyncText(frameCount[_vSyncIndex]);
             CameraManager.FpsMax = frameCount[_vSyncIndex];
 
             // The FPS setting is only pushed live when a camera manager exists, e.g. not in the
@@ -126,9 +124,7 @@ namespace UI
 
         private int GetIndex()
         {
-            var fpsMax = CameraManager.FpsMax;
-            var vSyncIndex = Array.IndexOf(CameraManager.frameCount, fpsMax);
-            return vSyncIndex;
+            return Array.IndexOf(CameraManager.frameCount, CameraManager.FpsMax);
         }
 
         public void MusicOnChanged(bool value)
@@ -203,20 +199,20 @@ namespace UI
             settingButtons.SetActive(true);
         }
 
-        private void SetLang(string str)
+        private void SetVSyncText(string frameRate)
         {
             // "auto" and "off" are localized. Any other entry is shown as its raw text.
-            if (str == "auto")
+            if (frameRate == "auto")
             {
                 vSyncText.text = AppManager.GetLangString("vsycn");
             }
-            else if (str == "off")
+            else if (frameRate == "off")
             {
                 vSyncText.text = AppManager.GetLangString("off");
             }
             else
             {
-                vSyncText.text = str;
+                vSyncText.text = frameRate;
             }
         }
 
@@ -225,11 +221,11 @@ namespace UI
             qualityDropdown.ClearOptions();
             // Dropdown labels follow language index 0, 1 or 2. Any other index leaves the dropdown
             // empty.
-            if (_langIndex == 0) qualityDropdown.AddOptions(qualityOptions0);
+            if (_langIndex == 0) qualityDropdown.AddOptions(qualityOptionsUk);
             else
-            if (_langIndex == 1) qualityDropdown.AddOptions(qualityOptions1);
+            if (_langIndex == 1) qualityDropdown.AddOptions(qualityOptionsRu);
             else
-            if (_langIndex == 2) qualityDropdown.AddOptions(qualityOptions2);
+            if (_langIndex == 2) qualityDropdown.AddOptions(qualityOptionsEn);
             qualityDropdown.value = CameraManager.QualityIndex;
         }
 
