@@ -139,16 +139,16 @@ namespace UI
             Singleton<Session>.I.LogOut(null, true);
         }
 
-        private void OnAuthResponse(List<Types.Profile> authResponse)
+        private void OnAuthResponse(List<Types.Profile> profiles)
         {
             logingIn = false;
             // On failure, clearing the password makes the red placeholder message visible and
             // returns to the login fields.
-            if (authResponse == null || authResponse.Count == 0)
+            if (profiles == null || profiles.Count == 0)
             {
-                var pwField = (Text)password.placeholder;
-                pwField.text = AppManager.GetLanguageString("wrong_login_password");
-                pwField.color = Color.red;
+                var placeholder = (Text)password.placeholder;
+                placeholder.text = AppManager.GetLanguageString("wrong_login_password");
+                placeholder.color = Color.red;
                 password.text = string.Empty;
                 loginPasswordPanel.gameObject.SetActive(true);
                 userSelectionPanel.gameObject.SetActive(false);
@@ -165,10 +165,10 @@ namespace UI
                 }
                 userList.Clear();
 
-                for (int i = 0; i < authResponse.Count; i++)
+                for (int i = 0; i < profiles.Count; i++)
                 {
                     Transform createdToggle = Instantiate(userTogglePrefab);
-                    createdToggle.GetComponent<UIUserAuthToggle>().Init(authResponse[i], OnToggleUser);
+                    createdToggle.GetComponent<UIUserAuthToggle>().Init(profiles[i], OnToggleUser);
                     createdToggle.SetParent(userListContent.transform);
                     // The scale is reset after parenting, because SetParent keeps world scale by
                     // default.
@@ -177,7 +177,7 @@ namespace UI
                 }
 
                 // A single profile is selected directly, without showing the list.
-                if (authResponse.Count == 1)
+                if (profiles.Count == 1)
                 {
                     userList[0].isOn = true;
                 }
