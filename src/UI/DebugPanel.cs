@@ -110,7 +110,7 @@ namespace UI
         public void PlayerToChest()
         {
             var chestTransform = Singleton<LevelManager>.I.chests
-                .FirstOrDefault(chest1 => chest1.gameObject.activeSelf)
+                .FirstOrDefault(chest => chest.gameObject.activeSelf)
                 ?.transform;
 
             if (chestTransform != null)
@@ -146,11 +146,11 @@ namespace UI
         public void CrackChest()
         {
             var chestPanel = Singleton<UIPanelManager>.I.GetPanel<ChestPanel>();
-            var lock1 = chestPanel.GetLock();
+            var chestLock = chestPanel.GetLock();
             // The dial is animated to the answer first. The check runs 1.5 s later so the
             // animation can finish, and StopAllCoroutines cancels any check still pending from an
             // earlier press.
-            lock1.AnimateNumber(chestPanel.GetCorrectAnswer());
+            chestLock.AnimateNumber(chestPanel.GetCorrectAnswer());
             StopAllCoroutines();
             this.Invoke(() =>
             {
