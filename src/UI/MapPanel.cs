@@ -37,12 +37,11 @@ namespace UI
         public void DragMap(BaseEventData data)
         {
             var pointerData = (PointerEventData) data;
-            var referenceResolution = _scaler.referenceResolution;
             // Converts screen-pixel drag to reference-resolution units, e.g. reference 1920 on a
             // 960-wide screen doubles the delta.
-            var scale = referenceResolution /
+            var scale = _scaler.referenceResolution /
                         new Vector2(Screen.width, Screen.height);
-            _mapRect.anchoredPosition += (Vector2) (Vector3) pointerData.delta * scale;
+            _mapRect.anchoredPosition += pointerData.delta * scale;
         }
 
         public override void Show()
