@@ -104,8 +104,7 @@ namespace UI
                     icons[i].gameObject.SetActive(true);
                     if (CardsManager.I.CheckTools(card, i))
                     {
-                        string icon = card.tools[i];
-                        icons[i].sprite = card.iconsAtlas.GetSprite(icon);
+                        icons[i].sprite = card.iconsAtlas.GetSprite(card.tools[i]);
                         icons[i].color = Color.white;
                     }
                     else
