@@ -35,9 +35,7 @@ namespace UI
             }
 
 
-            var showed = Singleton<CardsManager>.I.CheckCard(card);
-
-            cardLock.SetActive(!showed);
+            cardLock.SetActive(!Singleton<CardsManager>.I.CheckCard(card));
 
             // Only worlds up to the last reached world index can be played. Locked ones use sprite
             // swap instead of tint.
