@@ -13,7 +13,7 @@ namespace Utils.Api
 
         public static int timeout = 5;
         public static float repeatCount = 3f;
-        private static MonoBehaviour canvas;
+        private static MonoBehaviour coroutineRunner;
 
         /// <summary>
         /// Retries without limit until a non-error response arrives; the offline panel stays
@@ -59,7 +59,7 @@ namespace Utils.Api
                 offlinePanel.Show();
                 // reqCount starts at 0 and grows after each failure, so the exit button first
                 // appears on the fourth failed attempt.
-                if (reqCount >= 3)
+                if (reqCount >= repeatCount)
                 {
                     offlinePanel.ShowExitButton();
                 }
@@ -110,7 +110,7 @@ namespace Utils.Api
             }
             // The coroutine runs on the object found by Init, so a Session must exist in the scene
             // before this is called.
-            canvas.StartCoroutine(SendRequest(url, null, s =>
+            coroutineRunner.StartCoroutine(SendRequest(url, null, s =>
             {
                 var data = JSON.ParseString(s).Deserialize<T>(_settings);
                 callback(data);
@@ -119,18 +119,18 @@ namespace Utils.Api
 
         private static void Init()
         {
-            if (canvas == null)
+            if (coroutineRunner == null)
             {
                 var session = UnityEngine.Object.FindObjectOfType<Session>();
                 if (session != null)
-                    canvas = session.GetComponent<MonoBehaviour>();
+                    coroutineRunner = session.GetComponent<MonoBehaviour>();
             }
         }
 
         public static void GetAssetBundle(string url, string hash, Action<AssetBundle> action)
         {
             Init();
-            canvas.StartCoroutine(GetBundle(url, hash, s =>
+            coroutineRunner.StartCoroutine(GetBundle(url, hash, s =>
             {
                 action?.Invoke(s);
             }));
@@ -142,7 +142,7 @@ namespace Utils.Api
             var uwr = UnityWebRequestAssetBundle.GetAssetBundle(url, Hash128.Parse(hash), 0);
             // The progress coroutine runs alongside the download and stops once the request is
             // done.
-            canvas.StartCoroutine(Progress(uwr));
+            coroutineRunner.StartCoroutine(Progress(uwr));
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)
             {
