@@ -16,8 +16,7 @@ namespace Utils
             {
                 // Each element is reserialized so JsonUtility, which cannot read a top-level
                 // array, parses one object at a time.
-                JSONNode subNode = node[i].ToString();
-                list.Add(JsonUtility.FromJson<T>(subNode));
+                list.Add(JsonUtility.FromJson<T>(node[i].ToString()));
             }
 
             return list.ToArray();
