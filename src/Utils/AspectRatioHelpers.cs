@@ -27,19 +27,19 @@ namespace Utils
 
             var maxAspectForEnvelop = maxAspectRatioForEnvelop.x / maxAspectRatioForEnvelop.y;
 
-            foreach (var key in aspectRatioFitters)
+            foreach (var fitter in aspectRatioFitters)
             {
                 // Screens narrower than maxAspectRatioForEnvelop fit inside the parent, wider ones
                 // envelope it.
-                key.aspectMode =
+                fitter.aspectMode =
                     currentAspect < maxAspectForEnvelop
                         ? AspectRatioFitter.AspectMode.FitInParent
                         : AspectRatioFitter.AspectMode.EnvelopeParent;
 
                 // Overrides the mode above: a screen wider than the fitter's own ratio always fits
                 // in the parent.
-                if (currentAspect > key.aspectRatio)
-                    key.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
+                if (currentAspect > fitter.aspectRatio)
+                    fitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
             }
         }
 
