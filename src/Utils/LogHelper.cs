@@ -52,7 +52,7 @@ namespace Utils
                 body = body.Replace("&", "\n&");
             }
 
-            var authorization = string.Empty;
+            var bodyText = string.Empty;
             var reqAuthorization = req.GetRequestHeader("authorization");
             if (!string.IsNullOrEmpty(reqAuthorization))
             {
@@ -60,14 +60,13 @@ namespace Utils
                 respose = respose + "\nauthorization = <hidden>";
             }
 
-            // Despite the name, authorization holds the request body.
             if (!string.IsNullOrEmpty(body))
-                authorization = "Body: \"" + body + "\"\n";
+                bodyText = "Body: \"" + body + "\"\n";
 
             // Nothing is written when the response text is empty, such as for asset bundle
             // downloads.
             if (!string.IsNullOrEmpty(respose))
-                Debug.Log(url + ", " + authorization + respose);
+                Debug.Log(url + ", " + bodyText + respose);
         }
 
         public static void ReportWarning(string message)
