@@ -37,9 +37,7 @@ namespace Utils
             var pos = transform.position;
             // '-' is replaced with 'm', and decimal points or commas with '_'; e.g. (1.5, -2, 0)
             // gives "1_50-m2_00-0_00" turned into "1_50mm2_00m0_00".
-            var posKey = $"{pos.x:F2}-{pos.y:F2}-{pos.z:F2}".Replace('-', 'm').Replace(',', '_').Replace('.', '_');
-            
-            return posKey;
+            return $"{pos.x:F2}-{pos.y:F2}-{pos.z:F2}".Replace('-', 'm').Replace(',', '_').Replace('.', '_');
         }
     }
 }
